@@ -1,0 +1,11 @@
+using System;
+
+namespace TeltaVo.Exceptions
+{
+    public class MissingFullLicenseException : Exception
+    {
+        public MissingFullLicenseException(string msg): base(msg)
+        {
+        }
+    }
+}

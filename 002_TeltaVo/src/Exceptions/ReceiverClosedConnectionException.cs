@@ -1,0 +1,11 @@
+using System;
+
+namespace TeltaVo.Exceptions
+{
+    public class ReceiverClosedConnectionException : Exception
+    {
+        public ReceiverClosedConnectionException() : base()
+        {
+        }
+    }
+}

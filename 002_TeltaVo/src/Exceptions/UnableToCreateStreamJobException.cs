@@ -1,0 +1,11 @@
+using System;
+
+namespace TeltaVo.Exceptions
+{
+    public class UnableToCreateStreamJobException : Exception
+    {
+        public UnableToCreateStreamJobException(string message = ""): base(message)
+        {
+        }
+    }
+}
