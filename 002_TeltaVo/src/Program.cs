@@ -134,7 +134,7 @@ namespace TeltaVo
         static bool firstRun(MainSettings settings)
         {
             // Modal setup dialog
-            if (!Tools.Show_FirstTimeWizard())
+            if (!View.SetupWizard.Tools.Show_FirstTimeWizard())
                 return false;
 
             settings.saveSettings();

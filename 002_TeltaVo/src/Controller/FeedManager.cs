@@ -1,4 +1,3 @@
-using LansaRio.IO;
 using LansaRio.Net;
 using TeltaVo.Controller.Commands;
 using TeltaVo.Controller.Commands.Feeds;

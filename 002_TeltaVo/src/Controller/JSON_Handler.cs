@@ -256,7 +256,7 @@ namespace TeltaVo.Controller
         private void PlaylistChanged(Playlist.PlaylistChange pl)
         {
             //Send the event out.
-            sendEvent(EVENTTYPE_PLAYLIST_CHANGED, (MainController.getInstance().playlistController.CurrentPlaylist.SimpleJSON_Object).ToString(Formatting.None));
+            sendEvent(EVENTTYPE_PLAYLIST_CHANGED, (MainController.getInstance().playlistController.CurrentPlaylist.get_SimpleJSON_Object()).ToString(Formatting.None));
 
         }
 
@@ -324,7 +324,7 @@ namespace TeltaVo.Controller
             sendEvent(EVENTTYPE_CONTACTS_REFRESHED, obj.ToString(Formatting.None));
         }
 
-        private void searchManager_AsyncSearchFinished(object sender, Search.AsyncSearchResult e)
+        private void searchManager_AsyncSearchFinished(object sender, Model.Search.AsyncSearchResult e)
         {
             var searchObj = e.getJSON(false);
 

@@ -67,15 +67,15 @@ namespace TeltaVo.Controller
 
 
         /// <summary>
-        /// Uninitialized default license with no StartTime, and no EndTime set, declared as developer_license.
-        /// Thus will give valid IsFullLicense().
+        /// Uninitialized default license with no StartTime, and no EndTime set, declared as free_license.
+        /// Thus IsFullLicense() is false.
         /// </summary>
         public License()
         {
             Id = -1;
             StartTime = null;
             EndTime = null;
-            Type = LicenseType.Developer_License;
+            Type = LicenseType.Free_License;
         }
 
 
@@ -148,7 +148,7 @@ namespace TeltaVo.Controller
         {
             var builder = new System.Text.StringBuilder();
 
-            builder.Append("TeltaVo (v. ").Append(Version).Append(") license info:");
+            builder.Append("TeltaVo (v. ").Append(Properties.Resources.Version).Append(") license info:");
             builder.AppendLine();
 
             builder.Append("\nLicense type:        ").Append(Enum.GetName(typeof(LicenseType), Type));

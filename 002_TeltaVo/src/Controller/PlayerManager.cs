@@ -1217,7 +1217,7 @@ namespace TeltaVo.Controller
             // The stopwatch starts before the global time query so the query's own duration can be
             // subtracted; the returned moment then matches when the stream position was sampled
             // rather than when the network answer arrived.
-            DateTime nets = Tools.getExactGloablTime((List<string>)null, 90).Value;
+            DateTime nets = LansaRio.Time.Tools.getExactGloablTime((List<string>)null, 90).Value;
             DateTime exacttime = nets.Subtract(new TimeSpan(TimeSpan.TicksPerMillisecond * sw.ElapsedMilliseconds));
             sw.Stop();
             return new Timestamp() { IsPaused = paused, ExactTime = exacttime, isLive = isLive, StreamPosition = currentPosition };

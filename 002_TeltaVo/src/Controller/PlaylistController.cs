@@ -55,7 +55,7 @@ namespace TeltaVo.Controller
             int entriesToBeAdded = curCount - playlistEntriesCount;
             playlistEntriesCount = curCount;
 
-            if(obj == Playlist.PlaylistChange.add)
+            if(obj == Playlist.PlaylistChange.Add)
             {
                 // An add event that leaves the count unchanged or lower raises no EntriesAdded.
                 if (oldCount == curCount)

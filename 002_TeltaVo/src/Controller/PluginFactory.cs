@@ -179,7 +179,7 @@ namespace TeltaVo.Controller
                 {
                     // The update file is deleted on success and also on failure, so a broken
                     // archive is not retried on every start.
-                    Tools.ExtractToDirectory(externPluginUpdateFileAbsolute, PluginPath, true);                    
+                    LansaRio.Compression.Tools.ExtractToDirectory(externPluginUpdateFileAbsolute, PluginPath, true);                    
                     System.IO.File.Delete(externPluginUpdateFileAbsolute);//only remove file when extraction succeeded
                 }
                 catch (Exception e)

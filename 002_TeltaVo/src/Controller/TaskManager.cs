@@ -76,7 +76,7 @@ namespace TeltaVo.Controller
                     // A task that throws is left out and the user is told; the flag below forces a
                     // save so the dismissed task is dropped from the settings.
                     Message m = new Message("Error while loading task", "The task <b>" + task.Name + "</b> for " + task.Trigger.EventSourceName +" could not be loaded and was dismissed" +
-                        "<br>Error was:<br>" + e.Message, Message.MessageType.Error, timeout: 30);
+                        "<br>Error was:<br>" + e.Message, Message.MessageType.Error, showTime: 30);
                     tasksHadError = true;
                     MainController.getInstance().informUser(m);
                 }
@@ -172,7 +172,7 @@ namespace TeltaVo.Controller
                     var a = esp.GetTriggers();
                     if(a != null && a.Count > 0)
                     {
-                        MainController.getInstance().informUser(new Message("Missing full license", "You need a full license to add more than one task for an EventSource.<br>Click here to get a full license.", Message.MessageType.Info,new Controller.Commands.IO.OpenLink("https://vendor.example/license/"), timeout: 15));
+                        MainController.getInstance().informUser(new Message("Missing full license", "You need a full license to add more than one task for an EventSource.<br>Click here to get a full license.", Message.MessageType.Info,new Controller.Commands.IO.OpenLink("https://vendor.example/license/"), showTime: 15));
                         return;
                     }
                 }

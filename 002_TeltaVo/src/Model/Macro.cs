@@ -70,7 +70,7 @@ namespace TeltaVo.Model {
         }
 
         public JSON_Parsable getCommand() {
-            ICommand jsonCommand = CommandFactory.getCommandByName(this.CommandName);
+            ICommand jsonCommand = CommandFactory_JSON.getCommandByName(this.CommandName);
             if (!(jsonCommand is JSON_Parsable)) {
                 throw new InvalidCastException("Given command " + this.CommandName + " is not JSON parsable!");
             }

@@ -485,7 +485,7 @@ namespace TeltaVo.Model
 
                 // Otherwise the user must resolve the invalid plugins in the check dialog;
                 // settings are saved only when it is confirmed.
-                if (Tools.Show_CheckGUI(invalidPlugins, true))
+                if (View.SetupWizard.Tools.Show_CheckGUI(invalidPlugins, true))
                 {
                     settings.saveSettings();
                     return true;
@@ -532,7 +532,7 @@ namespace TeltaVo.Model
             {
                 if (updates.Count > 0)
                 {
-                    List<Plugin> updated = Tools.Show_UpdateGUI(updates);
+                    List<Plugin> updated = View.SetupWizard.Tools.Show_UpdateGUI(updates);
                     // Saved whether or not the user installed anything from the dialog.
                     settings.saveSettings();
 

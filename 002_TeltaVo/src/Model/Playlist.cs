@@ -177,6 +177,22 @@ namespace TeltaVo.Model
         }
 
         /// <summary>
+        /// Removes the entries whose URL is not an absolute URI.
+        /// </summary>
+        public void removeInvalidPlaylistEntries()
+        {
+            List<PlaylistEntry> invalid;
+            lock (locker)
+            {
+                invalid = entries.Where(e => !Uri.TryCreate(e.URL, UriKind.Absolute, out _)).ToList();
+            }
+            foreach (PlaylistEntry pe in invalid)
+            {
+                Remove(pe);
+            }
+        }
+
+        /// <summary>
         /// The playlist's own subscribers are attached straight to the entry's events. Handlers
         /// added to the playlist after this call do not reach entries that are already registered.
         /// </summary>

@@ -1,4 +1,3 @@
-using LansaRio.Helper;
 using Newtonsoft.Json.Linq;
 using TeltaVo.Exceptions;
 using TeltaVo.Controller;

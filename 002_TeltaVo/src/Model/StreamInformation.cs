@@ -77,7 +77,7 @@ namespace TeltaVo.Model
 
             // -1 marks a protocol that usually has a fixed but not yet known length, and 0 marks
             // an open-ended stream.
-            TotalLength = StreamingPipeline.Stream_Factory.MostlyFixedLength(DefaultQuality.Protocol) ? -1 : 0;
+            TotalLength = Controller.StreamingPipeline.Stream_Factory.MostlyFixedLength(DefaultQuality.Protocol) ? -1 : 0;
                    
         }
 
@@ -94,7 +94,7 @@ namespace TeltaVo.Model
             // SelectedQuality is assigned directly, without the AvailableQualities membership
             // check that setSelectedQuality does.
             SelectedQuality = new QualityEntry(jobj["SelectedQuality"] as JObject);
-            TotalLength = StreamingPipeline.Stream_Factory.MostlyFixedLength(SelectedQuality.Protocol) ? -1 : 0;
+            TotalLength = Controller.StreamingPipeline.Stream_Factory.MostlyFixedLength(SelectedQuality.Protocol) ? -1 : 0;
         }
 
         /// <summary>

@@ -84,14 +84,14 @@ namespace TeltaVo.Controller.Commands {
 
         }
 
-        void URLResolved_Finished(object sender, Tuple<Playlist, Exception> e) {
+        void URLResolved_Finished(object sender, Tuple<Model.Playlist, Exception> e) {
             // On error the handler stays attached and nothing is played.
             if (e.Item2 != null) {
                 if (Finished != null) {
                     Finished(this, e.Item2);
                 }
             } else {
-                Playlist result = e.Item1;
+                Model.Playlist result = e.Item1;
 
 
                 // Applied to every entry even though only the first is played.
@@ -138,14 +138,14 @@ namespace TeltaVo.Controller.Commands {
         /// Finished passes the playlist even when it is null, so listeners get null with no
         /// exception when nothing resolved.
         /// </summary>
-        void FavouriteResolve_Finished(object sender, Tuple<Tuple<IFavourite, Playlist>, Exception> result) {
+        void FavouriteResolve_Finished(object sender, Tuple<Tuple<IFavourite, Model.Playlist>, Exception> result) {
             if (result.Item2 != null) {
                 if (Finished != null) {
                     Finished(this, result.Item2);
                 }
             } else {
                 ((Resolving.ResolveFavourite)resolveCommand).Finished -= FavouriteResolve_Finished;
-                Playlist pl = result.Item1.Item2;
+                Model.Playlist pl = result.Item1.Item2;
                 if (pl != null) {
 
 

@@ -1,7 +1,6 @@
 using LansaRio;
 using HtmlAgilityPack;
 using TeltaVo.Model;
-using TeltaVo.Plugins.GenericResolverProvider;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

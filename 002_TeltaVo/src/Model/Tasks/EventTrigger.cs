@@ -1,4 +1,4 @@
-using LansaRio.Common;
+using static LansaRio.Common;
 using Newtonsoft.Json.Linq;
 using TeltaVo.Controller;
 using System;

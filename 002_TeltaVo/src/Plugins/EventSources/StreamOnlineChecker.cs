@@ -305,7 +305,7 @@ namespace TeltaVo.Plugins.EventSources
         {
             if (string.IsNullOrWhiteSpace(url)) { return; }
             if (IgnoreEvents){return;}
-            StreamStatus ss = Tools.StreamInfoFactory.GetStreamInfo(url);
+            StreamStatus ss = Controller.Tools.StreamInfoFactory.GetStreamInfo(url);
 
             lock (locker)
             {

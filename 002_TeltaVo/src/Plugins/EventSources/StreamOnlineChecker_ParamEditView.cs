@@ -3,7 +3,6 @@ using TeltaVo.Model.Tasks;
 using TeltaVo.View;
 using TeltaVo.View.Components.Settings;
 using TeltaVo.View.Controls;
-using TeltaVo.View.Setup.TaskEdit;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using TeltaVo.Controller;
 using TeltaVo.Model;
 using TeltaVo.View.Components;
-using TeltaVo.View.Interfaces;
 using static LansaRio.Common;
 using static LansaRio.GUI.Tools;
 using static LansaRio.GUI.WindowHelper;

@@ -1,4 +1,3 @@
-using TeltaVo.Plugins.PlaylistExtractionPlugin;
 using TeltaVo.View.Components;
 using System;
 using System.Drawing;

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using LansaRio.GUI;
 using LansaRio.Net;
-using LansaRio.View;
 
 namespace TeltaVo.Plugins.Player
 {

@@ -1,6 +1,6 @@
 namespace TeltaVo.Plugins.Player {
 
-	using LansaRio.Devices.SoundDevices;
+	using static LansaRio.Devices.SoundDevices;
 	using TeltaVo.Controller;
 	using TeltaVo.Model;
 	using TeltaVo.Plugins.Remote;
@@ -74,7 +74,7 @@ namespace TeltaVo.Plugins.Player {
 					argPart += " --no-terminal ";
 				}
 
-				if (MPVSettings.windowState == MPVSettings.WindowState.FullScreen || MPVSettings.windowState == MPVSettings.WindowState.FullScreenAllMonitors) {
+				if (MPVSettings.windowState == MPVSettings.WindowState.Fullscreen || MPVSettings.windowState == MPVSettings.WindowState.FullScreenAllMonitors) {
 					argPart += " --fs";
 				}
 
@@ -100,7 +100,7 @@ namespace TeltaVo.Plugins.Player {
 						argPart += " --screen=default";
 					} else {
 						argPart += " --";
-						if (MPVSettings.windowState == MPVSettings.WindowState.FullScreen) {
+						if (MPVSettings.windowState == MPVSettings.WindowState.Fullscreen) {
 							argPart += "fs-";
 						}
 						argPart += "screen=" + screenNumber;

@@ -184,7 +184,7 @@ namespace TeltaVo.Plugins.Player
 
                 try
                 {
-                    Tuple<int, string, string> result = Common.executeBlocking("vlc", "--version", 1000);
+                    Tuple<int, List<string>> result = Common.executeBlocking("vlc", "--version", 1000);
                     if (result.Item1 == 0)
                     {
                         return true;

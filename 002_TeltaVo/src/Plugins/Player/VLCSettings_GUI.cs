@@ -1,6 +1,5 @@
 using LansaRio;
 using LansaRio.Devices;
-using LansaRio.WindowsAPI;
 using TeltaVo.View.Components;
 using System;
 using System.Collections.Generic;

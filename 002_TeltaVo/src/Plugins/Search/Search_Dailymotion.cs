@@ -11,7 +11,7 @@ namespace TeltaVo.Plugins.Search {
     [Serializable]
     public class Search_Dailymotion_Settings : PluginSettings {
         public Search_Dailymotion_Settings() :
-            base(typeof(Search_Dailymotion), doesSupportCustomSearchURL: true) {
+            base(typeof(Search_Dailymotion), true) {
         }
     }
 

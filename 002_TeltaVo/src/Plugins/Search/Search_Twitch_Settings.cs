@@ -12,7 +12,7 @@ namespace TeltaVo.Plugins.Search {
     [Serializable]
     public class Search_Twitch_Settings : PluginSettings {
         public Search_Twitch_Settings() :
-            base(typeof(Search_Twitch), doesSupportCustomSearchURL: true) {
+            base(typeof(Search_Twitch), true) {
         }
     }
 }

@@ -505,7 +505,7 @@ namespace TeltaVo.Plugins.Search
         private SearchResultList handleOldPage(SearchRequest request, string content)
         {
             SearchResultList results = new SearchResultList(DisplayName);
-            var doc = new HtmlDocument();
+            var doc = new HtmlAgilityPack.HtmlDocument();
             doc.LoadHtml(content);
             // Older HTML layout: takes the first ol.item-section under the feed or results
             // container and the first child of each li. A missing container or list makes this
@@ -680,7 +680,7 @@ namespace TeltaVo.Plugins.Search
                     var timeParts = videolengthnodes.First().InnerText.Split(':');
                     // Parts are reversed so that index i weighs 60^i, e.g. "1:02:03" gives 3 +
                     // 2*60 + 1*3600 = 3723.
-                    timeParts = timeParts.Reverse().ToArray<string>();
+                    timeParts = Enumerable.Reverse(timeParts).ToArray<string>();
                     for (int i = 0; i < timeParts.Count<string>(); i++)
                     {
                         duration = duration + (int.Parse(timeParts[i]) * (int)Math.Pow(60, i));

@@ -74,7 +74,7 @@ namespace TeltaVo.Plugins.StreamConsumer
       {
          this.FilePath = filepath;
          this.streambuffer = sb;
-         StartSegmentInfo = new MediaSegment(startSegmentIndex);
+         StartSegmentInfo = new MediaSegment(startSegmentIndex, null, 0);
          this.InformOnFinish = informOnFinish;
       }
 
@@ -222,7 +222,7 @@ namespace TeltaVo.Plugins.StreamConsumer
          {
             Message msg = new Message(
               "Download complete", "Saved stream to\n" + FilePath,
-              Message.MessageType.Info, autoClose: 20,
+              Message.MessageType.Info, showTime: 20,
               options: new List<MessageOption>() {new MessageOption("openFolder",getOpenFolderCommand(),"Open containing folder" ) });
 
             MainController.getInstance().informUser(msg);

@@ -85,7 +85,7 @@ namespace TeltaVo.Plugins.StreamConsumer
       public HTTP_Segment_Provider(StreamBuffer streamBuffer, bool useMPDAddress, long startSegmentIndex = 0)
       {
          this.streamBuffer = streamBuffer;
-         StartSegmentInfo = new MediaSegment(startSegmentIndex);
+         StartSegmentInfo = new MediaSegment(startSegmentIndex, null, 0);
          this.UseMPDAddress = useMPDAddress;
          this.useEDLInsteadOfMPD = false;
       }

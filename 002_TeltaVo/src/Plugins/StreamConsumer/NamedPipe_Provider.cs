@@ -71,7 +71,7 @@ namespace TeltaVo.Plugins.StreamConsumer {
             Address = pipeName;
             streambuffer = sb;
             // The start segment holds only an index and no data; it marks where output begins.
-            StartSegmentInfo = new MediaSegment(startSegmentIndex, null);
+            StartSegmentInfo = new MediaSegment(startSegmentIndex, null, 0);
             ProvideDirectly = provideDirectly;
         }    
 
@@ -208,7 +208,7 @@ namespace TeltaVo.Plugins.StreamConsumer {
             // The first segment that arrives becomes the start point, so a player that joins late
             // starts at the live position and not at index 0.
             if (!this.firstSegmentSent) {
-                this.StartSegmentInfo = segment.getCopy(copyData: false);
+                this.StartSegmentInfo = segment.getCopy(includeData: false);
                 this.firstSegmentSent = true;
             }
             // Ignore segments that are to old

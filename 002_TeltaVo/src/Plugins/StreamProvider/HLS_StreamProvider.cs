@@ -618,7 +618,7 @@ namespace TeltaVo.Plugins.StreamProvider
                         startedWithAdvertisment = true;
                         if (!CurrentlyAdvertisment)
                         {
-                            var message = new Message("Advertisment detected", "Detected advertisment in stream<br><b>&nbsp;" + FriendlyName + "</b><br>Please wait a bit for the stream to start.", Message.MessageType.Info, display_time: 15);
+                            var message = new Message("Advertisment detected", "Detected advertisment in stream<br><b>&nbsp;" + FriendlyName + "</b><br>Please wait a bit for the stream to start.", Message.MessageType.Info, showTime: 15);
                             MainController.getInstance().informUser(message);
                         }
                         CurrentlyAdvertisment = true;

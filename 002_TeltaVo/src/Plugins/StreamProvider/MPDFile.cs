@@ -1,4 +1,3 @@
-using TeltaVo.Factories;
 using TeltaVo.Model;
 using TeltaVo.Plugins.StreamerProvider;
 using TeltaVo.Controller.StreamingPipeline;

@@ -387,7 +387,7 @@ namespace TeltaVo.Plugins.StreamProvider
                 Controller.MainController.writeDebug(this, ex.Message);
                 if (ex is Exceptions.StreamEndedException)
                 {
-                    if (((Exceptions.StreamEndedException)ex).EndingReason == Exceptions.StreamEndedException.Reason.StreamEnded)
+                    if (((Exceptions.StreamEndedException)ex).EndingReason == Exceptions.StreamEndedException.Reason.Ended)
                         Controller.MainController.getInstance().informUser(new Model.Message("Stream ended", "The MPD stream " + this.FriendlyName + " ended", Model.Message.MessageType.Info));
                     else
                         Controller.MainController.getInstance().informUser(new Model.Message("Lost connection to stream", "The connection to mpd stream " + this.FriendlyName + " was lost", Model.Message.MessageType.Error));

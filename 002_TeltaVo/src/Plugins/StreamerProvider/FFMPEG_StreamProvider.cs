@@ -2,6 +2,7 @@ using TeltaVo.Controller;
 using TeltaVo.Controller.StreamingPipeline;
 using TeltaVo.Exceptions;
 using TeltaVo.Model;
+using Message = TeltaVo.Model.Message;
 using TeltaVo.Plugins.Converter;
 using TeltaVo.View;
 using System;
@@ -348,7 +349,7 @@ namespace TeltaVo.Plugins.StreamerProvider
                 {
                     StreamByteCountReceived(allBytes);
                 }
-                cur = cur.getCopy(_endOfStream: true);
+                cur = cur.getCopy(isLast: true);
                 if (this.SegmentReceived != null)
                 {
                     this.SegmentReceived(cur);

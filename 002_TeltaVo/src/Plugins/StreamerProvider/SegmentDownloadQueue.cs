@@ -2,7 +2,6 @@ using LansaRio.Net;
 using TeltaVo.Controller;
 using TeltaVo.Exceptions;
 using TeltaVo.Model;
-using TeltaVo.Plugins.StreamingSegmentQueueWorker;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -178,7 +178,7 @@ namespace TeltaVo.Plugins.StreamerProvider
                 }
 
                 //signal end of stream
-                cur = cur.getCopy(_endOfStream: true);
+                cur = cur.getCopy(isLast: true);
                 if (this.SegmentReceived != null)
                 {
                     this.SegmentReceived(cur);

@@ -81,7 +81,7 @@ namespace TeltaVo.Plugins.TimeTableProvider {
                 // Converted to local time so it compares against the DateTime.Now-based cutoff.
                 DateTime date = currentEvent.Start.AsSystemLocal;
                 if (date < lastDayWith_Date) {
-                    events.Add(new TimeTableEntry(currentEvent.Summary, date, currentEvent.Duration, description: currentEvent.Description));
+                    events.Add(new TimeTableEntry(currentEvent.Summary, date, currentEvent.Duration, infotext: currentEvent.Description));
                 }
             }
             return new Model.TimeTable(Settings[CalendarName], events);

@@ -1,7 +1,7 @@
 using LansaRio;
 using TeltaVo.Controller;
 using TeltaVo.Model;
-using TeltaVo.Plugins.StreamProvider.MPD_StreamProvider;
+using static TeltaVo.Plugins.StreamProvider.MPD_StreamProvider;
 using TeltaVo.View.Components;
 using System;
 using System.Collections.Generic;
@@ -85,7 +85,7 @@ namespace TeltaVo.Plugins.URLResolver
 				}
 				StreamInformation streamInformation = new StreamInformation(url, title, PLUGINNAME, qualityEntries, null)
 				{
-					TotalLength = ((mpdFile.MPDType == MPDFile.MPD_Type.static_mpd) ? (mpdFile.Duration.HasValue ? ((int)mpdFile.Duration.Value.TotalSeconds) : (-1)) : 0)
+					TotalLength = ((mpdFile.MPDType == MPDFile.FileType.staticType) ? (mpdFile.Duration.HasValue ? ((int)mpdFile.Duration.Value.TotalSeconds) : (-1)) : 0)
 				};
 				playlist.Add(new PlaylistEntry(title, url, streamInformation));
 			}
@@ -146,7 +146,7 @@ namespace TeltaVo.Plugins.URLResolver
 						// A static manifest with a single segment can be downloaded directly over
 						// http from that segment's URL. Every other case keeps the manifest URL
 						// and the "mpd" protocol.
-						if (representation.Segments.Count == 1 && file.MPDType == MPDFile.MPD_Type.static_mpd)
+						if (representation.Segments.Count == 1 && file.MPDType == MPDFile.FileType.staticType)
 						{
 							qualityEntry = new QualityEntry(representation.Segments[0].URL, videoName, representation.Id, "http", extensionFromMimeType, codecs, null, false, hasAudioAndVideo, representation.width.HasValue ? representation.width.Value : 0, representation.height.HasValue ? representation.height.Value : 0, 0, representation.Bandwidth.HasValue ? representation.Bandwidth.Value : 0, representation.Framerate.HasValue ? representation.Framerate.Value : 0, null, null, null, false);
 						}
@@ -170,7 +170,7 @@ namespace TeltaVo.Plugins.URLResolver
 							// 128kb/s".
 							audioName = audioName + " " + representation.Bandwidth.Value / 1000 + "kb/s";
 						}
-						if (representation.Segments.Count == 1 && file.MPDType == MPDFile.MPD_Type.static_mpd)
+						if (representation.Segments.Count == 1 && file.MPDType == MPDFile.FileType.staticType)
 						{
 							qualityEntry = new QualityEntry(representation.Segments[0].URL, audioName, representation.Id, "http", extensionFromMimeType, null, codecs, true, false, 0, 0, representation.Bandwidth.HasValue ? representation.Bandwidth.Value / 1000 : 0, representation.Bandwidth.HasValue ? representation.Bandwidth.Value / 1000 : 0, representation.Framerate.HasValue ? representation.Framerate.Value : 0, null, null, null, false);
 						}

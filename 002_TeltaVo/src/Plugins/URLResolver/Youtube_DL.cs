@@ -8,7 +8,6 @@ using TeltaVo.Controller.StreamingPipeline;
 using TeltaVo.Exceptions;
 using TeltaVo.Model;
 using TeltaVo.Plugins.EventSources;
-using TeltaVo.Plugins.StreamHoster.Config;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -47,7 +47,7 @@ namespace TeltaVo.Plugins.URLResolver
 
         public bool AddDashQualtiesForLivestreams { get; set; }
 
-        public Youtube_DLSettings() : base(typeof(Youtube_DL), canBeDisabled: true)
+        public Youtube_DLSettings() : base(typeof(Youtube_DL), true)
         {
             ExecutablePath = "";
             DefaultQuality = "720";

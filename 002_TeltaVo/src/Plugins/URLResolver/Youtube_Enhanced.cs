@@ -50,7 +50,7 @@ namespace TeltaVo.Plugins.URLResolver
                 // The entry is rebuilt so this plugin's Name is the source and the first remaining
                 // quality is the default. qes.First() throws on an empty list, which also leads to
                 // the fallback.
-                pe = new PlaylistEntry(pe.FriendlyName, pe.Url, new StreamInformation(pe.StreamInformation.ResolvedUrl, pe.FriendlyName, this.Name, qes, qes.First()));
+                pe = new PlaylistEntry(pe.FriendlyName, pe.URL, new StreamInformation(pe.StreamInformation.ResolvedURL, pe.FriendlyName, this.Name, qes, qes.First()));
                 pl = new Playlist();
                 pl.Add(pe);
 
@@ -101,11 +101,11 @@ namespace TeltaVo.Plugins.URLResolver
             {
                 // Any entry Youtube_DL cannot resolve throws, so the whole fallback fails and no
                 // partial playlist is returned.
-                var si = resolveWithYTDL(pe.Url).StreamInformation;
+                var si = resolveWithYTDL(pe.URL).StreamInformation;
                 var tmpQes = removeDoubles(si.AvailableQualities);
                 // StreamInformation is replaced on the same entry, so the returned playlist is the
                 // object YoutubeExtractor gave back, changed in place.
-                pe.StreamInformation = new StreamInformation(si.ResolvedUrl, pe.FriendlyName, this.Name, tmpQes, tmpQes.First());
+                pe.StreamInformation = new StreamInformation(si.ResolvedURL, pe.FriendlyName, this.Name, tmpQes, tmpQes.First());
             }
         }
 
@@ -143,6 +143,59 @@ namespace TeltaVo.Plugins.URLResolver
         public void Dispose()
         {
             //nothing to dispose here
+        }
+
+        /// <summary>
+        /// Stores when a youtube stream url expires, so the stream providers renew it five minutes before.
+        /// </summary>
+        public static void addAdditionalInfo(QualityEntry qe)
+        {
+            if (qe is LazyQualityEntry || qe.Stream_url == null) return;
+            var m = System.Text.RegularExpressions.Regex.Match(qe.Stream_url, @"expire[=/](\d+)");
+            if (!m.Success) return;
+            long secondsLeft = long.Parse(m.Groups[1].Value) - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            if (qe.AdditionalValues == null) qe.AdditionalValues = new Dictionary<string, object>();
+            qe.AdditionalValues[StreamProvider.HLS_StreamProvider.Seconds_Between_Renewels] = (int)Math.Max(60, secondsLeft - 300);
+        }
+
+        /// <summary>
+        /// The ytInitialData object of a youtube page, an empty object if the page has none.
+        /// </summary>
+        public static JObject GetYtPageJson(string pageContent)
+        {
+            var m = System.Text.RegularExpressions.Regex.Match(pageContent ?? "", @"ytInitialData""?\]?\s*=\s*\{");
+            if (!m.Success) return new JObject();
+            using (var reader = new JsonTextReader(new System.IO.StringReader(pageContent.Substring(m.Index + m.Length - 1))))
+                return JObject.Load(reader);
+        }
+
+        /// <summary>
+        /// The featured (live) video of a channel page, else its first video; null if there is none.
+        /// </summary>
+        public static Info GetStreamInfoFromJSON(JObject json)
+        {
+            JToken vr = json.SelectTokens("$..channelFeaturedContentRenderer..videoRenderer").FirstOrDefault() ?? json.SelectTokens("$..videoRenderer").FirstOrDefault();
+            if (vr == null || vr["videoId"] == null) return null;
+            return new Info() { URL = "https://www.youtube.com/watch?v=" + vr["videoId"], Title = getText(vr["title"]), Description = getText(vr["descriptionSnippet"]) };
+        }
+
+        private static string getText(JToken t)
+        {
+            if (t == null) return null;
+            return (string)t["simpleText"] ?? string.Concat(((t["runs"] as JArray) ?? new JArray()).Select(r => (string)r["text"]));
+        }
+
+        /// <summary>
+        /// Channel of a video from its page; null if the page names none.
+        /// </summary>
+        public static ChannelInfo GetChannelInfoFromVideoUrl(string url)
+        {
+            string page = LansaRio.Common.getSite(url, 5000);
+            if (page == null) throw new System.Net.WebException("Failed to load " + url);
+            var id = System.Text.RegularExpressions.Regex.Match(page, "\"channelId\":\"([\\w-]+)\"");
+            if (!id.Success) return null;
+            var author = System.Text.RegularExpressions.Regex.Match(page, "\"author\":\"(.*?)\"");
+            return new ChannelInfo() { ChannelUrl = "https://www.youtube.com/channel/" + id.Groups[1].Value, ChannelName = author.Success ? System.Text.RegularExpressions.Regex.Unescape(author.Groups[1].Value) : null };
         }
     }
 

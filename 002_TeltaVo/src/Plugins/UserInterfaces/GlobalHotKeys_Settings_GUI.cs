@@ -2,6 +2,7 @@ using LansaRio;
 using LansaRio.MouseKeyHook;
 using TeltaVo.Controller;
 using TeltaVo.Model;
+using Message = TeltaVo.Model.Message;
 using TeltaVo.Plugins.UserInterfaces;
 using TeltaVo.Properties;
 using TeltaVo.View;

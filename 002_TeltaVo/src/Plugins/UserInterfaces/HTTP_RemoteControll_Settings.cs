@@ -41,7 +41,7 @@ namespace TeltaVo.Plugins.UserInterfaces
             NightMode = false;
         }
 
-        public override SettingsGUI getOptionsGUI()
+        public override View.Components.SettingsGUI getOptionsGUI()
         {
             return new HTTP_RemoteControll_Settings_GUI();
         }

@@ -43,7 +43,7 @@ namespace TeltaVo.View.Components
         /// box is unfocused and empty. It therefore disappears on focus or once text exists. It is
         /// drawn grey on the current background, so it follows dark mode.
         /// </summary>
-        protected override void WndProc(ref Message m)
+        protected override void WndProc(ref System.Windows.Forms.Message m)
         {
             base.WndProc(ref m);
             if (m.Msg == WM_PAINT && !Focused && string.IsNullOrEmpty(Text)

@@ -2,6 +2,7 @@ using LansaRio;
 using TeltaVo.Controller;
 using TeltaVo.Controller.Commands.Playlist;
 using TeltaVo.Model;
+using Message = TeltaVo.Model.Message;
 using TeltaVo.View.Common;
 using TeltaVo.View.Controls;
 using System;

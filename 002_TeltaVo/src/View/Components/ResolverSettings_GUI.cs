@@ -1,5 +1,6 @@
 using TeltaVo.Controller;
 using TeltaVo.Model;
+using Message = TeltaVo.Model.Message;
 using TeltaVo.Model.Settings;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,7 @@ using TeltaVo.Controller;
 using TeltaVo.Controller.Commands;
 using TeltaVo.Controller.Commands.Resolving;
 using TeltaVo.Controller.Commands.Search;
-using TeltaVo.Controller.ResolverManager;
+using static TeltaVo.Controller.ResolverManager;
 using TeltaVo.Exceptions;
 using TeltaVo.Model;
 using TeltaVo.Properties;
@@ -675,13 +675,13 @@ namespace TeltaVo.View.Components
                 Console.WriteLine("  show url: "  + lastOpenedStreamUrl);
                 Tools.showAndAutohideStreamInfoPopup(streamURL, this,
                     location,
-                    callback: () =>
+                    tooltipClosedCallback: () =>
                     {
                         // Clearing the address when the popup closes lets the same link show it
                         // again.
                         lastOpenedStreamUrl = null;
                     },
-                    avoidRect: _dropDownWin.Bounds);
+                    tooltipValidRectangle: _dropDownWin.Bounds);
             });
         }
         #endregion

@@ -2,7 +2,6 @@ using LansaRio.GUI;
 
 using TeltaVo.Model;
 using TeltaVo.Model.Contacts;
-using TeltaVo.Model.Enums;
 using TeltaVo.Model.Tasks;
 using TeltaVo.Plugins;
 using TeltaVo.Controller;
@@ -10,12 +9,10 @@ using TeltaVo.Controller.Commands.Connections;
 using TeltaVo.Controller.Commands.GUI;
 using TeltaVo.Controller.Commands.Resolving;
 using TeltaVo.Controller.Commands.Tasks;
-using TeltaVo.Model.StreamDataEntries;
 using TeltaVo.Plugins.Connection;
 using TeltaVo.Plugins.EventSources;
 using TeltaVo.View.Common;
 using TeltaVo.View.Controls;
-using TeltaVo.View.DataEntryDetails;
 using TeltaVo.Properties;
 using mattmc3.dotmore.Collections.Generic;
 using System;
@@ -390,8 +387,8 @@ namespace TeltaVo.View.Connections {
             // Swaps white for the dark disabled colour and black for the dark foreground colour.
             // Order matters if DisabledColor_Dark were black, since the second call would then
             // recolour it again.
-            return img.ChangeColor(Color.White, WindowSettings.DisabledColor_Dark)
-                      .ChangeColor(Color.Black, WindowSettings.ForegroundColor_Dark);
+            return Tools.ChangeColor(Tools.ChangeColor(img, Color.White, WindowSettings.DisabledColor_Dark),
+                      Color.Black, WindowSettings.ForegroundColor_Dark);
         }
 
         private TreeNode findContactNode(ConnectionPlugin cp, Contact contact) {

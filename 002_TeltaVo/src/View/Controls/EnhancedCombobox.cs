@@ -430,7 +430,7 @@ namespace TeltaVo.View.Controls
                 Rectangle controlBounds = new Rectangle(this.Bounds.Location, new Size(DropDownWidth, DropDownHeight));
                 // 10 px wider than the content div. The height is fixed at 300.
                 Size dimension = new Size(infoWidth + 10, 300);//300
-                Tools.showAndAutohidePopup(html, this, infoTopRightPoint, dimension, parentFormBounds, controlBounds: controlBounds);
+                Tools.showAndAutohidePopup(html, this, infoTopRightPoint, dimension, parentFormBounds, controlBoundingbox: controlBounds);
             }
             // Raised on every hover change, even for items without a description.
             if (HoveredItemChanged != null)

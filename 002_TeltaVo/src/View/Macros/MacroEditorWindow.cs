@@ -124,7 +124,7 @@ namespace TeltaVo.View.Macros
 
                 // A fresh command instance is created per entry only to read its name and
                 // contract; it is kept as the item's Tag and later cast to ICommand on selection.
-                var newCon = (JSON_Parsable)CommandFactory.getCommandByName(nKey);
+                var newCon = (JSON_Parsable)CommandFactory_JSON.getCommandByName(nKey);
                 newCon.getContract();
                 cats[splitKey].Add(new ComboboxItem(newCon.Name, newCon.getContract().Description, false, newCon));
             }
@@ -162,7 +162,7 @@ namespace TeltaVo.View.Macros
         /// <param name="comName"></param>
         private void setNewCommand(string comName, Dictionary<string,string> properties = null)
         {
-            var newCon = CommandFactory.getCommandByName(comName) as JSON_Parsable;
+            var newCon = CommandFactory_JSON.getCommandByName(comName) as JSON_Parsable;
 
             _curContract = newCon.getContract();
             if (properties == null)

@@ -2,9 +2,7 @@ using Newtonsoft.Json;
 using TeltaVo.Controller;
 using TeltaVo.Controller.Commands.Resolving;
 using TeltaVo.Model;
-using TeltaVo.Model.Refreshing;
 using TeltaVo.Model.Search;
-using TeltaVo.Model.Streams.Properties;
 using TeltaVo.Properties;
 using System;
 using System.Collections.Generic;
@@ -15,9 +13,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using System.Windows.Forms;
-using LansaRio.GUI.Tools;
-using TeltaVo.Model.Api;
-using LansaRio.IO;
+using static LansaRio.GUI.Tools;
 
 namespace TeltaVo.View.Search {
     public partial class ListSearchWindow : Form {
@@ -210,7 +206,7 @@ namespace TeltaVo.View.Search {
                     return;
                 resultURL = _result[_lastEnteredRow];
                 if(resultURL != null)
-                    Tools.showAndAutohideStreamInfoPopup(resultURL, dgv_SearchResults, popupPos, autohideWithMouse: rowRect);
+                    Tools.showAndAutohideStreamInfoPopup(resultURL, dgv_SearchResults, popupPos, tooltipValidRectangle: rowRect);
             });
         }
 
@@ -238,7 +234,7 @@ namespace TeltaVo.View.Search {
                     this.Invoke(new Action(() => {
                         dgv_SearchResults.Rows[i].Cells["SearchQuery"].Value = "Loading...";
                     }));
-                    _searchQueries[i] = Tools.GetTitleFromURL(_searchQueries[i]);
+                    _searchQueries[i] = Tools.GetTitleFromURL(_searchQueries[i], false);
                     if(!IsHandleCreated) return;
                     this.Invoke(new Action(() => {
                         dgv_SearchResults.Rows[i].Cells["SearchQuery"].Value = _searchQueries[i];

@@ -17,10 +17,8 @@ using System.Text;
 using HTMLRendererCore;
 using TeltaVo.Controller.Commands.Download;
 using TeltaVo.Controller.Commands.Resolving;
-using TeltaVo.Model.Settings.SearchSettings;
-using static TeltaVo.Controller.Commands.Download.Converting;
+using static TeltaVo.Model.Settings.SearchSettings;
 using TeltaVo.View.Common;
-using TeltaVo.Model.Permission;
 using TheArtOfDev.HtmlRenderer.Adapters;
 
 namespace TeltaVo.View.Search {

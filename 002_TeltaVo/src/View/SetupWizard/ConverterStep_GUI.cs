@@ -1,6 +1,5 @@
 using LansaRio;
 using LansaRio.Compression;
-using LansaRio.Network;
 using Open.Nat;
 using TeltaVo.Controller;
 using TeltaVo.Plugins.Converter;
@@ -16,7 +15,7 @@ namespace TeltaVo.View.SetupWizard
         public ConverterStep_GUI()
         {
             InitializeComponent();
-            if (Common.RunningOnLinux)
+            if (LansaRio.Common.RunningOnLinux)
             {
                 // As in the player step, the bare command name replaces "ffmpeg.exe" for Linux,
                 // and the helper is widened and made 15 pixels taller.
@@ -71,7 +70,7 @@ namespace TeltaVo.View.SetupWizard
             {
 
 
-                if (Common.RunningOnLinux)
+                if (LansaRio.Common.RunningOnLinux)
                 {
                     Invoke(new Action(() =>
                     {
@@ -115,7 +114,7 @@ namespace TeltaVo.View.SetupWizard
                 string extractedSubDirectory = Directory.GetDirectories(_8zTempPath)[0];
 
 
-                Common.CopyDirectory(extractedSubDirectory, ffmpegPath);
+                LansaRio.Common.CopyDirectory(extractedSubDirectory, ffmpegPath);
 
                 if (File.Exists(downloadedFile))
                 {
@@ -151,7 +150,7 @@ namespace TeltaVo.View.SetupWizard
             bool is64 = Environment.Is64BitOperatingSystem;
 
             // A null URL on Linux routes setup through the apt prompt in AfterDownload.
-            sh_FFMPEG.DownloadURL = Common.RunningOnLinux ? null : FFMPEG_Converter_Settings.getDefaultDownloadURL(is64);
+            sh_FFMPEG.DownloadURL = LansaRio.Common.RunningOnLinux ? null : FFMPEG_Converter_Settings.getDefaultDownloadURL(is64);
 
             sh_FFMPEG.init();
         }

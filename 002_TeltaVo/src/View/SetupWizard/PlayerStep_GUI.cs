@@ -13,7 +13,7 @@ namespace TeltaVo.View.SetupWizard
             // The designer defaults to Windows executable names such as "mpv.exe"; on Linux they
             // are replaced with the bare command names that the package manager installs.
             InitializeComponent();
-            if (Common.RunningOnLinux)
+            if (LansaRio.Common.RunningOnLinux)
             {                
                 // On Linux the helpers are stretched to the step's full width and made 15 pixels
                 // taller than the designer layout.
@@ -85,7 +85,7 @@ namespace TeltaVo.View.SetupWizard
             
             sh_MPV.AfterDownload = (e,downloadedFile) =>
             {
-                if (Common.RunningOnLinux) {
+                if (LansaRio.Common.RunningOnLinux) {
 
                     // The dialog has to run on the UI thread, so the answer is captured in a
                     // local. It stays No if the dialog never returns Yes, which skips the apt
@@ -141,7 +141,7 @@ namespace TeltaVo.View.SetupWizard
             {
                 // A null URL on Linux leaves auto setup to the package manager path in
                 // AfterDownload.
-                if (Common.RunningOnLinux)
+                if (LansaRio.Common.RunningOnLinux)
                     sh_MPV.DownloadURL = null;
                 else
                     sh_MPV.DownloadURL = MPVSettings.getDefaultDownloadLink();
@@ -165,7 +165,7 @@ namespace TeltaVo.View.SetupWizard
 
             sh_VLC.AfterDownload = (e,downloadedFile) =>
             {
-                if (Common.RunningOnLinux)
+                if (LansaRio.Common.RunningOnLinux)
                 {
                     MessageBox.Show("For now there is no automatic installation of vlc for linux based system.\nPlease visit https://www.videolan.org/vlc to learn how to install it.");
                     return;
@@ -202,7 +202,7 @@ namespace TeltaVo.View.SetupWizard
                     
 
                 var vlcSettings = vlc.VLCSettings;
-                if (Common.RunningOnLinux)
+                if (LansaRio.Common.RunningOnLinux)
                 {
                     return vlcSettings.checkSettings();
                 }
@@ -225,7 +225,7 @@ namespace TeltaVo.View.SetupWizard
             
             try
             {
-                if (Common.RunningOnLinux)
+                if (LansaRio.Common.RunningOnLinux)
                     sh_VLC.DownloadURL = null;
                 else
                     sh_VLC.DownloadURL = VLCSettings.getDownloadLink_VLC(Environment.Is64BitOperatingSystem);

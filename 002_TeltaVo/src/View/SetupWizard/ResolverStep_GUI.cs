@@ -24,7 +24,7 @@ namespace TeltaVo.View.SetupWizard
             // On Linux each helper is stretched to the page width and made 15 pixels taller. The
             // executable names also drop the ".exe" suffix, so the path checks look for the Linux
             // binary names.
-            if (Common.RunningOnLinux)
+            if (LansaRio.Common.RunningOnLinux)
             {
                 this.sh_PhantomJS.Width = Width;
                 this.sh_PhantomJS.Height += 15;
@@ -92,7 +92,7 @@ namespace TeltaVo.View.SetupWizard
                     // is reported as the error.
                     Task.Run(() =>
                     {
-                        var result = ScChrom_Resolver_Settings.DownloadAndInstall(ignoreSettings: null, ct: ct, progressChanged: progressChanged);
+                        var result = ScChrom_Resolver_Settings.DownloadAndInstall(args: null, cancelationToken: ct, progressChanged: progressChanged);
                         if (result != null)
                             errorOccured(result);
                     });
@@ -109,7 +109,7 @@ namespace TeltaVo.View.SetupWizard
                 };
 
             // ScChrom is hidden on Linux and is never initialised there.
-            if (Common.RunningOnLinux)
+            if (LansaRio.Common.RunningOnLinux)
                 sh_scchrom.Visible = false;
             else
                 sh_scchrom.init();
@@ -141,7 +141,7 @@ namespace TeltaVo.View.SetupWizard
                     }
                     // The question is shown only on Linux and only when the wizard form is not
                     // TopMost. It is raised on the UI thread through Invoke.
-                    if (Common.RunningOnLinux && !this.FindForm().TopMost)
+                    if (LansaRio.Common.RunningOnLinux && !this.FindForm().TopMost)
                     {
                         this.Invoke(new Action(() =>
                         {
@@ -163,7 +163,7 @@ namespace TeltaVo.View.SetupWizard
 
             // Linux gets no download URL here; only other platforms download the PhantomJS
             // archive.
-            sh_PhantomJS.DownloadURL = (Common.RunningOnLinux ? null : PhantomJS_Resolver_Settings.DownloadURL);
+            sh_PhantomJS.DownloadURL = (LansaRio.Common.RunningOnLinux ? null : PhantomJS_Resolver_Settings.DownloadURL);
             sh_PhantomJS.init();
         }
         /// <summary>
@@ -199,7 +199,7 @@ namespace TeltaVo.View.SetupWizard
                 System.IO.File.Move(downloadedFile, Youtube_DLSettings.DEFAULT_YTDL_FILE_PATH);
                 ((Youtube_DLSettings)PluginFactory.getInstance().getPluginInstance(Youtube_DL.PluginName).Settings).ExecutablePath = Youtube_DLSettings.DEFAULT_YTDL_FILE_PATH;
 
-                if (Common.RunningOnLinux)
+                if (LansaRio.Common.RunningOnLinux)
                 {
                     try
                     {

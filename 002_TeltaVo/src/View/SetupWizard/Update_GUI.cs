@@ -116,7 +116,7 @@ namespace TeltaVo.View.SetupWizard {
 				if (this.DownloadedFile_Path.Contains("?")) {
 					this.DownloadedFile_Path = this.DownloadedFile_Path.Substring(0, this.DownloadedFile_Path.IndexOf("?"));
 				}
-				if (Common.RunningOnLinux) {
+				if (LansaRio.Common.RunningOnLinux) {
 					this.DownloadedFile_Path = this.DownloadedFile_Path.Replace("/", "\\");
 				}
 			}

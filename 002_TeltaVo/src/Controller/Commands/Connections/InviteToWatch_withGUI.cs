@@ -58,7 +58,7 @@ namespace TeltaVo.Controller.Commands.Connections
             dia.TopMost = Model.MainSettings.getCurrent().WindowSettings.AlwaysOnTop;
             // The dialog is shown through BeginInvoke, so execute returns at once and the dialog
             // runs on the UI thread.
-            MainWindow.WindowInstance.BeginInvoke(new Action(() =>
+            View.MainWindow.WindowInstance.BeginInvoke(new Action(() =>
             {
                 if (dia.ShowDialog() == DialogResult.OK)
                 {

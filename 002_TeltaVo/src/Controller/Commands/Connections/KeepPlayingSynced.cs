@@ -155,7 +155,7 @@ namespace TeltaVo.Controller.Commands.Connections
             Contact contactCopy = contact.getDeepCopy();
             if (contactCopy.Status.StatusMessage == "offline")
             {
-                Message msg = new Message("Player sync ended", "Player sync ended cause '" + contact.FriendlyName + "' went offline.", Message.MessageType.Info, timeout: 15);
+                Message msg = new Message("Player sync ended", "Player sync ended cause '" + contact.FriendlyName + "' went offline.", Message.MessageType.Info, showTime: 15);
                 MainController.getInstance().informUser(msg);
                 Cancel();
                 return;
@@ -167,7 +167,7 @@ namespace TeltaVo.Controller.Commands.Connections
             // closed the player.
             if (newPlayerState == null || oldPlayerState == null)
             {
-                Message msg = new Message("Player sync ended", "Player sync ended cause '" + contact.FriendlyName + "' closed the player.", Message.MessageType.Info, timeout: 15);
+                Message msg = new Message("Player sync ended", "Player sync ended cause '" + contact.FriendlyName + "' closed the player.", Message.MessageType.Info, showTime: 15);
                 MainController.getInstance().informUser(msg);
                 Cancel();
                 return;

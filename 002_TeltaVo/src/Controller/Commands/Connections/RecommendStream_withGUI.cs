@@ -99,7 +99,7 @@ namespace TeltaVo.Controller.Commands.Connections
         {
             InsertTextDialog dia = new InsertTextDialog("Add comment", "Here you can add a comment to your recommendation", "Watch this!", 250);
             dia.TopMost = Model.MainSettings.getCurrent().WindowSettings.AlwaysOnTop;
-            MainWindow.WindowInstance.BeginInvoke(new Action(() =>
+            View.MainWindow.WindowInstance.BeginInvoke(new Action(() =>
             {
                 if (dia.ShowDialog() == DialogResult.OK)
                 {

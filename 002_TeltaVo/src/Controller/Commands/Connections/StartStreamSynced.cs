@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using TeltaVo.Controller.StreamingPipeline;
 using TeltaVo.Exceptions;
 using TeltaVo.Model;
+using Message = TeltaVo.Model.Message;
 using TeltaVo.Model.Contacts;
 using TeltaVo.Model.Contacts.Messages.SyncStreams;
 using TeltaVo.Plugins.Connection;
@@ -339,7 +340,7 @@ namespace TeltaVo.Controller.Commands.Connections {
                     // Walks newest to oldest and stops at the first segment not ahead of the
                     // contact, so firstIndex ends at the oldest segment still ahead.
                     for (long index = lastIndex; index > endIndex; index--) {
-                        TimeSpan playerPosToCur = ent.streamJob.MainStreamBuffer.getSegment(index).RecordTime.Value - otherPlayersCurrentPositionDT.AddSeconds(STREAMPOSITION_OFFSET); //Our player is behind at this point
+                        TimeSpan playerPosToCur = ent.streamJob.MainStreamBuffer.getSegment(index, false).RecordTime.Value - otherPlayersCurrentPositionDT.AddSeconds(STREAMPOSITION_OFFSET); //Our player is behind at this point
                         int ms_playerPosToCur = (int)playerPosToCur.TotalMilliseconds;
                         if (ms_playerPosToCur <= 0) {
                             break;

@@ -71,7 +71,7 @@ namespace TeltaVo.Controller.Commands.Download {
                 int? lifetime = 30;
                 if (isError)
                     lifetime = 45;
-                var m = new Model.Message("Chat download", text, isError ? Model.Message.MessageType.Error : Model.Message.MessageType.Inform, null, lifetime, moptions);
+                var m = new Model.Message("Chat download", text, isError ? Model.Message.MessageType.Error : Model.Message.MessageType.Info, null, lifetime, moptions);
                 MainController.getInstance().informUser(m);
             } else {
                 MainController.writeDebug(this, text);
@@ -271,7 +271,7 @@ namespace TeltaVo.Controller.Commands.Download {
         public JSONCommand_Contract getContract() {
             return new JSONCommand_Contract(Name, "Downloads the chat log of a twitch video", new JSONCommand_Contract.Property[] {
                 new JSONCommand_Contract.Property(PARAMETER_URL, "string", "The Url of the recorded live stream or a twitch channel url. If channel url the last recorded livestream of the channel will be used.", required: true),
-                new JSONCommand_Contract.Property(PARAMETER_DESTINATIONPATH, "string", "The destination folder/filename where the resolved streams should be saved to. Add \\ or / at the end for folders. If a filename is given and a file with that exact path already exists the old file will be overwritten. Wildcards can be used; details at: https://www.product.example/support#wildcards", required: false, guiType: typeof(FileOrDirectorySelectionCell)),
+                new JSONCommand_Contract.Property(PARAMETER_DESTINATIONPATH, "string", "The destination folder/filename where the resolved streams should be saved to. Add \\ or / at the end for folders. If a filename is given and a file with that exact path already exists the old file will be overwritten. Wildcards can be used; details at: https://www.product.example/support#wildcards", required: false, customCell: typeof(FileOrDirectorySelectionCell)),
                 new JSONCommand_Contract.Property(PARAMETER_INCLUDE_ACTIONS, "bool", "If true, chat actions like subs and raids are included in the chat log. Default false"),
                 new JSONCommand_Contract.Property(PARAMETER_FORMATS, "string", "All formats to save the log in. Can be multiple formats separated by comma. Possible formats are text, custom and json. Full license is necessary for custom and json. Default is text." ),
                 new JSONCommand_Contract.Property(PARAMETER_CUSTOM_FORMAT, "string", "If custom format is used this is the template for each message. Following wildcards can be used: {content}, {author_id}, {author_name}, {author_displayname}, {color}, {offset}, {badges} as well as the same datetime wildcards DestinationPath provides ( {date}, {time}, etc. )"),

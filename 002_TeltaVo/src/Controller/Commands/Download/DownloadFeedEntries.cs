@@ -10,6 +10,7 @@ using TeltaVo.Controller.Commands.Convert;
 using TeltaVo.Controller.Commands.Resolving;
 
 namespace TeltaVo.Controller.Commands.Download {
+    using Playlist = TeltaVo.Model.Playlist;
     /// <summary>
     /// Batch command that resolves the cached links of one feed and hands the resolved entries to a
     /// DownloadList, or to a ConvertList when a converter setting is set. Requires a full license.

@@ -3,7 +3,6 @@ using TeltaVo.Controller.Commands.Convert;
 using TeltaVo.Exceptions;
 using TeltaVo.Model;
 using TeltaVo.View;
-using TeltaVo.View.MainWindow.Components;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Newtonsoft.Json.Linq;
 using TeltaVo.Controller.Commands.Resolving;
-using TeltaVo.Controller.Exceptions;
 using TeltaVo.Exceptions;
 using TeltaVo.Model;
 using System.Collections.Generic;
@@ -66,7 +65,7 @@ namespace TeltaVo.Controller.Commands.Favourites
         public JSONCommand_Contract getContract()
         {
             return new JSONCommand_Contract(Name, "Adds a playlistentry to the favourites",
-                                        new JSONCommand_Contract.Property("index", "int", "Zerobased index of the playlistentry that will be added to favourites", mandatory: true),
+                                        new JSONCommand_Contract.Property("index", "int", "Zerobased index of the playlistentry that will be added to favourites", required: true),
                                         new JSONCommand_Contract.Property("PlayerProfileName", "string", "The Playerprofile to set for the favourite, if not given, currently selected playerprofile",customCell:typeof(View.Components.DataGridViewCells.PlayerProfileSelectionCell)));
         }
     }

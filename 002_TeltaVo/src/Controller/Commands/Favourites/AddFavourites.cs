@@ -1,6 +1,5 @@
 using Newtonsoft.Json.Linq;
 using TeltaVo.Model;
-using TeltaVo.Plugins.FileHosters;
 using System.Collections.Generic;
 using System.Windows.Forms;
 

@@ -1,5 +1,3 @@
-using TeltaVo.Controller.Exceptions;
-using TeltaVo.Controller.FileActivationService;
 using TeltaVo.Model;
 
 namespace TeltaVo.Controller.Commands.Favourites

@@ -1,7 +1,5 @@
 using LansaRio.GUI;
 using Ical.Net.DataTypes;
-using TeltaVo.Controller.Exceptions;
-using TeltaVo.Controller.FileActivationService;
 using TeltaVo.Model;
 using System;
 using System.IO;

@@ -1,8 +1,6 @@
 using LansaRio.GUI;
 using Ical.Net.DataTypes;
 using Newtonsoft.Json.Linq;
-using TeltaVo.Controller.Exceptions;
-using TeltaVo.Controller.FileActivationService;
 using TeltaVo.Model;
 using LansaRio.Serialization;
 using System;

@@ -1,8 +1,6 @@
 using LansaRio.GUI;
 using Ical.Net.DataTypes;
 using TeltaVo.Controller.Commands.Player;
-using TeltaVo.Controller.Exceptions;
-using TeltaVo.Controller.FileActivationService;
 using TeltaVo.Model;
 using System;
 using System.Collections.Generic;

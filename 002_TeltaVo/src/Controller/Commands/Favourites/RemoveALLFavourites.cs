@@ -1,5 +1,4 @@
 using TeltaVo.Model;
-using TeltaVo.Plugins.FileHosters;
 
 namespace TeltaVo.Controller.Commands.Favourites
 {

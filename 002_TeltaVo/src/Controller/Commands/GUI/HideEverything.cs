@@ -83,7 +83,7 @@ namespace TeltaVo.Controller.Commands.GUI
                     MainWindow.WindowInstance.EnhancedNotifyIcon.Visible = false;
 
            
-                    foreach (Plugins.VideoPlayers.PlayerPlugin player in MainController.getInstance().playerManager.getPlayers())
+                    foreach (PlayerPlugin player in MainController.getInstance().playerManager.getPlayers())
                     {
                         int processid = player.RemoteControl.ProcessId;
                         try

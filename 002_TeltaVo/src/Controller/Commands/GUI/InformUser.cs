@@ -2,6 +2,7 @@ using LansaRio.GUI;
 using Newtonsoft.Json.Linq;
 using TeltaVo.Controller.Commands.Player;
 using TeltaVo.Model;
+using Message = TeltaVo.Model.Message;
 using TeltaVo.Plugins.EventSources;
 using TeltaVo.Controller.Tools;
 using System;
@@ -62,7 +63,7 @@ namespace TeltaVo.Controller.Commands.GUI
             var paramDict = (IDictionary<string, JToken>)parameter;
             
 
-            Title = CommandFactory_JSON.getPropertyValue<string>(paramDict, PARAM_TITLE, mandatory: true);
+            Title = CommandFactory_JSON.getPropertyValue<string>(paramDict, PARAM_TITLE, required: true);
             Content = CommandFactory_JSON.getPropertyValue<string>(paramDict, PARAM_CONTENT);
             StreamUrl = CommandFactory_JSON.getPropertyValue<string>(paramDict, PARAM_STREAMURL);
             Showtime = CommandFactory_JSON.getPropertyValue<int>(paramDict, PARAM_SHOWTIME, defaultValue: -1);
@@ -72,7 +73,7 @@ namespace TeltaVo.Controller.Commands.GUI
         public JSONCommand_Contract getContract()
         {
             return new JSONCommand_Contract(Name,"Shows a notification to the user.",
-                new JSONCommand_Contract.Property(PARAM_TITLE,"string","The title of the notification",mandatory:true),
+                new JSONCommand_Contract.Property(PARAM_TITLE,"string","The title of the notification",required:true),
                 new JSONCommand_Contract.Property(PARAM_CONTENT, "string", "The html formatted content of the notification"),
                 new JSONCommand_Contract.Property(PARAM_STREAMURL, "string", "If given, streaminfo as well as stream options like play are shown in the notification"),
                 new JSONCommand_Contract.Property(PARAM_SHOWTIME, "int", "The time in seconds till the notification closes itself (default is 5)"));
@@ -86,7 +87,7 @@ namespace TeltaVo.Controller.Commands.GUI
 
             if (StreamUrl == null)
             {
-                Message msg = new Message(Title,Content ?? "",Message.MessageType.Info,showtime:showtime);
+                Message msg = new Message(Title,Content ?? "",Message.MessageType.Info,showTime:showtime);
                 MainController.getInstance().informUser(msg);
             }
             else
@@ -115,10 +116,10 @@ namespace TeltaVo.Controller.Commands.GUI
                                  StreamOnlineChecker.RemoveNotificationTask(StreamUrl); MainController.getInstance().taskManager.saveSettings();},"Don't show again",MessageOption.OptionType.NotRecommended)
                         };
                     }
-                    Message msg = new Message(Title, content, Message.MessageType.Info, showtime: showtime,options:options);
+                    Message msg = new Message(Title, content, Message.MessageType.Info, showTime: showtime,options:options);
                     MainController.getInstance().informUser(msg);
                 }
-                ,useCache: true);
+                );
             }
         }
 

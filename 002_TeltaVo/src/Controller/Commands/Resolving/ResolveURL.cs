@@ -172,9 +172,9 @@ namespace TeltaVo.Controller.Commands.Resolving
         public JSONCommand_Contract getContract()
         {
             return new JSONCommand_Contract("ResolveURL", "Resolves an URL and adds the found streams to the playlist",
-                 new JSONCommand_Contract.Property("URL", "string", "The URL pointing at the stream", isRequired: true),
-                 new JSONCommand_Contract.Property("URLResolver", "string", "The resolver to be used, omit to automatically find the correct resolver", isRequired: false),
-                 new JSONCommand_Contract.Property("friendlyName", "string", "Set a value to inform the resolver about the friendly name of the stream", isRequired: false)
+                 new JSONCommand_Contract.Property("URL", "string", "The URL pointing at the stream", required: true),
+                 new JSONCommand_Contract.Property("URLResolver", "string", "The resolver to be used, omit to automatically find the correct resolver", required: false),
+                 new JSONCommand_Contract.Property("friendlyName", "string", "Set a value to inform the resolver about the friendly name of the stream", required: false)
                 );
         }
 

@@ -45,7 +45,7 @@ namespace TeltaVo.Model.Contacts.Messages
                 var message2 = new Message("An event was recommended to you by " + senderName,
                 "<div style=\"color:red;\">" + "Get a full license to receive recommendations" + "<br></div>",
                 Message.MessageType.Info,
-                expiresAfter: 35);
+                showTime: 35);
                 MainController.getInstance().informUser(message2);
                 return;
             }
@@ -70,12 +70,12 @@ namespace TeltaVo.Model.Contacts.Messages
             var message = new Message("Following event was recommended by " + senderName,
                 newString,
                 Message.MessageType.Info,
-                expiresAfter: 35,
+                showTime: 35,
                 options: options);
             MainController.getInstance().informUser(message);
         }
 
-        public void setSender(Model.Contact contact)
+        public void setSender(Contact contact)
         {
             this.SenderId = contact.Id;
         }

@@ -8,7 +8,6 @@ using TeltaVo.Controller;
 using TeltaVo.Controller.Commands;
 using TeltaVo.Controller.Commands.GUI;
 using TeltaVo.Plugins.Connection;
-using TeltaVo.View.SimpleControls;
 using System;
 using System.Windows.Forms;
 
@@ -60,7 +59,7 @@ namespace TeltaVo.Model.Contacts.Messages
             MainController.getInstance().commandQueue.enqueueCommand(new InformUser(senderName + " recommended " + this.FriendlyName, this.Comment, this.URL, 45));
         }
 
-        public void setSender(Model.Contact contact)
+        public void setSender(Contact contact)
         {
             this.SenderId = contact.Id;
         }

@@ -105,14 +105,14 @@ namespace TeltaVo.Model.Contacts.Messages
                 "Stream recommendations",
                 "<b>" + WebUtility.HtmlEncode(senderName) + "</b> recommended you following streams:" + "<br><br>" + contentString + "<br><b>" + WebUtility.HtmlEncode(this.Comment) + "</b>",
                 Message.MessageType.Info,
-                expiresAfter: 45,
+                showTime: 45,
                 options: options
                 );
 
             MainController.getInstance().informUser(message);
         }
 
-        public void setSender(Model.Contact contact)
+        public void setSender(Contact contact)
         {
             this.SenderId = contact.Id;
         }

@@ -4,7 +4,6 @@ using TeltaVo.Controller;
 using TeltaVo.Plugins.Connection;
 using TeltaVo.View;
 using TeltaVo.View.Dialogs.Connections;
-using TeltaVo.View.Windows;
 using System;
 
 namespace TeltaVo.Model.Contacts.Messages

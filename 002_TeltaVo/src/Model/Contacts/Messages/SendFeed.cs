@@ -12,7 +12,6 @@ using TeltaVo.Model.Contacts;
 using TeltaVo.Plugins.Connection;
 using TeltaVo.View;
 using TeltaVo.View.Dialogs.Connections;
-using TeltaVo.View.SimpleControls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -122,7 +121,7 @@ namespace TeltaVo.Model.Contacts.Messages
                 }));
         }
 
-        public void setSender(Model.Contact contact)
+        public void setSender(Contact contact)
         {
             this.SenderId = contact.Id;
         }

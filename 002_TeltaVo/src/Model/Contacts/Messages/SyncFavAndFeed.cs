@@ -11,7 +11,6 @@ using TeltaVo.Controller.Commands.Feeds;
 using TeltaVo.Model.Contacts;
 using TeltaVo.Plugins.Connection;
 using TeltaVo.View;
-using TeltaVo.View.SimpleControls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -164,7 +163,7 @@ namespace TeltaVo.Model.Contacts.Messages
                 }));
         }
 
-        public void setSender(Model.Contact contact)
+        public void setSender(Contact contact)
         {
             this.SenderId = contact.Id;
         }

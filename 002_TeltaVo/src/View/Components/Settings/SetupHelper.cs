@@ -3,8 +3,6 @@ using System;
 using System.Windows.Forms;
 using TeltaVo.Controller;
 using System.ComponentModel;
-using TeltaVo.View.Components.DownloadGridComponents;
-using TeltaVo.View.Windows;
 using LansaRio;
 using System.IO;
 using System.Threading;

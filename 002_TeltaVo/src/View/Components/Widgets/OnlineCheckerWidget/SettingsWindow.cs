@@ -2,11 +2,7 @@ namespace TeltaVo.View.Components.Widgets.OnlineCheckerWidget
 {
     using LansaRio.Serialization;
     using TeltaVo.Model;
-    using TeltaVo.Model.YouTubeDL;
     using TeltaVo.Plugins.EventSources;
-    using TeltaVo.Resources;
-    using TeltaVo.View.Components.Forms;
-    using TeltaVo.View.Components.Forms.Elements;
     using TeltaVo.View.Controls;
     using System;
     using System.Linq;

@@ -1,5 +1,5 @@
 using LansaRio;
-using LansaRio.GUI.Tools;
+using static LansaRio.GUI.Tools;
 using TeltaVo.Controller;
 using TeltaVo.Controller.Commands.Player;
 using TeltaVo.Model;
@@ -14,7 +14,7 @@ using System.Linq;
 using System.Windows.Forms;
 using TeltaVo.Controller.Commands;
 using TeltaVo.View.Controls;
-using static TeltaVo.Controller.Tools;
+using TeltaVo.Controller.Tools;
 
 namespace TeltaVo.View.Components.Widgets.PlayerController
 {
@@ -412,7 +412,7 @@ namespace TeltaVo.View.Components.Widgets.PlayerController
             if (entry == null) return;
             var widgetRect = this.RectangleToScreen(ClientRectangle);
 
-            Tools.showAndAutohideStreamInfoPopup(entry.URL, this, null, null, widgetRect, parentPopup: null, postHideAction: new Action(() =>
+            Tools.showAndAutohideStreamInfoPopup(entry.URL, this, null, null, widgetRect, tooltipClosedCallback: new Action(() =>
             {
                 _htmlTooltipVisisble = false;
             }));
