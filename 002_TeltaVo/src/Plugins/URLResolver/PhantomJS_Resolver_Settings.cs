@@ -11,7 +11,7 @@ using System.Linq;
 namespace TeltaVo.Plugins.URLResolver
 {
     [Serializable]
-    public class PhantomJS_Resolver_Settings : PluginSettings
+    public class PhantomJS_Resolver_Settings : PluginSettings, InvalidSettingsIgnorable
     {
         public string ExecutablePath { get; set; }
         public Dictionary<string, Dictionary<string, string>> ScriptParameter { get; set; }
