@@ -122,8 +122,8 @@ namespace TeltaVo.Controller
 
                         // The exception is null on success. Otherwise it is the command's own
                         // exception or a CommandExecutionTimeout.
-                        if (CommandExecutionFinished != null && !disposed) CommandExecutionFinished(new Tuple<ICommand, Exception>(currentCommand, occuredException));
                         lastExecutedCommand = currentCommand;
+                        if (CommandExecutionFinished != null && !disposed) CommandExecutionFinished(new Tuple<ICommand, Exception>(currentCommand, occuredException));
                     }
                 }
             }
@@ -181,32 +181,34 @@ namespace TeltaVo.Controller
         /// <exception cref="System.TimeoutException">If command wasn't executed in given timout.</exception>
         public Exception waitTillFinishedExecution(ICommand command, int timeout = 20000)
         {
+            Exception occuredException = null;
+            ManualResetEvent waitForFinishingCommand = new ManualResetEvent(false);
+            Action<Tuple<ICommand, Exception>> handler = null;
+            // Runs on the queue thread. It unsubscribes as soon as the awaited command
+            // finishes, so later commands do not reach it. It is subscribed before the check
+            // below, so a command finishing in between is not missed.
+            handler = (obj) =>
+            {
+                if (obj.Item1 == command)
+                {
+                    CommandExecutionFinished -= handler;
+                    occuredException = obj.Item2;
+                    waitForFinishingCommand.Set();
+                }
+            };
+            CommandExecutionFinished += handler;
+
             // Only the most recently executed command is recognised here. Any earlier command
             // falls through to wait for a finished event.
             if (command == lastExecutedCommand)
             {
                 // Command already executed.
+                CommandExecutionFinished -= handler;
                 return null;
             }
 
-            Exception occuredException = null;
-            ManualResetEvent waitForFinishingCommand = new ManualResetEvent(false);
-
             var taskWait = new Task(() => 
             {
-                Action<Tuple<ICommand, Exception>> handler = null;
-                // Runs on the queue thread. It unsubscribes as soon as the awaited command
-                // finishes, so later commands do not reach it.
-                handler = (obj) =>
-                {
-                    if (obj.Item1 == command)
-                    {
-                        CommandExecutionFinished -= handler;
-                        occuredException = obj.Item2;
-                        waitForFinishingCommand.Set();
-                    }
-                };
-                CommandExecutionFinished += handler;
                 waitForFinishingCommand.WaitOne();
                 // Also unsubscribes when the wait was released by a timeout instead of a matching
                 // finish.
