@@ -399,7 +399,7 @@ namespace TeltaVo.Plugins.StreamerProvider
                     {
                         if (stop)
                             break;
-                        BytesReceived = stream.Read(buffer, 0, buffer.Length);
+                        BytesReceived = byteLength > 0 ? (buffer = readBytesFromStream(stream, (int)Math.Min(SegmentSize, byteLength - curByteCount))).Length : stream.Read(buffer, 0, buffer.Length);
                     }
                     catch (System.IO.IOException)
                     {

@@ -93,6 +93,7 @@ namespace TeltaVo.Controller.Commands.Convert
             }
 
             _converter = MainController.getInstance().converterManager.startConversion(Entry, ConvSettings, ConversionId);
+            Converter = _converter as FFMPEG_Converter;
 
             if (_converter == null)
             {

@@ -71,7 +71,7 @@ namespace TeltaVo.Controller.Commands.Convert
         //use this to control the amount of conversions happening in parallel
         private ManualResetEventSlim _waitForConversions = new ManualResetEventSlim();
 
-        public ConvertList()
+        public ConvertList() : this(3, false)
         {
 
         }
