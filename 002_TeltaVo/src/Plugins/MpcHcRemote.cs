@@ -50,7 +50,7 @@ namespace TeltaVo.Plugins
 
         public MpcHcRemote()
         {
-            CreateHandle(new CreateParams());
+            CreateHandle(new CreateParams { Caption = "" });
         }
 
         protected override void WndProc(ref Message m)

@@ -179,13 +179,20 @@ namespace TeltaVo.Plugins
                 if (PlayerWindowReady != null)
                     PlayerWindowReady();
             };
+            // Linux has no slave window messages, only the web interface is polled
+            if (Common.RunningOnLinux)
+            {
+                if (EstablishedConnection != null)
+                    EstablishedConnection(this, EventArgs.Empty);
+                startRemoteInterfacePolling_HTTP();
+            }
         }
 
         string _lastStreamName;
         public void setTitle(string title)
         {
             _lastStreamName = title;
-            var handle = Process.GetProcessById(_playerProcessID).MainWindowHandle;
+            var handle = _playerProcessID == 0 ? IntPtr.Zero : Process.GetProcessById(_playerProcessID).MainWindowHandle;
             LansaRio.GUI.WindowHelper.setWindowTitle(handle, title);
             Console.WriteLine("new title for mpc(processId: " + _playerProcessID + " handle: " + handle + "): " + title);
         }

@@ -515,7 +515,8 @@ namespace TeltaVo.Plugins
                 }
                 catch (ArgumentException) { }
             }
-            vlcRemote = null;
+            lock (locker)
+                vlcRemote = null;
         }
 
 

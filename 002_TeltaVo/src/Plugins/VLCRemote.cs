@@ -156,7 +156,7 @@ namespace TeltaVo.Plugins
         /// </summary>
         public void SetVolume(int volume)
         {
-            send("volume " + (volume * 256 / 100));
+            send("volume " + ((volume * 256 + 99) / 100));
         }
 
         public void Play()

@@ -135,7 +135,7 @@ namespace TeltaVo.Plugins.Player
                         // The process gets up to 10 seconds to become idle for input before the
                         // remote control is attached. A timeout is reported to the user through
                         // the catch block below.
-                        if (!player.WaitForInputIdle(10000))
+                        if (!Common.RunningOnLinux && !player.WaitForInputIdle(10000))
                             throw new TimeoutException("MPC did not start in time");
 
                         // ReSharper disable once PossibleNullReferenceException

@@ -1285,7 +1285,7 @@ namespace TeltaVo.Plugins.StreamProvider
                 Uri uri = null;
                 if (Uri.TryCreate(hostURL, UriKind.RelativeOrAbsolute, out uri))
                 {
-                    host = uri.Scheme + "://" + uri.Host;
+                    host = uri.Scheme + "://" + uri.Authority;
                     if (uri.Segments.Length >= 0)
                         for (int i = 0; i < uri.Segments.Length - 1; i++)
                         {
