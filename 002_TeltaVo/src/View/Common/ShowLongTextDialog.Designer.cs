@@ -22,6 +22,7 @@ namespace TeltaVo.View.Common
             this.l_explanation.Dock = System.Windows.Forms.DockStyle.Top;
             this.l_explanation.Padding = new System.Windows.Forms.Padding(3);
             this.l_explanation.Text = "label1";
+            this.l_explanation.UseMnemonic = false;
             this.tb_text.Dock = System.Windows.Forms.DockStyle.Fill;
             this.tb_text.Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericMonospace, 9F);
             this.tb_text.MaxLength = 0;

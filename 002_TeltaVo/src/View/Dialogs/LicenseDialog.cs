@@ -33,7 +33,10 @@ namespace TeltaVo.View.Dialogs
             if (key.Length == 0) return;
             b_activate.Enabled = false;
             UseWaitCursor = true;
-            bool activated = await Task.Run(() => MainController.licenseManagment.ActivateLicenseKey(key));
+            bool activated = false;
+            string error = null;
+            try { activated = await Task.Run(() => MainController.licenseManagment.ActivateLicenseKey(key)); }
+            catch (Exception ex) { error = ex.Message; }
             UseWaitCursor = false;
             b_activate.Enabled = true;
             if (activated)
@@ -43,7 +46,7 @@ namespace TeltaVo.View.Dialogs
             }
             else
             {
-                MessageBox.Show(this, "The license key could not be activated.", "License");
+                MessageBox.Show(this, "The license key could not be activated." + (error == null ? "" : "\n" + error), "License");
             }
         }
     }
