@@ -54,11 +54,15 @@ namespace HTTPRemoteControll
             Console.WriteLine("Serving " + htmlRoot + " on " + String.Join(", ", listener.Prefixes));
             new Thread(() =>
             {
-                while (true)
+                try
                 {
-                    var ctx = listener.GetContext();
-                    Task.Run(() => handle(ctx));
+                    while (true)
+                    {
+                        var ctx = listener.GetContext();
+                        Task.Run(() => handle(ctx));
+                    }
                 }
+                catch (Exception) { } // the listener was closed
             }) { IsBackground = true }.Start();
 
             var reader = new StreamReader(pipe);

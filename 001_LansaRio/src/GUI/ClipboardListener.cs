@@ -17,6 +17,20 @@ namespace LansaRio.GUI
         /// </summary>
         private ManualResetEventSlim _wait = new ManualResetEventSlim(false);
         private Thread pollClipboard;
+        // Mono's clipboard may only be used on the UI thread; on Linux the poll thread reads it there.
+        private SynchronizationContext uiContext;
+
+        private T onUI<T>(Func<T> read)
+        {
+            if (uiContext == null)
+                return read();
+            T result = default(T);
+            Exception error = null;
+            uiContext.Send(_ => { try { result = read(); } catch (Exception ex) { error = ex; } }, null);
+            if (error != null)
+                throw error;
+            return result;
+        }
 
         /// <summary>
         /// An event that is raised the clipboard has changed
@@ -66,6 +80,7 @@ namespace LansaRio.GUI
                 // endListening left the event set. Without this reset the new thread would return
                 // at its first wait.
                 _wait.Reset();
+                uiContext = Common.RunningOnLinux ? SynchronizationContext.Current : null;
                 pollClipboard = new Thread(() =>
                 {
                     try
@@ -79,10 +94,10 @@ namespace LansaRio.GUI
                                 return;
                             }
 
-                            if (Clipboard.ContainsText())
+                            if (onUI(Clipboard.ContainsText))
                             {
                                 string text = null;
-                                try { text = Clipboard.GetText(); } //must not be in separate method, since Clipboard can have only one thread, otherwise a try-catch doesn't catch the error.
+                                try { text = onUI(Clipboard.GetText); } //must not be in separate method, since Clipboard can have only one thread, otherwise a try-catch doesn't catch the error.
                                 catch (Exception)
                                 {
                                     continue;

@@ -790,7 +790,8 @@ namespace TeltaVo.View
             }
             else
             {
-              MessageBox.Show("A full license is necessary in order to add plugins");
+              // HandleDrop runs this off the UI thread; Mono freezes on a message box shown there.
+              MainWindow.WindowInstance.Invoke(new Action(() => MessageBox.Show("A full license is necessary in order to add plugins")));
             }
             return;
           case "txt":

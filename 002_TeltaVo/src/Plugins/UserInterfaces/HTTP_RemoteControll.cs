@@ -127,9 +127,13 @@ namespace TeltaVo.Plugins.UserInterfaces
             var par = getParameter(ipStr, pipename);
 
             var startInfo = new ProcessStartInfo(backgroundexe, par);
+            // The helper is started in the Exceptions folder, which exists only after a first exception.
+            Directory.CreateDirectory(MainController.ExceptionPath);
             startInfo.WorkingDirectory = MainController.ExceptionPath;
             startInfo.CreateNoWindow = false;
             startInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            // Shell execute would hand the .exe to xdg-open on Linux; mono runs it directly.
+            startInfo.UseShellExecute = !Common.RunningOnLinux;
 
             MainController.writeDebug(this, "Start HTTP Remote control with following parameter: " + par);
 

@@ -167,9 +167,9 @@ namespace TeltaVo.Plugins.UserInterfaces
             using (QRCodeData qrCodeData = qrGenerator.CreateQrCode(text, QRCodeGenerator.ECCLevel.Q))
             using (QRCode qrCode = new QRCode(qrCodeData))
             {
-                // One pixel per module keeps the bitmap minimal; ResizeImage then scales it to fit
-                // the 150×150 box.
-                Bitmap qrCodeImage = qrCode.GetGraphic(1);
+                // Two pixels per module (libgdiplus draws one-pixel modules wrongly); ResizeImage
+                // then scales it to fit the 150×150 box.
+                Bitmap qrCodeImage = qrCode.GetGraphic(2);
 
                 pb_QRCode.Image = View.Tools.ResizeImage(qrCodeImage, pb_QRCode.Width, pb_QRCode.Height, false);
             }

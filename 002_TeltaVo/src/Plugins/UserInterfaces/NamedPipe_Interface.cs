@@ -491,6 +491,8 @@ namespace TeltaVo.Plugins.UserInterfaces
                     }
                     // Unsubscribing stops the handler from writing to the disposed stream.
                     json_Handler.jsonOutput -= json_Handler_jsonOutput;
+                    // Its program events are let go too, else every ended interface keeps building them.
+                    json_Handler.Dispose();
 
                     if (Disconnected != null)
                         Disconnected();
