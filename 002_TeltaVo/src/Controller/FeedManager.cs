@@ -711,6 +711,7 @@ namespace TeltaVo.Controller
                     return;
                 }
                 ToolStripMenuItem cur_tsmi = sender as ToolStripMenuItem;
+                feed = cur_tsmi.Tag as Feed;
 
                 ContextMenu cm = new ContextMenu();
                 cm.MenuItems.Add(new MenuItem("refresh", (s, ev) =>

@@ -52,7 +52,7 @@ namespace TeltaVo.Controller.Commands.Favourites
         {
             var parameters = (IDictionary<string, JToken>)parameter;
             var entryIndex = CommandFactory_JSON.getPropertyValue<int>(parameters, "index", defaultValue: -1);
-            var ppName = CommandFactory_JSON.getPropertyValue<string>(parameters, "playerProfileName");
+            var ppName = CommandFactory_JSON.getPropertyValue<string>(parameters, "PlayerProfileName");
 
             if (ppName != null)
                 Playerprofile = MainSettings.getCurrent().getPlayerProfileByName(ppName);
