@@ -250,7 +250,6 @@ namespace TeltaVo.Tests {
                 files["feed.rss"] = rss("one", "two", "new");
                 lock (events) events.Clear();
                 Assert.Null(run(CommandFactory_JSON.getCommandFromJSON(JObject.Parse("{\"type\":\"RefreshAllFeeds\"}"))));
-                main.commandQueue.CommandEnqueued -= onEnqueued;
 
                 Assert.Equal(new[] { "new" }, feed.CachedLinks.Where(e => e.IsNew).Select(e => e.Name));
                 string refreshed;
@@ -258,6 +257,7 @@ namespace TeltaVo.Tests {
                 Assert.Equal(3, JObject.Parse(refreshed)["event"]["content"][0]["CachedLinks"].Count());
                 ICommand download;
                 Assert.True(started.TryTake(out download, 10000), "feed task did not start");
+                main.commandQueue.CommandEnqueued -= onEnqueued;
                 Assert.Same(feed, ((DownloadFeedEntries)download).FeedToDownloadFrom);
                 Assert.IsType<MissingFullLicenseException>(waitFor(download));
 
