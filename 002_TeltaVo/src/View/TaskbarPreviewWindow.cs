@@ -1322,6 +1322,7 @@ namespace TeltaVo.View
             this.flowLayoutPanel2.Controls.Add(this.b_add);
             this.flowLayoutPanel2.Controls.Add(this.b_settings);
             this.flowLayoutPanel2.Dock = DockStyle.Fill;
+            this.flowLayoutPanel2.WrapContents = false;
             this.flowLayoutPanel2.Location = new Point(231, 0);
             this.flowLayoutPanel2.Margin = new Padding(0);
             this.flowLayoutPanel2.Name = "flowLayoutPanel2";

@@ -367,6 +367,7 @@ namespace TeltaVo.Plugins.UserInterfaces
 
         public void unregisterHotkeys()
         {
+            if (globalEvents == null) return;
             globalEvents.KeyDown -= handleKeyDown;
             globalEvents.KeyUp -= handleKeyUp;
         }

@@ -55,6 +55,12 @@ namespace TeltaVo.View.Controls
         public Rectangle GetIconRect()
         {
             var notifyIcon = EncapsulatingNotifyIcon;
+            // Mono keeps the tray icon in a small form of its own
+            if (LansaRio.Common.RunningOnLinux)
+            {
+                var w = (Control)windowField.GetValue(notifyIcon);
+                return w.RectangleToScreen(w.ClientRectangle);
+            }
             RECT location = new RECT();
             NOTIFYICONIDENTIFIER nid = new NOTIFYICONIDENTIFIER();
             // cbSize must be set to the struct size before the call, or the shell rejects the

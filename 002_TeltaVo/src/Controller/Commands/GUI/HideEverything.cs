@@ -34,7 +34,7 @@ namespace TeltaVo.Controller.Commands.GUI
 
         public void execute()
         {
-            if (!MainWindow.WindowInstance.EnhancedNotifyIcon.Visible)
+            if (oldMainWindowState.HasValue) // the tray icon is never shown on Linux, so it cannot tell the state
                 MainWindow.WindowInstance.BeginInvoke(new Action(() =>{
                     
                     if(oldMainWindowState.HasValue)
@@ -47,7 +47,7 @@ namespace TeltaVo.Controller.Commands.GUI
 
 
                     MainWindow.WindowInstance.ShowInTaskbar = showInTaskbar;
-                    MainWindow.WindowInstance.EnhancedNotifyIcon.Visible = true;
+                    MainWindow.WindowInstance.EnhancedNotifyIcon.Visible = !LansaRio.Common.RunningOnLinux;
 
                     if (OldWindowStates != null)
                     {

@@ -39,7 +39,7 @@ namespace TeltaVo.View.Components.Widgets.TimeTableWidget
             public string Stream_QualityName { get; set; }
             public bool ShowPlayIcon { get; set; }
 
-            public TimeTableSettings() : base(typeof(TimeTablePreview)) { WidgetHeight = 200; WidgetWidth = 186; SecondsBetweenUpdates = 3 * 60 * 60; }
+            public TimeTableSettings() : base(typeof(TimeTablePreview)) { WidgetHeight = 200; WidgetWidth = 186; SecondsBetweenUpdates = 3 * 60 * 60; TTPName = ICal_TimeTableprovider.PluginName; TTPSettings = new ICal_TimeTableprovider().Settings; }
         }
 
         public string Description { get { return "Shows the time table of a stream or calendar, e.g. to get reminded when an event starts."; } }
@@ -118,6 +118,7 @@ namespace TeltaVo.View.Components.Widgets.TimeTableWidget
             l_title.Text = table == null ? "time table not available" : table.Name;
             if (table != null)
             {
+                table.Entries.Sort();
                 foreach (var tag in table.AvailableTags.Values) il_tags.Images.Add(tag.Name, UseDarkmode ? tag.DarkIcon : tag.Icon);
                 int current = table.getEntryIndexAt();
                 for (int i = 0; i < table.Entries.Count; i++)
