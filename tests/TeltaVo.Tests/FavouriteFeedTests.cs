@@ -67,8 +67,10 @@ namespace TeltaVo.Tests {
         }
 
         static void until(Func<bool> condition, string what) {
-            for (int i = 0; i < 200 && !condition(); i++) Thread.Sleep(50);
-            Assert.True(condition(), what);
+            // the program changes its lists on other threads while they are read here
+            Func<bool> holds = () => { try { return condition(); } catch (InvalidOperationException) { return false; } };
+            for (int i = 0; i < 200 && !holds(); i++) Thread.Sleep(50);
+            Assert.True(holds(), what);
         }
 
         string file(string name) {
