@@ -274,7 +274,7 @@ namespace TheArtOfDev.HtmlRenderer.WinForms
         }
 
         public override string Text {
-            get { return server != null ? server.Html : base.Text; }
+            get { return server != null ? server.Html ?? "" : base.Text; }
             set {
                 base.Text = value;
                 if (server != null) server.Html = value;

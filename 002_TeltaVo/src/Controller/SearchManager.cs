@@ -162,7 +162,7 @@ namespace TeltaVo.Controller
                         SearchResultList r = sp.search(request, 5000);
                         if (r == null)
                         {
-                            r = new SearchResultList(sp.Name);
+                            r = new SearchResultList(sp.DisplayName);
                         }                      
                         return r;
                     }, request,sp);
@@ -191,7 +191,7 @@ namespace TeltaVo.Controller
                         SearchResultList r = sp.search(request, 5000);
                         if (r == null)
                         {
-                            r = new SearchResultList(sp.Name);
+                            r = new SearchResultList(sp.DisplayName);
                         }
                         return r;
                     });

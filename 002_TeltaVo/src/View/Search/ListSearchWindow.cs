@@ -234,7 +234,7 @@ namespace TeltaVo.View.Search {
                     this.Invoke(new Action(() => {
                         dgv_SearchResults.Rows[i].Cells["SearchQuery"].Value = "Loading...";
                     }));
-                    _searchQueries[i] = Tools.GetTitleFromURL(_searchQueries[i], false);
+                    _searchQueries[i] = Tools.GetTitleFromURL(_searchQueries[i], false) ?? _searchQueries[i];
                     if(!IsHandleCreated) return;
                     this.Invoke(new Action(() => {
                         dgv_SearchResults.Rows[i].Cells["SearchQuery"].Value = _searchQueries[i];
