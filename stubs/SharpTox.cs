@@ -13,6 +13,7 @@ namespace SharpTox.Core
     public enum ToxFileKind { Data, Avatar }
     public enum ToxFileControl { Resume, Pause, Cancel }
     public enum ToxErrorBootstrap { Ok, Null, BadHost, BadPort }
+    public enum ToxErrorGetPort { Ok, NotBound }
     public enum ToxErrorFileControl { Ok, FriendNotFound, FriendNotConnected, NotFound, NotPaused, Denied, AlreadyPaused, SendQ }
     public enum ToxErrorFileSend { Ok, Null, FriendNotFound, FriendNotConnected, NameTooLong, TooMany }
     public enum ToxErrorFileSendChunk { Ok, Null, FriendNotFound, FriendNotConnected, NotFound, NotTransferring, InvalidLength, SendQ, WrongPosition }
@@ -91,6 +92,9 @@ namespace SharpTox.Core
         [DllImport(Lib)] private static extern void tox_options_free(IntPtr o);
         [DllImport(Lib)] private static extern void tox_options_set_ipv6_enabled(IntPtr o, [MarshalAs(UnmanagedType.I1)] bool v);
         [DllImport(Lib)] private static extern void tox_options_set_udp_enabled(IntPtr o, [MarshalAs(UnmanagedType.I1)] bool v);
+        [DllImport(Lib)] private static extern void tox_options_set_local_discovery_enabled(IntPtr o, [MarshalAs(UnmanagedType.I1)] bool v);
+        [DllImport(Lib)] private static extern void tox_self_get_dht_id(IntPtr t, byte[] k);
+        [DllImport(Lib)] private static extern ushort tox_self_get_udp_port(IntPtr t, out ToxErrorGetPort err);
         [DllImport(Lib)] private static extern void tox_options_set_savedata_type(IntPtr o, int type);
         [DllImport(Lib)] private static extern void tox_options_set_savedata_data(IntPtr o, IntPtr data, UIntPtr len);
         [DllImport(Lib)] private static extern IntPtr tox_new(IntPtr o, out int err);
@@ -173,6 +177,7 @@ namespace SharpTox.Core
             try {
                 tox_options_set_ipv6_enabled(opt, options.Ipv6Enabled);
                 tox_options_set_udp_enabled(opt, options.UdpEnabled);
+                tox_options_set_local_discovery_enabled(opt, false); // no LAN broadcasts: runs here only reach the bootstrap node they are given
                 if (secretKey != null) {
                     key = Marshal.AllocHGlobal(secretKey.Bytes.Length);
                     Marshal.Copy(secretKey.Bytes, 0, key, secretKey.Bytes.Length);
@@ -216,6 +221,10 @@ namespace SharpTox.Core
         public bool IsConnected { get { lock (sync) return tox_self_get_connection_status(tox) != 0; } }
 
         public ToxId Id { get { var a = new byte[38]; lock (sync) tox_self_get_address(tox, a); return new ToxId(a); } }
+
+        public ToxKey DhtId { get { var k = new byte[32]; lock (sync) tox_self_get_dht_id(tox, k); return new ToxKey(ToxKeyType.Public, k); } }
+
+        public int GetUdpPort(out ToxErrorGetPort error) { lock (sync) return tox_self_get_udp_port(tox, out error); }
 
         public ToxKey GetPrivateKey() { var k = new byte[32]; lock (sync) tox_self_get_secret_key(tox, k); return new ToxKey(ToxKeyType.Secret, k); }
 

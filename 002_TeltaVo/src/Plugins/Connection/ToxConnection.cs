@@ -783,7 +783,7 @@ namespace TeltaVo.Plugins.Connection
 
         private void tox_OnFriendRequestReceived(object sender, SharpTox.Core.ToxEventArgs.FriendRequestEventArgs e)
         {
-            if (!e.Message.StartsWith("TeltaVo_") || e.Message.Count() < (14)) // test if message is correct
+            if (!e.Message.StartsWith("TeltaVo_") || e.Message.Count() < (9)) // test if message is correct
                 return;
 
             var friendID = e.PublicKey.GetString();
@@ -791,7 +791,7 @@ namespace TeltaVo.Plugins.Connection
             if (ToxConnectionSettings.FriendIDs.ContainsKey(friendID))
                 return;
 
-            var username = e.Message.Substring(13);
+            var username = e.Message.Substring(8);
 
             MainWindow.WindowInstance.BeginInvoke(new Action(() =>
             {
@@ -1050,7 +1050,8 @@ namespace TeltaVo.Plugins.Connection
 
             setConnectionInfo("connecting...");
 
-            var nodes = getNodes();
+            var bn = ToxConnectionSettings.BootstrapNode?.Split(' ');
+            var nodes = bn == null ? getNodes() : new[] { new ToxNode(bn[0], int.Parse(bn[1]), new ToxKey(ToxKeyType.Public, bn[2])) };
             var opt = new ToxOptions(ToxConnectionSettings.EnableIPv6, ToxConnectionSettings.UseUDP);
 
             if (ToxConnectionSettings.SecretKey != null)
@@ -1098,6 +1099,8 @@ namespace TeltaVo.Plugins.Connection
 
             // start
             tox.Start();
+            ToxErrorGetPort portError;
+            MainController.writeDebug(this, "Own bootstrap node: " + tox.GetUdpPort(out portError) + " " + tox.DhtId);
 
             establishedConnection += (s, e) =>
             {
@@ -1112,7 +1115,7 @@ namespace TeltaVo.Plugins.Connection
                     disconnect();
                     MainController.getInstance().informUser(new Model.Message("No connection to tox network", "Could not connect to Tox network before timeout, check internet connection and firewall settings", Model.Message.MessageType.Error));
                 }
-                waitingForConnection.Close();
+                waitingForConnection.Reset();
             });
 
             ToxConnectionSettings.OwnContactId = tox.Id.ToString();

@@ -33,6 +33,10 @@ namespace TeltaVo.Plugins.Connection
         public bool UseUDP { get; set; }
         public bool EnableIPv6 { get; set; }
         public bool TryReconnect { get; set; }
+        /// <summary>
+        /// "host port dhtkey" of a node to bootstrap with instead of the built-in list.
+        /// </summary>
+        public string BootstrapNode { get; set; }
 
 
 
@@ -86,7 +90,7 @@ namespace TeltaVo.Plugins.Connection
         {
             // Settings count as valid only when the native library file sits in the application's
             // startup folder. The saved fields are not inspected here.
-            return File.Exists(Path.Combine(TeltaVo.Controller.MainController.StartupPath, ToxDLLFileName));
+            return LansaRio.Common.RunningOnLinux || File.Exists(Path.Combine(TeltaVo.Controller.MainController.StartupPath, ToxDLLFileName));
         }
 
         public override TeltaVo.View.Components.SettingsGUI getOptionsGUI()

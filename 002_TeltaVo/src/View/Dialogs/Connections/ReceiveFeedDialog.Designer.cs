@@ -37,6 +37,7 @@ namespace TeltaVo.View.Dialogs.Connections
             this.b_add.Text = "add feeds";
             this.b_add.Click += new System.EventHandler(this.b_add_Click);
             this.b_close.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.b_close.Click += (s, e) => this.Close();
             this.b_close.Location = new System.Drawing.Point(267, 190);
             this.b_close.Size = new System.Drawing.Size(75, 23);
             this.b_close.TabIndex = 2;

@@ -43,6 +43,7 @@ namespace TeltaVo.View.Dialogs.Connections
             this.cb_connection.TabIndex = 1;
             this.cb_connection.SelectedIndexChanged += new System.EventHandler(this.cb_connection_SelectedIndexChanged);
             this.cb_connection.Format += new System.Windows.Forms.ListControlConvertEventHandler(this.cb_connection_Format);
+            this.cb_connection.FormattingEnabled = true;
             this.l_contact.AutoSize = true;
             this.l_contact.Location = new System.Drawing.Point(12, 69);
             this.l_contact.Text = "Contact:";
@@ -51,6 +52,7 @@ namespace TeltaVo.View.Dialogs.Connections
             this.cb_contact.Size = new System.Drawing.Size(250, 21);
             this.cb_contact.TabIndex = 2;
             this.cb_contact.Format += new System.Windows.Forms.ListControlConvertEventHandler(this.cb_contact_Format);
+            this.cb_contact.FormattingEnabled = true;
             this.l_comment.AutoSize = true;
             this.l_comment.Location = new System.Drawing.Point(12, 96);
             this.l_comment.Text = "Comment:";
@@ -64,6 +66,7 @@ namespace TeltaVo.View.Dialogs.Connections
             this.b_ok.Text = "send";
             this.b_ok.Click += new System.EventHandler(this.b_ok_Click);
             this.b_cancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.b_cancel.Click += (s, e) => this.Close();
             this.b_cancel.Location = new System.Drawing.Point(265, 162);
             this.b_cancel.Size = new System.Drawing.Size(75, 23);
             this.b_cancel.TabIndex = 5;
