@@ -88,8 +88,9 @@ namespace TeltaVo.Plugins.Connection
 
         public override bool checkSettings()
         {
-            // Settings count as valid only when the native library file sits in the application's
-            // startup folder. The saved fields are not inspected here.
+            // On Windows settings count as valid only when the native library file sits in the
+            // application's startup folder; Linux uses the system's libtoxcore. The saved fields
+            // are not inspected here.
             return LansaRio.Common.RunningOnLinux || File.Exists(Path.Combine(TeltaVo.Controller.MainController.StartupPath, ToxDLLFileName));
         }
 
