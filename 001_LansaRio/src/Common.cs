@@ -39,24 +39,25 @@ namespace LansaRio {
 
         /// <summary>
         /// Runs cmd and waits for it (timeoutMs 0 waits without limit; on timeout the process is killed and -1 returned).
-        /// Returns the exit code and the lines of standard output (and standard error when includeErrorOutput is set).
+        /// Returns the exit code and the lines of standard output (and, when includeErrorOutput is set and it failed, standard error).
         /// </summary>
         public static Tuple<int, List<string>> executeBlocking(string cmd, string arguments, int timeoutMs = 0, Encoding outputEncoding = null, bool includeErrorOutput = false) {
             var lines = new List<string>();
+            var errors = new List<string>();
             using (var p = createProcess(cmd, arguments, true)) {
                 p.StartInfo.RedirectStandardError = includeErrorOutput;
                 if (outputEncoding != null) p.StartInfo.StandardOutputEncoding = p.StartInfo.StandardErrorEncoding = outputEncoding;
-                DataReceivedEventHandler add = (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
-                p.OutputDataReceived += add;
-                p.ErrorDataReceived += add;
+                p.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+                p.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (lines) errors.Add(e.Data); };
                 p.Start();
                 p.BeginOutputReadLine();
                 if (includeErrorOutput) p.BeginErrorReadLine();
                 if (!p.WaitForExit(timeoutMs > 0 ? timeoutMs : -1)) {
                     try { p.Kill(); } catch (Exception) { }
-                    lock (lines) return new Tuple<int, List<string>>(-1, new List<string>(lines));
+                    lock (lines) return new Tuple<int, List<string>>(-1, lines.Concat(errors).ToList());
                 }
                 p.WaitForExit();
+                if (p.ExitCode != 0) lines.AddRange(errors);
                 return new Tuple<int, List<string>>(p.ExitCode, lines);
             }
         }

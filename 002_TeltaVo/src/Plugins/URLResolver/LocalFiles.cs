@@ -121,9 +121,9 @@ namespace TeltaVo.Plugins.URLResolver
 
         public Playlist getPlaylist(string path)
         {
-            // Forward slashes are converted to backslashes before the search. Whether subfolders
+            // Forward slashes are converted to the directory separator before the search. Whether subfolders
             // are searched depends on the IncludeSubDirectories setting.
-            string[] files = Directory.GetFiles(path.Replace("/", "\\"), "*", LFSettings.IncludeSubDirectories ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);
+            string[] files = Directory.GetFiles(path.Replace('/', Path.DirectorySeparatorChar), "*", LFSettings.IncludeSubDirectories ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);
 
             Playlist p = new Playlist(path);
             foreach (string file in files)

@@ -451,7 +451,7 @@ namespace TeltaVo.Plugins.URLResolver {
                 foreach (JToken j in arr) {
                     // Each array element is parsed on its own, and empty or failed elements are
                     // skipped.
-                    Playlist gotList = PlaylistFromScriptResult(j.ToString(), baseURL, dontResolveURLS);
+                    Playlist gotList = PlaylistFromScriptResult(j.Type == JTokenType.String ? j.ToString() : j.ToString(Newtonsoft.Json.Formatting.None), baseURL, dontResolveURLS);
                     if (gotList != null && gotList.Entries.Count > 0) {
                         foreach (PlaylistEntry pE in gotList.Entries) {
                             tmpList.Add(pE);
@@ -475,7 +475,7 @@ namespace TeltaVo.Plugins.URLResolver {
                         if (entry["url"] != null) {
                             // Each entry is resolved with its own "url" as base, and entries
                             // without "url" are skipped.
-                            Playlist gotList = PlaylistFromScriptResult(entry.ToString(), entry["url"].ToObject<string>(), dontResolveURLS);
+                            Playlist gotList = PlaylistFromScriptResult(entry.ToString(Newtonsoft.Json.Formatting.None), entry["url"].ToObject<string>(), dontResolveURLS);
                             if (gotList != null && gotList.Entries.Count > 0) {
                                 foreach (PlaylistEntry pE in gotList.Entries) {
                                     tmpList.Add(pE);
