@@ -223,7 +223,7 @@ namespace TeltaVo.Plugins.StreamProvider
                             int digits = 0;
                             if (int.TryParse(digitAmout, out digits))
                             {
-                                string numbersText = (segmentNumber + 1).ToString("D" + digits);
+                                string numbersText = segmentNumber.ToString("D" + digits);
                                 url = url.Replace(digitAmoutPattern, numbersText);
                             }
                         }

@@ -108,7 +108,7 @@ namespace TeltaVo.Plugins.StreamProvider
 
                 public partial class SegmentTemplate
                 {
-                    public long StartNumber { get; set; }
+                    public long StartNumber { get; set; } = 1;
                     public List<MPDSegment> Segments { get; set; }
                     public long Timescale { get; set; }
                     public long SegmentDuration { get; set; }
