@@ -4,29 +4,39 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Threading;
+using System.Threading.Tasks;
 using TeltaVo.Controller;
+using TeltaVo.Controller.Commands;
 using TeltaVo.Controller.Commands.Player;
 using TeltaVo.Controller.Commands.Playlist;
+using TeltaVo.Controller.Commands.Settings;
+using TeltaVo.Controller.StreamingPipeline;
 using TeltaVo.Exceptions;
 using TeltaVo.Model;
 using TeltaVo.Plugins;
 using TeltaVo.Plugins.Player;
 using TeltaVo.Plugins.StreamProvider;
+using TeltaVo.View.Components;
 using Xunit;
 
 namespace TeltaVo.Tests {
     /// <summary>The playback jobs' commands and the rules under them, as the playlist and players join them.</summary>
     [Collection("MainController")]
     public class PlaybackTests {
-        [Fact]
-        public void PlayStream_PlayerReadsEntryFromLocalProvider_FreeVersionRefusesSecondPlayer() {
-            string file = Path.Combine(Path.GetTempPath(), "p9b_" + Guid.NewGuid().ToString("N") + ".mp4");
+        /// <summary>Adds the entry made for a 30 s mp4 and runs body with mpv as the program starts it, without window and
+        /// sound; paths gets each stream a player opens. Closes the players and removes the entry after.</summary>
+        static void withMpv(Func<string, PlaylistEntry> makeEntry, Action<PlaylistEntry, BlockingCollection<string>> body) {
+            string file = Path.Combine(Path.GetTempPath(), "p9_" + Guid.NewGuid().ToString("N") + ".mp4");
             Process.Start(new ProcessStartInfo("ffmpeg", "-v error -f lavfi -i testsrc=duration=30:size=160x120:rate=10 -movflags +faststart \"" + file + "\"") { UseShellExecute = false }).WaitForExit();
-            var e = new PlaylistEntry("p9b", file, new StreamInformation(file, "p9b", null, new List<QualityEntry> { new QualityEntry(file, protocol: "local", extension: "mp4") }));
+            var e = makeEntry(file);
             var pm = MainController.getInstance().playerManager;
             var mpv = (MPVSettings)PluginFactory.getInstance().Default_PlayerPlugin.Settings;
             var oldArgs = mpv.advancedSettings;
-            mpv.advancedSettings = new List<string> { "--vo=null", "--ao=null" }; // mpv as the program starts it, without window and sound
+            mpv.advancedSettings = new List<string> { "--vo=null", "--ao=null" };
             var paths = new BlockingCollection<string>();
             var removed = new BlockingCollection<PlayerPlugin>();
             EventHandler<Tuple<string, string>> changed = (s, t) => paths.Add(t.Item2);
@@ -35,21 +45,113 @@ namespace TeltaVo.Tests {
             pm.PlayerRemoved += removed.Add;
             try {
                 new AddPlaylistEntries(e).execute();
-                new PlayStream(e).execute();
-                string path;
-                Assert.True(paths.TryTake(out path, 20000), "player got no stream");
-                Assert.StartsWith("http://localhost:", path); // the HTTP provider in front of the entry's buffer
-                for (int i = 0; i < 100 && e.CurPosition < 2; i++) System.Threading.Thread.Sleep(200);
-                Assert.True(e.CurPosition >= 2, "player did not play");
-                Assert.Throws<MissingFullLicenseException>(() => new PlayInNewPlayer(e, (PlayerPlugin)null).execute());
+                body(e, paths);
             } finally {
+                new RemovePlaylistEntries(e).execute();
                 new ClosePlayer(null, true).execute();
                 removed.TryTake(out _, 10000);
                 pm.PlayerAdded -= added;
                 pm.PlayerRemoved -= removed.Add;
                 mpv.advancedSettings = oldArgs;
-                new RemovePlaylistEntries(e).execute();
                 File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void PlayStream_PlayerReadsEntryFromLocalProvider_FreeVersionRefusesSecondPlayer() {
+            withMpv(file => new PlaylistEntry("p9b", file, new StreamInformation(file, "p9b", null, new List<QualityEntry> { new QualityEntry(file, protocol: "local", extension: "mp4") })), (e, paths) => {
+                new PlayStream(e).execute();
+                string path;
+                Assert.True(paths.TryTake(out path, 20000), "player got no stream");
+                Assert.StartsWith("http://localhost:", path); // the HTTP provider in front of the entry's buffer
+                for (int i = 0; i < 100 && e.CurPosition < 2; i++) Thread.Sleep(200);
+                Assert.True(e.CurPosition >= 2, "player did not play");
+                Assert.Throws<MissingFullLicenseException>(() => new PlayInNewPlayer(e, (PlayerPlugin)null).execute());
+            });
+        }
+
+        [Fact]
+        public void PlayStream_QualityFails_PlaylistFallsOverToNextQuality() {
+            var l = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0); l.Start();
+            string closed = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/gone.mp4"; l.Stop();
+            withMpv(file => new PlaylistEntry("p9c", file, new StreamInformation(file, "p9c", null, new List<QualityEntry> {
+                new QualityEntry(closed, protocol: "http", extension: "mp4", width: 320, height: 240), new QualityEntry(file, protocol: "local", extension: "mp4") })), (e, paths) => {
+                e.StreamInformation.setSelectedQuality(e.StreamInformation.AvailableQualities.Single(q => q.Stream_url == closed));
+                new PlayStream(e).execute();
+                Assert.True(paths.TryTake(out _, 45000), "no other quality played"); // the first may wait 30 s for a segment
+                Assert.Equal("local", e.StreamInformation.SelectedQuality.Protocol);
+            });
+        }
+
+        [Fact]
+        public void StreamBuffer_PlayerStartsLater_SourceSkipsThereAndPlayerGetsSegmentsInOrder() {
+            const int S = 44194;
+            var data = new byte[20 * S];
+            new Random(9).NextBytes(data);
+            var http = new HttpListener();
+            var l = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0); l.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/f.bin"; l.Stop();
+            http.Prefixes.Add(url.Replace("f.bin", "")); http.Start();
+            Task.Run(() => { // a slow server with byte ranges, one segment per 100 ms
+                while (http.IsListening) {
+                    HttpListenerContext c;
+                    try { c = http.GetContext(); } catch (Exception) { return; }
+                    Task.Run(() => {
+                        try {
+                            var r = c.Request.Headers["Range"];
+                            long from = r == null ? 0 : long.Parse(r.Substring(6).Split('-')[0]);
+                            c.Response.AddHeader("Accept-Ranges", "bytes");
+                            if (r != null) { c.Response.StatusCode = 206; c.Response.AddHeader("Content-Range", "bytes " + from + "-" + (data.Length - 1) + "/" + data.Length); }
+                            c.Response.ContentLength64 = data.Length - from;
+                            for (long i = from; i < data.Length; i += S) { Thread.Sleep(100); c.Response.OutputStream.Write(data, (int)i, (int)Math.Min(S, data.Length - i)); c.Response.OutputStream.Flush(); }
+                            c.Response.Close();
+                        } catch (Exception) { }
+                    });
+                }
+            });
+            var buffer = new StreamBuffer(Stream_Factory.getStreamSource("p9c", url, "http"));
+            var arrived = new BlockingCollection<long>();
+            buffer.MediaSegmentArrived += s => arrived.Add(s.Index);
+            try {
+                buffer.startDownload();
+                long first;
+                Assert.True(arrived.TryTake(out first, 10000) && first == 0, "no first segment");
+                var player = new HTTP_StreamProvider(buffer, 15); // as jumpToSegment starts a player at segment 15
+                buffer.addStreamDestination(player);
+                byte[] got = new WebClient().DownloadData(player.waitTillReadyToConnect());
+                Assert.Equal(data.Skip(15 * S).ToArray(), got);
+                var order = new List<long> { 0 };
+                while (arrived.TryTake(out first, 3000) && first != 14) order.Add(first);
+                Assert.True(order.Contains(15), "source did not skip to segment 15 before 14: " + string.Join(",", order));
+            } finally {
+                buffer.Dispose();
+                http.Close();
+            }
+        }
+
+        [Fact]
+        public void PlayerProfiles_AddEditRemoveSelect_AsSelectorQueuesThem_FreeVersionAddsOnlyOne() {
+            var pm = MainController.getInstance().playerManager;
+            var profiles = MainSettings.getCurrent().PlayerProfiles;
+            void run(ICommand c) => Assert.Null(MainController.getInstance().commandQueue.executeBlocking(c));
+            using (var selector = new PlayerProfileSelector()) {
+                Func<bool> canAdd = () => ((ContextMenuStrip)typeof(PlayerProfileSelector).GetMethod("createContextMenu", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(selector, null)).Items[0].Enabled;
+                Assert.Empty(profiles);
+                Assert.True(canAdd());
+                var pp = PlayerProfile.getDefaultPlayerProfile().getCopy("P9c profile"); // "add new" -> PlayerProfileDialog -> OK
+                run(new AddPlayerProfile(pp)); run(new SaveSettings(null)); run(new SelectPlayerProfile(pp));
+                Assert.Same(pp, pm.SelectedPlayerProfile);
+                Assert.Equal("P9c profile", MainSettings.getCurrent().WindowSettings.LastSelectedPlayer);
+                Assert.False(canAdd()); // the free version keeps one profile
+                var edited = pp.getCopy(null); // "edit selected"
+                ((MPVSettings)edited.Settings).Loudness = 70;
+                run(new EditPlayerProfile(pp, edited)); run(new SaveSettings(null));
+                Assert.Same(edited, Assert.Single(profiles));
+                Assert.Same(edited, pm.SelectedPlayerProfile);
+                run(new SaveSettings(new RemovePlayerProfile(edited))); run(new SelectPlayerProfile(selector.SelectedPlayerProfile)); // "remove selected"
+                Assert.Empty(profiles);
+                Assert.True(pm.SelectedPlayerProfile.isDefaultProfile());
+                Assert.True(canAdd());
             }
         }
 

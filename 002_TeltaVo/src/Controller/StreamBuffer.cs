@@ -178,7 +178,7 @@ namespace TeltaVo.Controller
                     // startProviding returns or throws.
                     Task.Run(() =>
                     {
-                        Thread.CurrentThread.Name = "Providing thread: " + sd;
+                        if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "Providing thread: " + sd; // pool threads keep their name on Mono
                         try
                         { sd.startProviding(); }
                         catch (Exception ex)
@@ -202,7 +202,7 @@ namespace TeltaVo.Controller
                 {
                     Task.Run(() =>
                     {
-                        Thread.CurrentThread.Name = "StreamBuffer providing all segments";
+                        if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "StreamBuffer providing all segments";
                         foreach (MediaSegment ms in bufferedSegments.Values)
                         { sd.writeSegment(ms); }
                     });
@@ -357,7 +357,7 @@ namespace TeltaVo.Controller
                 //forward new segment to consumers
                 Task.Run(() =>
                 {
-                    Thread.CurrentThread.Name = "StreamBuffer providerthread";
+                    if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "StreamBuffer providerthread";
                     try
                     { forwardSegment(segment); }
                     catch (SegmentNotAvailableException)

@@ -213,6 +213,8 @@ namespace TeltaVo.Controller
         /// </summary>
         private void MainStreamBuffer_BufferingComplete()
         {
+            // The last segment arrives without MediaSegmentArrived; it also ends waitForSegments.
+            try { waitForSegment.Set(); } catch (ObjectDisposedException) { }
 
             if (UsingSeperateAudioStream)
             {

@@ -31,7 +31,9 @@ namespace TeltaVo.Controller.Commands
             StreamJob job = Entry.streamJob;
             if (job == null)
                 throw new UnableToCreateStreamJobException("No stream could be loaded for '" + Entry.FriendlyName + "'");
-            job.waitForSegments(SegmentsToBuffer);
+            // A quality that delivers nothing is reported so startPlaylist can try another one.
+            try { job.waitForSegments(SegmentsToBuffer); }
+            catch (Exception ex) { job.Dispose(); throw new QualityNotAvailableException(ex.Message); }
 
             addProvider(job.MainStreamBuffer);
             if (job.UsingSeperateAudioStream)
