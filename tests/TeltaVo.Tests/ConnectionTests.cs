@@ -120,6 +120,39 @@ namespace TeltaVo.Tests {
         }
 
         [Fact]
+        public void ShareStream_SenderCarriesAFilesSegmentsToTheContactsProvider() {
+            var data = new byte[2500000];
+            new Random(3).NextBytes(data);
+            string file = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllBytes(file, data);
+            var server = listen("P14b receiver");
+            var client = (NetworkConnection)cm.startNewConnection(new NetworkConnectionSettings { ConnectionName = "P14b sender", IPAddress = "127.0.0.1", Port = server.NetworkConnectionSettings.Port });
+            var entry = new PlaylistEntry("clip", file, new StreamInformation(file, "clip", "test", new List<QualityEntry> { new QualityEntry(file, protocol: "local", extension: "mp4") }));
+            try {
+                waitUntil(() => cm.getConnectionsAndContacts().TryGetValue(server, out var c) && c.Count == 1 && cm.getConnectionsAndContacts()[client].Count == 1, "no contact on both ends");
+                string clientId = cm.getConnectionsAndContacts()[server][0].Id, serverId = cm.getConnectionsAndContacts()[client][0].Id;
+                // sender: what ShareStream_Offer enqueues once the contact accepted (past the licence check)
+                new ShareStream(entry, "P14b sender", serverId, 8).execute();
+                // receiver: the accepted entry's quality values, as AskToAcceptShare sets them
+                var info = new Dictionary<string, object> { { "SenderId", clientId }, { "StreamInfo", entry.StreamInformation }, { "SegmentCount", 0L }, { "CompleteByteCount", 0L },
+                    { "PorvidesHeader", false }, { "Connection", server }, { "StreamId", 8 }, { "Startindex", 0L } };
+                var provider = Stream_Factory.getStreamSource("clip", "ContactStream 8", "contact_stream", info);
+                var received = new ConcurrentQueue<MediaSegment>();
+                provider.SegmentReceived += received.Enqueue;
+                var buffer = new StreamBuffer(provider); // ends the share at the last segment
+                buffer.startDownload();
+                waitUntil(() => !buffer.IsDownloading && received.Count == 3, "segments not received");
+                Assert.Equal(new long[] { 0, 1, 2 }, received.Select(s => s.Index));
+                Assert.Equal(data, received.SelectMany(s => s.Data));
+                waitUntil(() => !entry.streamJob.IsUploading && entry.streamJob.MainStreamBuffer.Consumers.Count == 0, "sender not closed");
+            } finally {
+                entry.streamJob?.stopDownloading();
+                System.IO.File.Delete(file);
+                close(new Disconnect(client).execute, client, server);
+            }
+        }
+
+        [Fact]
         public void ContactUpdate_ReportsChangesButNotTheSameStateAgainWithinFiveSeconds() {
             var server = listen("P14 status");
             var reported = new List<string>();
