@@ -28,6 +28,20 @@ namespace TeltaVo.Tests {
             _ = window.Handle; // created as Application.Run would
         }
         readonly MainWindow window;
+
+        /// <summary>Waits till no resolve runs and the queue has run what earlier tests left in it.</summary>
+        public static void Settle() {
+            var main = MainController.getInstance();
+            for (int i = 0; i < 2; i++) {
+                System.Threading.SpinWait.SpinUntil(() => main.resolverManager.RunningResolvingTasks.Count == 0, 30000);
+                main.commandQueue.executeBlocking(new Idle());
+            }
+        }
+        class Idle : ICommand {
+            public string Name => "Idle";
+            public void execute() { }
+        }
+
         public void Dispose() {
             MainController.getInstance().commandQueue.Dispose();
             window.Dispose();
@@ -42,7 +56,7 @@ namespace TeltaVo.Tests {
         readonly CommandQueue queue = MainController.getInstance().commandQueue;
         readonly BlockingCollection<Tuple<ICommand, Exception>> finished = new BlockingCollection<Tuple<ICommand, Exception>>();
 
-        public CommandTests() { queue.CommandExecutionFinished += finished.Add; }
+        public CommandTests() { ProgramFixture.Settle(); queue.CommandExecutionFinished += finished.Add; }
         public void Dispose() { queue.CommandExecutionFinished -= finished.Add; }
 
         /// <summary>Waits till the queue reports the command finished; returns the exception it ended with.</summary>
@@ -107,6 +121,7 @@ namespace TeltaVo.Tests {
             var e = new[] { new PlaylistEntry("a", "http://a.test/"), new PlaylistEntry("b", "http://b.test/"), new PlaylistEntry("c", "http://c.test/"), new PlaylistEntry("d", "http://d.test/") };
             // enqueued as PlaylistManager does
             void run(ICommand command) { queue.enqueueCommand(command); Assert.Null(waitFor(command)); }
+            run(new ClearPlaylist()); // entries other tests resolved into it
 
             run(new AddPlaylistEntries(e));
             Assert.Equal(e, playlist.Entries);

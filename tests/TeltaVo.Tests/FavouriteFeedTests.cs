@@ -41,11 +41,13 @@ namespace TeltaVo.Tests {
             var initialized = (ManualResetEvent)typeof(MainController).GetField("waitTillInitialized", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             if (!initialized.WaitOne(0))
                 typeof(MainController).GetMethod("SetProgrameInitialized", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            ProgramFixture.Settle();
             MainSettings.getCurrent().Favourites = new FavouriteFolder() { Name = "Favourites" };
             main.commandQueue.CommandExecutionFinished += finished.Add;
         }
 
         public void Dispose() {
+            ProgramFixture.Settle(); // resolves still adding to the playlist
             run(new RemoveAllFeeds());
             run(new ClearPlaylist());
             main.commandQueue.CommandExecutionFinished -= finished.Add;

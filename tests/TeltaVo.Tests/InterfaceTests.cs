@@ -22,7 +22,7 @@ namespace TeltaVo.Tests {
         readonly BlockingCollection<ICommand> enqueued = new BlockingCollection<ICommand>();
 
         public InterfaceTests() { queue.CommandEnqueued += enqueued.Add; }
-        public void Dispose() { queue.CommandEnqueued -= enqueued.Add; }
+        public void Dispose() { queue.CommandEnqueued -= enqueued.Add; ProgramFixture.Settle(); }
 
         T nextEnqueued<T>() {
             ICommand c;

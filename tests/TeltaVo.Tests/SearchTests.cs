@@ -82,6 +82,7 @@ namespace TeltaVo.Tests {
         public SearchTests() { queue.CommandEnqueued += enqueued.Add; }
         public void Dispose() {
             queue.CommandEnqueued -= enqueued.Add;
+            ProgramFixture.Settle(); // the resolves the result actions started
             ProviderSites.Serve(url => null);
             foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f is SearchResultWindow || f is ListSearchWindow || f is QuickSearchDialog).ToList())
                 f.Close();
@@ -228,7 +229,8 @@ namespace TeltaVo.Tests {
             // free version: one result a provider
             var top = Assert.Single(rows["Youtube"].results);
             Assert.Equal("https://www.youtube.com/watch?v=vid1", top.URL);
-            pump(() => window.Controls[0].Text.Contains("Twitch</b><b style=\"color:red;\"> (Error occured"), "error row not shown");
+            // each finished provider redraws the page on the window's thread; the last redraw shows every row
+            pump(() => window.Controls[0].Text.Contains("Twitch</b><b style=\"color:red;\"> (Error occured") && window.Controls[0].Text.Contains("<b>Youtube</b> (1 results)"), "error and result rows not shown");
             Assert.Contains("<b>Youtube</b> (1 results) <b style=\"color:red\">Get a full license", window.Controls[0].Text);
 
             int row = field<List<SearchResultWindow.ViewedResults>>(window, "_results").FindIndex(r => r.results.Provider == "Youtube");

@@ -45,6 +45,7 @@ namespace TeltaVo.Tests {
             var initialized = (ManualResetEvent)typeof(MainController).GetField("waitTillInitialized", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             if (!initialized.WaitOne(0))
                 typeof(MainController).GetMethod("SetProgrameInitialized", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            ProgramFixture.Settle();
             before = tasks.GetAllTasks();
             main.commandQueue.CommandEnqueued += enqueued.Add;
             main.MessageCreated += messages.Enqueue;

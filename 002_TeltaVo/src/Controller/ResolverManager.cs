@@ -232,15 +232,16 @@ namespace TeltaVo.Controller {
         }
 
         /// <summary>
-        /// The task starts right away but is added and subscribed under the lock.
+        /// The task is started only once it is added and subscribed under the lock.
         /// temp_FinishedResolving takes the same lock, so it cannot run before the task has been
         /// registered.
         /// </summary>
         public void resolveURL(String url, String urlResolve = null, IFavourite fav = null, ResolverToken token = null) {
             lock (resolvingTasks) {
-                var rt = new ResolvingTask(url, urlResolve, token, fav);
+                var rt = new ResolvingTask(url, urlResolve, token, fav, false);
                 this.resolvingTasks.Add(rt);
                 rt.FinishedResolving += temp_FinishedResolving;
+                rt.UnderlyingTask.Start();
                 if (this.RunningResolvingTasks_Changed != null) {
                     this.RunningResolvingTasks_Changed(this.RunningResolvingTasks);
                 }
