@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
@@ -12,6 +15,7 @@ using TeltaVo.Controller.Commands;
 using TeltaVo.Controller.Commands.IO;
 using TeltaVo.Controller.Commands.Player;
 using TeltaVo.Controller.Commands.Resolving;
+using TeltaVo.Model;
 using TeltaVo.Plugins.UserInterfaces;
 using Xunit;
 
@@ -22,7 +26,7 @@ namespace TeltaVo.Tests {
         readonly BlockingCollection<ICommand> enqueued = new BlockingCollection<ICommand>();
 
         public InterfaceTests() { queue.CommandEnqueued += enqueued.Add; }
-        public void Dispose() { queue.CommandEnqueued -= enqueued.Add; ProgramFixture.Settle(); }
+        public void Dispose() { queue.CommandEnqueued -= enqueued.Add; }
 
         T nextEnqueued<T>() {
             ICommand c;
@@ -140,6 +144,83 @@ namespace TeltaVo.Tests {
 
             drop(DataFormats.Text, "http://127.0.0.1:1/c");
             Assert.Equal("http://127.0.0.1:1/c", nextEnqueued<ResolveURL>().URL);
+        }
+
+        [Fact]
+        public void TrayMenu_RightClickBuildsIt_ItemsRunTheirHandlers() {
+            var window = View.MainWindow.WindowInstance;
+            var settings = MainSettings.getCurrent();
+            var ws = settings.WindowSettings;
+            var (favourites, history, startDirectly) = (settings.Favourites, ws.History, ws.StartDirectly);
+            var fav = new Favourite { Name = "tray fav", Address = "http://127.0.0.1:1/fav" };
+            var folder = new FavouriteFolder { Name = "tray folder" };
+            settings.Favourites = new FavouriteFolder { Name = "Favourites", SubFolders = { folder }, Favourites = { fav } };
+            ws.History = new List<string> { "http://127.0.0.1:1/hist" };
+            ws.StartDirectly = false;
+            ToolStripItemCollection rightClick() {
+                typeof(View.MainWindow).GetMethod("notifyIcon_MouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(window, new object[] { null, new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0) });
+                return window.EnhancedNotifyIcon.ContextMenuStrip.Items;
+            }
+            void mouseDown(ToolStripItem item, MouseButtons button) { // its MouseDown handlers, as the shown menu raises them
+                var events = (System.ComponentModel.EventHandlerList)typeof(System.ComponentModel.Component).GetProperty("Events", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
+                ((MouseEventHandler)events[typeof(ToolStripItem).GetField("MouseDownEvent", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)])(item, new MouseEventArgs(button, 1, 0, 0, 0));
+            }
+            try {
+                var items = rightClick();
+                Assert.Equal(new[] { "tray folder", "tray fav", "", "History", "Feeds", "", "Hide main window", "Close" }, items.Cast<ToolStripItem>().Select(i => i.Text));
+                // tray favourites start playback even without StartDirectly; a middle click only loads them
+                mouseDown(items[1], MouseButtons.Left);
+                Assert.Same(fav, nextEnqueued<ResolveAndPlay>().favourite);
+                mouseDown(items[1], MouseButtons.Middle);
+                Assert.Same(fav, nextEnqueued<ResolveFavourite>().ifavourite);
+                ((ToolStripMenuItem)items[3]).DropDownItems[2].PerformClick();
+                Assert.Equal("http://127.0.0.1:1/hist", nextEnqueued<ResolveAndPlay>().URL);
+                Assert.Equal(new[] { "Edit feeds", "Refresh all feeds" }, ((ToolStripMenuItem)items[4]).DropDownItems.Cast<ToolStripItem>().Take(2).Select(i => i.Text));
+
+                items[6].PerformClick();
+                Assert.Equal(FormWindowState.Minimized, window.WindowState);
+                items = rightClick();
+                Assert.Equal("Open main window", items[6].Text);
+                items[6].PerformClick();
+                Assert.Equal(FormWindowState.Normal, window.WindowState);
+            } finally {
+                (settings.Favourites, ws.History, ws.StartDirectly) = (favourites, history, startDirectly);
+            }
+        }
+
+        [Fact]
+        public void NotificationOption_ClickedInPopupOrSentAsPopupoption_RunsItsCommand() {
+            var notifications = View.MainWindow.WindowInstance.Notficationhandler;
+            var popup = notifications.NotificationWindow;
+            Model.Message show(string title) {
+                var m = new Model.Message(title, "Want to go back?", Model.Message.MessageType.Info, null, 60, new List<MessageOption> {
+                    new MessageOption("go back", new Controller.Commands.GUI.InformUser("back " + title), "go back", MessageOption.OptionType.Recomended),
+                    new MessageOption("Don't show again", () => { }, "Don't show again") });
+                MainController.getInstance().informUser(m);
+                var end = DateTime.Now.AddSeconds(10);
+                while (!(popup.Visible && popup.HTMLText.Contains(title)) && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(20); }
+                Assert.Contains(title, popup.HTMLText);
+                return m;
+            }
+
+            show("clicked");
+            // the pointer on the option's link, clicked as the html panel gets it
+            var panel = popup.Controls.OfType<TheArtOfDev.HtmlRenderer.WinForms.HtmlPanel>().Single();
+            var link = Regex.Matches(popup.HTMLText, "<a id=\"(\\w+)\"[^>]*href=\"go back\"").Cast<Match>().Last().Groups[1].Value;
+            var r = panel.GetElementRectangle(link).Value;
+            var at = Point.Round(new PointF(r.X + 5 + panel.AutoScrollPosition.X, r.Y + r.Height / 2 + panel.AutoScrollPosition.Y));
+            Cursor.Position = panel.PointToScreen(at);
+            typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
+            Assert.Equal("back clicked", nextEnqueued<Controller.Commands.GUI.InformUser>().Title);
+
+            var m2 = show("answered");
+            var output = new List<string>();
+            using (var handler = new JSON_Handler()) {
+                handler.jsonOutput += (s, e) => output.Add(e);
+                handler.handle_JSON_input("{\"information\":{\"Popupoption\":{\"msgId\":" + m2.Id + ",\"optionName\":\"go back\"}}}");
+            }
+            Assert.Equal("back answered", nextEnqueued<Controller.Commands.GUI.InformUser>().Title);
+            Assert.Contains("{\"event\":{\"type\":\"message_closed\",\"content\":{\"id\":\"" + m2.Id + "\"}}}", output);
         }
     }
 }

@@ -1148,8 +1148,9 @@ namespace TeltaVo.View
                 }
                 if (this.taskbarIconContextMenu != null)
                 {
-                    this.taskbarIconContextMenu.Close();
+                    var menu = this.taskbarIconContextMenu;
                     this.taskbarIconContextMenu = null;
+                    menu.Close();
                 }
             };
 
