@@ -101,7 +101,7 @@ namespace TeltaVo.Tests {
                 new StartStreamConsumer(buffer, false, true).execute();
                 string consumer = buffer.Consumers.OfType<HTTP_StreamProvider>().Last().Address;
                 using (var wc = new WebClient())
-                    Assert.Equal(data, wc.DownloadData(consumer));
+                    Assert.Equal(data, wc.DownloadData(consumer.Replace("localhost", "127.0.0.1"))); // as another device on this machine
             } finally { entry.streamJob.stopDownloading(); }
 
             string url = freeAddress() + "file/";

@@ -67,7 +67,10 @@ namespace TeltaVo.Plugins.StreamProvider
             {
                 listener = new HttpListener();
                 if (Address == null)
+                {
                     Address = "http://localhost:" + LansaRio.Net.Tools.getNextAvailableTCPPort(startPort) + "/";
+                    listener.Prefixes.Add(Address.Replace("localhost", "127.0.0.1"));
+                }
                 listener.Prefixes.Add(Address.EndsWith("/") ? Address : Address + "/");
                 listener.Start();
                 IsProviding = true;

@@ -169,6 +169,23 @@ namespace TeltaVo.View.Components
             createContextMenu(getSelectedEntries()).Show(Cursor.Position);
         }
 
+        /// <summary>
+        /// Serves the entry's stream to other devices over local HTTP and tells the address.
+        /// </summary>
+        private void provideViaHttp(PlaylistEntry entry, bool asFile)
+        {
+            var main = MainController.getInstance();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                entry.createStreamJob();
+                if (entry.streamJob == null)
+                    return;
+                var buffer = entry.streamJob.MainStreamBuffer;
+                main.commandQueue.executeBlocking(asFile ? (Controller.Commands.ICommand)new Controller.Commands.Provider.StartProvideViaHttpFile(buffer, null) : new Controller.Commands.Provider.StartStreamConsumer(buffer, false, true));
+                main.informUser(new Model.Message("Providing via HTTP", buffer.Consumers.Last().waitTillReadyToConnect(), Model.Message.MessageType.Info));
+            });
+        }
+
         private ContextMenuStrip createContextMenu(List<PlaylistEntry> entries)
         {
             var main = MainController.getInstance();
@@ -201,6 +218,11 @@ namespace TeltaVo.View.Components
                 var clip = Tools.getClipMenutItemStrip(entry, null, MainController.licenseManagment.HasFullLicense);
                 if (clip != null)
                     cms.Items.Add(clip);
+            }
+            if (single)
+            {
+                cms.Items.Add(new ToolStripMenuItemEx("Provide via HTTP", null, (s, e) => provideViaHttp(entry, false)));
+                cms.Items.Add(new ToolStripMenuItemEx("Provide as file via HTTP", null, (s, e) => provideViaHttp(entry, true)));
             }
             var connections = single ? main.connectionManager.create_PlaylistManager_MenuItem(entry) : main.connectionManager.create_PlaylistManager_MenuItem(entries);
             if (connections != null)
