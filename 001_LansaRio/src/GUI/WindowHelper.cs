@@ -58,6 +58,16 @@ namespace LansaRio.GUI {
             return Rectangle.FromLTRB(r.Left, r.Top, r.Right, r.Bottom);
         }
 
+        /// <summary>
+        /// Main window of a process; on Linux, where Mono reports none, its first X window.
+        /// </summary>
+        public static IntPtr getMainWindowHandle(System.Diagnostics.Process p) {
+            if (!Common.RunningOnLinux) return p.MainWindowHandle;
+            var ids = NativeMethods.xdo("search --pid " + p.Id);
+            long id;
+            return ids.Count > 0 && long.TryParse(ids[0], out id) ? new IntPtr(id) : IntPtr.Zero;
+        }
+
         public static void setWindowTitle(IntPtr hWnd, string title) {
             if (!Common.RunningOnLinux) NativeMethods.SetWindowText(hWnd, title);
             else if (hWnd != IntPtr.Zero) NativeMethods.xdo("set_window --name \"" + title.Replace("\"", "\\\"") + "\" " + hWnd);

@@ -395,7 +395,7 @@ namespace TeltaVo.Plugins
 
             var proc = System.Diagnostics.Process.GetProcessById(playerProcessID);
             // Mainwindow-Handle
-            var handle = proc.MainWindowHandle;
+            var handle = WindowHelper.getMainWindowHandle(proc);
             //---------------------------------------------
             // aktuellen-FensterStatus speichern
             //---------------------------------------------
@@ -424,7 +424,7 @@ namespace TeltaVo.Plugins
 
             var proc = System.Diagnostics.Process.GetProcessById(playerProcessID);
             // Mainwindow-Handle
-            var handle = proc.MainWindowHandle;
+            var handle = WindowHelper.getMainWindowHandle(proc);
             //---------------------------------------------
             // vorigen-FensterStatus wiederherstellen
             //---------------------------------------------

@@ -930,7 +930,7 @@ namespace TeltaVo.Plugins.Remote
                 }
                 IsMuted = mute;
             }
-            var h = Process.GetProcessById(playerProcessID).MainWindowHandle;
+            var h = WindowHelper.getMainWindowHandle(Process.GetProcessById(playerProcessID));
             var w = WindowHelper.ShowWindowCommands.Hide;
             var cs = Tools.getWindowState(h);
             if (cs != WindowHelper.ShowWindowCommands.Hide)
@@ -952,7 +952,7 @@ namespace TeltaVo.Plugins.Remote
                 IsMuted = !unmute;
             }
             
-            var h = Process.GetProcessById(playerProcessID).MainWindowHandle;
+            var h = WindowHelper.getMainWindowHandle(Process.GetProcessById(playerProcessID));
             if (oldWindowState == WindowHelper.ShowWindowCommands.Hide || oldWindowState == WindowHelper.ShowWindowCommands.HideOverlapped)
             {
                 oldWindowState = WindowHelper.ShowWindowCommands.Show;
