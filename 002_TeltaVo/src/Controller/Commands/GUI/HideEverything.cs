@@ -75,10 +75,10 @@ namespace TeltaVo.Controller.Commands.GUI
                MainWindow.WindowInstance.BeginInvoke(new Action(() =>
                 {
                     oldMainWindowState = MainWindow.WindowInstance.WindowState;
-                    MainWindow.WindowInstance.WindowState = FormWindowState.Minimized;
-                    
+                    // ShowInTaskbar rebuilds the window, which Mono does in its normal state, so it is changed first
                     if (MainWindow.WindowInstance.ShowInTaskbar)
                         MainWindow.WindowInstance.ShowInTaskbar = false;
+                    MainWindow.WindowInstance.WindowState = FormWindowState.Minimized;
 
                     MainWindow.WindowInstance.EnhancedNotifyIcon.Visible = false;
 
