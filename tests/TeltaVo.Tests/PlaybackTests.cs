@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using TeltaVo.Controller;
 using TeltaVo.Controller.Commands;
 using TeltaVo.Controller.Commands.Player;
@@ -67,6 +68,38 @@ namespace TeltaVo.Tests {
                 for (int i = 0; i < 100 && e.CurPosition < 2; i++) Thread.Sleep(200);
                 Assert.True(e.CurPosition >= 2, "player did not play");
                 Assert.Throws<MissingFullLicenseException>(() => new PlayInNewPlayer(e, (PlayerPlugin)null).execute());
+            });
+        }
+
+        [Fact]
+        public void PlayerControls_AsJsonInterfaceQueuesThem_PauseJumpVolumeMuteHideShowClose() {
+            withMpv(file => new PlaylistEntry("p9d", file, new StreamInformation(file, "p9d", null, new List<QualityEntry> { new QualityEntry(file, protocol: "local", extension: "mp4") }) { TotalLength = 30 }), (e, paths) => { // the length as a resolver reports it
+                var pm = MainController.getInstance().playerManager;
+                void json(string type, string p) => Assert.Null(MainController.getInstance().commandQueue.executeBlocking(CommandFactory_JSON.getCommandFromJSON(JObject.Parse("{\"type\":\"" + type + "\",\"parameter\":" + p + "}"))));
+                void wait(Func<bool> done, string what) { for (int i = 0; i < 50 && !done(); i++) Thread.Sleep(200); Assert.True(done(), what); }
+                new PlayStream(e).execute();
+                Assert.True(paths.TryTake(out _, 20000), "player got no stream");
+                var r = pm.getPlayers(e).Single().RemoteControl;
+                Func<PlayerManager.Playerstatus> state = () => pm.getPlayerStati(e).Single();
+                wait(() => e.CurPosition >= 1 && state() == PlayerManager.Playerstatus.Playing, "player did not play");
+                json("PlayPausePlayer", "{}");
+                wait(() => state() == PlayerManager.Playerstatus.Paused, "not paused");
+                json("JumpToPosition", "{\"playerId\":" + pm.getIndexToPlayer().Keys.Single() + ",\"position\":15}");
+                wait(() => e.CurPosition >= 15, "no jump"); // paused, so only the jump moves it
+                json("PlayPausePlayer", "{\"switch\":false,\"play\":true}");
+                wait(() => state() == PlayerManager.Playerstatus.Playing, "not resumed");
+                json("ChangePlayerVolume", "{\"volume\":40}");
+                wait(() => r.Volume == 40, "volume not changed");
+                json("ToggleMutePlayer", "{}");
+                wait(() => r.IsMuted && r.Volume == 0, "not muted");
+                json("ToggleMutePlayer", "{}");
+                wait(() => !r.IsMuted && r.Volume == 40, "not unmuted");
+                json("HidePlayer", "{}");
+                wait(() => r.IsMuted && r.Volume == 0 && state() == PlayerManager.Playerstatus.Paused, "hide did not pause and mute");
+                json("ShowPlayer", "{}");
+                wait(() => !r.IsMuted && r.Volume == 40 && state() == PlayerManager.Playerstatus.Playing, "show did not resume and unmute");
+                json("ClosePlayer", "{}");
+                wait(() => pm.getPlayers().Count == 0, "player not closed");
             });
         }
 
