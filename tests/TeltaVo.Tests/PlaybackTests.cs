@@ -73,7 +73,7 @@ namespace TeltaVo.Tests {
 
         [Fact]
         public void PlayerControls_AsJsonInterfaceQueuesThem_PauseJumpVolumeMuteHideShowClose() {
-            withMpv(file => new PlaylistEntry("p9d", file, new StreamInformation(file, "p9d", null, new List<QualityEntry> { new QualityEntry(file, protocol: "local", extension: "mp4") }) { TotalLength = 30 }), (e, paths) => { // the length as a resolver reports it
+            withMpv(file => new PlaylistEntry("p9d", file, new StreamInformation(file, "p9d", null, new List<QualityEntry> { new QualityEntry(file, protocol: "local", extension: "mp4") })), (e, paths) => {
                 var pm = MainController.getInstance().playerManager;
                 void json(string type, string p) => Assert.Null(MainController.getInstance().commandQueue.executeBlocking(CommandFactory_JSON.getCommandFromJSON(JObject.Parse("{\"type\":\"" + type + "\",\"parameter\":" + p + "}"))));
                 void wait(Func<bool> done, string what) { for (int i = 0; i < 50 && !done(); i++) Thread.Sleep(200); Assert.True(done(), what); }

@@ -130,6 +130,9 @@ namespace TeltaVo.Plugins.StreamProvider
             response.ContentType = "application/octet-stream";
             if (ServeAsFile)
                 response.AddHeader("Content-Disposition", "attachment");
+            // A whole file of known size is served with its length, so players see a fixed length.
+            if (StartSegmentInfo.Index <= 0 && streamBuffer.HeaderInfo == null && streamBuffer.CompleteByteCount > 0)
+                response.ContentLength64 = streamBuffer.CompleteByteCount;
             if (context.Request.HttpMethod == "HEAD")
                 return;
 
