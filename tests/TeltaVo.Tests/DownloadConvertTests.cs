@@ -94,7 +94,7 @@ namespace TeltaVo.Tests {
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void Conversion_Cancelled_StopsAndRemovesFile(bool viaCommand) {
+        public void Conversion_Cancelled_StopsAndRemovesFile(bool viaEntryMenu) {
             string fifo = Path.Combine(dir, "never.fifo");
             run("mkfifo", "\"" + fifo + "\""); // ffmpeg waits on it for ever
             var manager = MainController.getInstance().converterManager;
@@ -109,8 +109,10 @@ namespace TeltaVo.Tests {
             try {
                 com.execute();
                 Assert.True(SpinWait.SpinUntil(() => com.Converter.Started, 5000));
-                if (viaCommand)
-                    MainController.getInstance().commandQueue.enqueueCommand(new CancelConversion(e));
+                if (viaEntryMenu) // the playlist grid's menu of the entry, as a right click opens it
+                    using (var grid = new TeltaVo.View.Components.PlaylistManager())
+                        ((System.Windows.Forms.ContextMenuStrip)typeof(TeltaVo.View.Components.PlaylistManager).GetMethod("createContextMenu", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                            .Invoke(grid, new object[] { new List<PlaylistEntry> { e } })).Items.Cast<System.Windows.Forms.ToolStripItem>().Single(i => i.Text == "Cancel conversion").PerformClick();
                 else
                     com.Cancel();
                 Assert.True(removed.Task.Wait(10000));

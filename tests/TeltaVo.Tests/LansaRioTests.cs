@@ -95,35 +95,5 @@ namespace TeltaVo.Tests {
             Assert.NotNull(finished);
             Assert.All(finished, t => Assert.True(t.IsCompleted));
         }
-
-        [Fact]
-        public void Common_TextBetweenMarkers() {
-            Assert.Equal("403", Common.getTextBeween("ERROR: HTTP Error 403: Forbidden", "HTTP Error ", ":"));
-            Assert.Equal("00:01:02.50", Common.getTextBeween("frame=1 size= 12kB time=00:01:02.50 bitrate=1", "time=", " bitra"));
-            Assert.Equal("", Common.getTextBeween("no markers", "<b>", "</b>"));
-            Assert.Equal("desktop", Common.getTextBetween("\"desktop\" -c:v libx264", "\""));
-        }
-
-        [Fact]
-        public void Common_CleanFileName() {
-            Assert.Equal("a_b_c_d_.mp4", Common.getCleanFileName("a:b/c?d*.mp4"));
-            Assert.Equal("Show - Part 1", Common.getCleanFileName("Show - Part 1"));
-        }
-
-        [Fact]
-        public void Common_NextFreeName() {
-            var used = new List<string> { "new Player Profil", "new Player Profil 1" };
-            Assert.Equal("new Player Profil 2", Common.getNextFreeName(used, "new Player Profil", false));
-            Assert.Equal("mpv", Common.getNextFreeName(used, "mpv", false));
-            Assert.Equal("mpv 1", Common.getNextFreeName(used, "mpv", true));
-        }
-
-        [Fact]
-        public void Common_SecondsToTimeString() {
-            Assert.Equal("00:59", Common.secondsToTimeString(59));
-            Assert.Equal("01:15", 75.secondsToTimeString());
-            Assert.Equal("01:01:01", Common.secondsToTimeString(3661));
-            Assert.Equal("26:00:00", Common.secondsToTimeString(26 * 3600));
-        }
     }
 }

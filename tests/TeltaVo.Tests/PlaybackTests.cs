@@ -68,6 +68,18 @@ namespace TeltaVo.Tests {
                 for (int i = 0; i < 100 && e.CurPosition < 2; i++) Thread.Sleep(200);
                 Assert.True(e.CurPosition >= 2, "player did not play");
                 Assert.Throws<MissingFullLicenseException>(() => new PlayInNewPlayer(e, (PlayerPlugin)null).execute());
+                var messages = new BlockingCollection<TeltaVo.Model.Message>();
+                MainController.getInstance().MessageCreated += messages.Add;
+                try {
+                    MainController.getInstance().commandQueue.enqueueCommand(CommandFactory_JSON.getCommandFromJSON(JObject.Parse("{\"type\":\"ResolveAndPlay\",\"parameter\":{\"newPlayer\":true,\"URL\":" + new JValue(e.URL).ToString(Newtonsoft.Json.Formatting.None) + "}}")));
+                    TeltaVo.Model.Message m = null;
+                    while (messages.TryTake(out m, 20000) && m.Title != "Missing full license") { }
+                    Assert.Equal("A full license is required to start more than one player", m?.Content);
+                    Assert.Single(MainController.getInstance().playerManager.getPlayers());
+                } finally {
+                    MainController.getInstance().MessageCreated -= messages.Add;
+                    new RemovePlaylistEntries(MainController.getInstance().playlistController.CurrentPlaylist.Entries.Where(x => x != e).ToList()).execute();
+                }
             });
         }
 

@@ -113,10 +113,13 @@ namespace TeltaVo.Tests {
 
         [Fact]
         public void YoutubeDL_FormatsBecomeQualities_PlaylistGivesEntries() {
-            answer(video("a", Formats) + video("b", Formats), "WARNING: [generic] Falling back on generic information extractor\n");
+            // c: a direct media link, whose codecs yt-dlp leaves unknown (vcodec null, no acodec)
+            answer(video("a", Formats) + video("b", Formats) + video("c", "{\"format\":\"mp4 - unknown\",\"format_id\":\"mp4\",\"ext\":\"mp4\",\"protocol\":\"http\",\"url\":\"http://v.test/c\",\"vcodec\":null}"),
+                "WARNING: [generic] Falling back on generic information extractor\n");
             var pl = resolve("http://site.test/list", Youtube_DL.PluginName);
 
-            Assert.Equal(new[] { "http://site.test/list#a", "http://site.test/list#b" }, pl.Entries.Select(e => e.URL));
+            Assert.Equal(new[] { "http://site.test/list#a", "http://site.test/list#b", "http://site.test/list#c" }, pl.Entries.Select(e => e.URL));
+            Assert.False(pl.Entries[2].StreamInformation.AvailableQualities.Single().VideoOnly);
             var q = pl.Entries[0].StreamInformation.AvailableQualities;
             Assert.Equal(new[] { 0, 360, 480, 720, 720 }, q.Select(x => x.Height));
             Assert.Equal(720, q.Single(x => x.SeperatedVideoAndAudio).Height);

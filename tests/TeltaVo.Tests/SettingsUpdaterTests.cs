@@ -47,20 +47,20 @@ namespace TeltaVo.Tests {
         [Fact]
         public void ChangeSettings_FromPipeJson_ChangesWindowAndPluginSettings() {
             var mpv = (MPVSettings)settings.getPluginSettingsFor(typeof(MPV));
-            var old = (settings.WindowSettings.StartDirectly, mpv.CloseOnFinish);
+            var old = (settings.WindowSettings.StartDirectly, mpv.CloseOnFinish, settings.WindowSettings.MaxEntryCountHistory);
             var queue = MainController.getInstance().commandQueue;
             var finished = new BlockingCollection<Tuple<ICommand, Exception>>();
             queue.CommandExecutionFinished += finished.Add;
             try {
                 using (var handler = new JSON_Handler())
                     handler.handle_JSON_input("{\"command\":{\"type\":\"ChangeSettings\",\"parameter\":{\"settings\":{\"WindowSettings.StartDirectly\":" + (!old.Item1).ToString().ToLower()
-                        + ",\"PluginSettings.MPV Player.CloseOnFinish\":" + (!old.Item2).ToString().ToLower() + "}}}}");
+                        + ",\"PluginSettings.MPV Player.CloseOnFinish\":" + (!old.Item2).ToString().ToLower() + ",\"WindowSettings.MaxEntryCountHistory\":" + (old.Item3 + 1) + "}}}}");
                 Assert.True(finished.TryTake(out var done, 5000));
                 Assert.Null(done.Item2);
-                Assert.Equal((!old.Item1, !old.Item2), (settings.WindowSettings.StartDirectly, mpv.CloseOnFinish));
+                Assert.Equal((!old.Item1, !old.Item2, old.Item3 + 1), (settings.WindowSettings.StartDirectly, mpv.CloseOnFinish, settings.WindowSettings.MaxEntryCountHistory));
             } finally {
                 queue.CommandExecutionFinished -= finished.Add;
-                (settings.WindowSettings.StartDirectly, mpv.CloseOnFinish) = old;
+                (settings.WindowSettings.StartDirectly, mpv.CloseOnFinish, settings.WindowSettings.MaxEntryCountHistory) = old;
             }
         }
 

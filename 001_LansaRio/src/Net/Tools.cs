@@ -173,7 +173,10 @@ namespace LansaRio.Net
         {
             try
             {
-                Process.Start(link);
+                if (Common.RunningOnLinux)
+                    Process.Start(new ProcessStartInfo("xdg-open", "\"" + link.Replace("\"", "\\\"") + "\"") { UseShellExecute = false });
+                else
+                    Process.Start(link);
             }
             catch (System.ComponentModel.Win32Exception) { } //this catch is needed because when executing an .exe file from mono for Windows, then the Windows-cmd prompts an error that the Win32 is missing - and this doesn't harm the visit to a webpage at all. However, if a .csproj is executed via mono directly under Windows, then only this exception is thrown.
         }

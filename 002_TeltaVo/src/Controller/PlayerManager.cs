@@ -584,13 +584,13 @@ namespace TeltaVo.Controller
                     audioConsumer = entry.streamJob.AudioStreamBuffer.Consumers.Last();
                 }
 
+                // Without a full license only one player may be registered, but reusing an
+                // already running player is still allowed.
+                if (this.players.Count() > 0 && (runningPlayer == null || !this.players.ContainsKey(runningPlayer)) && !MainController.licenseManagment.HasFullLicense) {
+                    throw new MissingFullLicenseException("A full license is required to start more than one player");
+                }
                 if (runningPlayer == null) {
                     PluginSettings settings = null;
-                    // Without a full license only one player may be registered, but reusing an
-                    // already running player is still allowed.
-                    if (this.players.Count() > 0 && !MainController.licenseManagment.HasFullLicense) {
-                        throw new MissingFullLicenseException("A full license is required to start more than one player");
-                    }
                     if (this.SelectedPlayerProfile != null) {
                         settings = this.SelectedPlayerProfile.Settings;
                     }

@@ -178,6 +178,11 @@ namespace TeltaVo.Controller
                         MainController.getInstance().informUser(new Message("Can't load stream", "The entry can't be loaded, because following error occured: " + ex.Message, Message.MessageType.Error));
                         break;
                     }
+                    if (ex is Exceptions.MissingFullLicenseException)
+                    {
+                        MainController.getInstance().informUser(new Message("Missing full license", ex.Message, Message.MessageType.Error));
+                        break;
+                    }
                     if(ex is CommandExecutionTimeout)
                     {
                         MainController.getInstance().informUser(new Message("Player timeout", "The player timed out and could not be started", Message.MessageType.Error));

@@ -338,15 +338,18 @@ namespace TeltaVo.Controller {
                     if (this.FinishedResolving_List != null) {
                         AggregateException exceptions = null;
                         var enti = new List<Exception>();
+                        var failedURLs = new List<string>();
                         foreach (var le in listedTasks) {
                             if (le.OccuredException != null) {
                                 enti.Add(le.OccuredException);
+                                failedURLs.Add(le.URL);
                             }
                         }
                         if (enti.Count > 0) {
                             // Null when nothing failed, so listeners can test for null instead of
-                            // checking an empty aggregate.
+                            // checking an empty aggregate. The token then names the links that failed.
                             exceptions = new AggregateException(enti);
+                            token.FriendlyName = string.Join(", ", failedURLs);
                         }
                         this.FinishedResolving_List(token, list, fav, exceptions);
                         if (this.RunningResolvingTasks_Changed != null) {

@@ -598,9 +598,10 @@ namespace TeltaVo.Model
             {
                 if (pi.Name == parts.Last())
                 {
+                    // A plain value of another type (a JSON number is Int64) is converted to the property's type.
+                    if (value is IConvertible && !pi.PropertyType.IsInstanceOfType(value))
+                        value = JToken.FromObject(value).ToObject(pi.PropertyType);
                     bool valueChanged = !object.Equals(pi.GetValue(settingsObject), value);
-                    // SetValue throws if value's type does not match the property; no conversion
-                    // is done.
                     pi.SetValue(settingsObject, value);
                     if (SettingChanged != null)
                     {

@@ -134,12 +134,10 @@ namespace TeltaVo.Model
                 throw new QualityNotAvailableException("", false);
             else
             {
-                // Listeners are raised before SelectedQuality changes, so during the event the
-                // property still holds the old value.
+                SelectedQuality = quality;
+
                 if (QualityEntryChanged != null)
                     QualityEntryChanged(quality);
-
-                SelectedQuality = quality;
 
             }
         }

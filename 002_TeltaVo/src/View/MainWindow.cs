@@ -1224,6 +1224,8 @@ namespace TeltaVo.View
 				}
 				else
 				{
+					// ShowInTaskbar rebuilds the window, which Mono does in its normal state, so it is changed first
+					if (MainSettings.getCurrent().WindowSettings.MinimizeToTray) ShowInTaskbar = false;
 					WindowState = FormWindowState.Minimized;
 				}
 			});
@@ -1262,6 +1264,7 @@ namespace TeltaVo.View
                     }
                     else
                     {
+                        if (MainSettings.getCurrent().WindowSettings.MinimizeToTray) this.ShowInTaskbar = false;
                         this.WindowState = FormWindowState.Minimized;
                     }
                 }

@@ -130,9 +130,23 @@ namespace TeltaVo.Plugins.StreamProvider
             response.ContentType = "application/octet-stream";
             if (ServeAsFile)
                 response.AddHeader("Content-Disposition", "attachment");
-            // A whole file of known size is served with its length, so players see a fixed length.
+            // A whole file of known size is served with its length, so players see a fixed length,
+            // and a range of it from the segment that holds the range's first byte.
+            long from = 0, index = StartSegmentInfo.Index;
             if (StartSegmentInfo.Index <= 0 && streamBuffer.HeaderInfo == null && streamBuffer.CompleteByteCount > 0)
-                response.ContentLength64 = streamBuffer.CompleteByteCount;
+            {
+                string range = context.Request.Headers["Range"];
+                if (range != null && range.StartsWith("bytes=") && long.TryParse(range.Substring(6).Split('-')[0], out from) && from < streamBuffer.CompleteByteCount)
+                {
+                    response.StatusCode = 206;
+                    response.AddHeader("Content-Range", "bytes " + from + "-" + (streamBuffer.CompleteByteCount - 1) + "/" + streamBuffer.CompleteByteCount);
+                    index = from / streamBuffer.SegmentSize;
+                }
+                else
+                    from = 0;
+                response.AddHeader("Accept-Ranges", "bytes");
+                response.ContentLength64 = streamBuffer.CompleteByteCount - from;
+            }
             if (context.Request.HttpMethod == "HEAD")
                 return;
 
@@ -141,9 +155,11 @@ namespace TeltaVo.Plugins.StreamProvider
             if (head != null)
                 output.Write(head, 0, head.Length);
 
-            sendSegments(streamBuffer, StartSegmentInfo.Index, () => disposed, seg =>
+            int skip = (int)(from % Math.Max(1, streamBuffer.SegmentSize));
+            sendSegments(streamBuffer, index, () => disposed, seg =>
             {
-                output.Write(seg.Data, 0, seg.Data.Length);
+                output.Write(seg.Data, skip, seg.Data.Length - skip);
+                skip = 0;
                 output.Flush();
                 if (!firstSegmentSent)
                 {

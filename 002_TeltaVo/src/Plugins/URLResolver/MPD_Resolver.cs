@@ -83,7 +83,7 @@ namespace TeltaVo.Plugins.URLResolver
 				{
 					qualityEntries.AddRange(combinedEntries);
 				}
-				StreamInformation streamInformation = new StreamInformation(url, title, PLUGINNAME, qualityEntries, null)
+				StreamInformation streamInformation = new StreamInformation(url, title, PLUGINNAME, qualityEntries, combinedEntries.FirstOrDefault())
 				{
 					TotalLength = ((mpdFile.MPDType == MPDFile.FileType.staticType) ? (mpdFile.Duration.HasValue ? ((int)mpdFile.Duration.Value.TotalSeconds) : (-1)) : 0)
 				};

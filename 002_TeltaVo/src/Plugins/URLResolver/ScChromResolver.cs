@@ -585,7 +585,7 @@ namespace TeltaVo.Plugins.URLResolver
                 return _availableScripts;
             }
             List<ScChromResolver_Script> scripts = new List<ScChromResolver_Script>();
-            List<String> available_scripts_files = Directory.GetFiles(scriptDir, "*.sccf").ToList();
+            List<String> available_scripts_files = Directory.Exists(scriptDir) ? Directory.GetFiles(scriptDir, "*.sccf").ToList() : new List<string>();
             available_scripts_files.Sort();
 
             if (!MainController.licenseManagment.HasFullLicense)

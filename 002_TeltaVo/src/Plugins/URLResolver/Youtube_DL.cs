@@ -685,8 +685,8 @@ namespace TeltaVo.Plugins.URLResolver
 
             bool videoOnly = false;
             bool audioOnly = false;
-            bool audioCodecSet = format["acodec"] != null && !((string)format["acodec"].ToString()).ToLower().Contains("none");
-            bool videoCodecSet = format["vcodec"] != null && !((string)format["vcodec"].ToString()).ToLower().Contains("none");
+            bool audioCodecSet = format["acodec"] != null && format["acodec"].Type != JTokenType.Null && !((string)format["acodec"].ToString()).ToLower().Contains("none");
+            bool videoCodecSet = format["vcodec"] != null && format["vcodec"].Type != JTokenType.Null && !((string)format["vcodec"].ToString()).ToLower().Contains("none");
             // The "dash audio/video" text in format decides first; otherwise codecs decide, and a
             // format with a non-zero abr is never video-only.
             if (format["format"].ToString().ToLower().Contains("dash audio") || (audioCodecSet && !videoCodecSet))

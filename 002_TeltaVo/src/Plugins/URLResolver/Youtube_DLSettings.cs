@@ -100,9 +100,16 @@ namespace TeltaVo.Plugins.URLResolver
             // check if executable exists
             if (!File.Exists(ExecutablePath)) return false;
 
-            if (LansaRio.Common.RunningOnLinux && LansaRio.Common.executeBlocking(ExecutablePath, "--version", 5000).Item1 > 0)
+            try
             {
-                return false;
+                if (LansaRio.Common.RunningOnLinux && LansaRio.Common.executeBlocking(ExecutablePath, "--version", 5000).Item1 > 0)
+                {
+                    return false;
+                }
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                return false; // a file that can't be run
             }
 
             return true;

@@ -63,9 +63,10 @@ namespace TeltaVo.Plugins.URLResolver
 
             Logger.Verbose("Enhanced. Resolving with YoutubeExtractor");
 
-            // The fallback result is passed on without a null check; resolveWithBackup then reads
-            // its entries.
+            // A link the fallback can't take is not this resolver's either.
             pl = ((URLResolverPlugin)PluginFactory.getInstance().getPluginInstance(typeof(YoutubeExtractor))).resolveURL(url);
+            if (pl == null)
+                return null;
             resolveWithBackup(pl);
 
             return pl;

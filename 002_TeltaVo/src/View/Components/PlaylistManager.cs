@@ -223,6 +223,10 @@ namespace TeltaVo.View.Components
             {
                 cms.Items.Add(new ToolStripMenuItemEx("Provide via HTTP", null, (s, e) => provideViaHttp(entry, false)));
                 cms.Items.Add(new ToolStripMenuItemEx("Provide as file via HTTP", null, (s, e) => provideViaHttp(entry, true)));
+                if (main.converterManager.getConverterToEntry().ContainsValue(entry))
+                    cms.Items.Add(new ToolStripMenuItemEx("Cancel conversion", null, (s, e) => main.commandQueue.enqueueCommand(new Controller.Commands.Convert.CancelConversion(entry))));
+                if (entry.IsDownloading)
+                    cms.Items.Add(new ToolStripMenuItemEx("Stop downloading", null, (s, e) => main.commandQueue.enqueueCommand(new StopDownloading(entry))));
             }
             var connections = single ? main.connectionManager.create_PlaylistManager_MenuItem(entry) : main.connectionManager.create_PlaylistManager_MenuItem(entries);
             if (connections != null)

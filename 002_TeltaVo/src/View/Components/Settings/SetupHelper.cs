@@ -361,13 +361,13 @@ namespace TeltaVo.View.Components.Settings
         {
             try
             {
-                // Throws if AfterDownload is null, which the catch turns into a message box;
-                // finished() still runs afterwards.
+                // Throws if AfterDownload is null, which the catch turns into a message box on the
+                // UI thread; finished() still runs afterwards.
                 AfterDownload(e, FilePath);
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message);
+                errorOccured(ex);
             }
             try
             {
@@ -499,6 +499,7 @@ namespace TeltaVo.View.Components.Settings
                 pb_DownloadProgress.Value = 0;
                 pb_DownloadProgress.Visible = false;
                 b_setup.Enabled = true;
+                b_setPath.Text = "set path";
             }
             else
             {
