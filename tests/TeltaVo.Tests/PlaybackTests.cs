@@ -21,6 +21,7 @@ using TeltaVo.Model;
 using TeltaVo.Plugins;
 using TeltaVo.Plugins.Player;
 using TeltaVo.Plugins.StreamProvider;
+using TeltaVo.View.Common;
 using TeltaVo.View.Components;
 using Xunit;
 
@@ -188,8 +189,16 @@ namespace TeltaVo.Tests {
                 Assert.Same(pp, pm.SelectedPlayerProfile);
                 Assert.Equal("P9c profile", MainSettings.getCurrent().WindowSettings.LastSelectedPlayer);
                 Assert.False(canAdd()); // the free version keeps one profile
-                var edited = pp.getCopy(null); // "edit selected"
-                ((MPVSettings)edited.Settings).Loudness = 70;
+                PlayerProfile edited;
+                using (var dial = new PlayerProfileDialog(pp.getCopy(null), null)) { // "edit selected" -> player box: VLC -> OK
+                    var cb = (ComboBox)typeof(PlayerProfileDialog).GetField("cb_player", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dial);
+                    Assert.IsType<MPV>(cb.SelectedItem);
+                    cb.SelectedItem = PluginFactory.getInstance().getPluginInstance(VLC.PlayerName);
+                    foreach (var handler in new[] { "cb_player_SelectionChangeCommitted", "b_ok_Click" })
+                        typeof(PlayerProfileDialog).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dial, new object[] { null, EventArgs.Empty });
+                    edited = dial.Result;
+                }
+                Assert.IsType<VLCSettings>(edited.Settings);
                 run(new EditPlayerProfile(pp, edited)); run(new SaveSettings(null));
                 Assert.Same(edited, Assert.Single(profiles));
                 Assert.Same(edited, pm.SelectedPlayerProfile);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using LansaRio.Serialization;
 using TeltaVo.Controller;
 using TeltaVo.Model;
 using TeltaVo.View.Components;
@@ -28,10 +29,28 @@ namespace TeltaVo.View.Common
             this.usedNames = usedNames ?? new List<string>();
             initialName = profile.Name;
             tb_name.Text = profile.Name;
-            settingsGUI = profile.Settings.getOptionsGUI() ?? new SettingsGUI_Generic();
+            foreach (PlayerPlugin player in PluginFactory.getInstance().PlayerPlugins)
+            {
+                cb_player.Items.Add(player);
+                if (player.Settings.GetType() == profile.Settings.GetType())
+                    cb_player.SelectedItem = player;
+            }
+            showSettings(profile.Settings);
+        }
+
+        private void showSettings(PluginSettings settings)
+        {
+            settingsGUI?.Dispose();
+            settingsGUI = settings.getOptionsGUI() ?? new SettingsGUI_Generic();
             settingsGUI.Dock = DockStyle.Fill;
-            settingsGUI.Settings = profile.Settings;
+            settingsGUI.Settings = settings;
             p_settings.Controls.Add(settingsGUI);
+        }
+
+        private void cb_player_SelectionChangeCommitted(object sender, EventArgs e)
+        {
+            PlayerPlugin player = (PlayerPlugin)cb_player.SelectedItem;
+            showSettings(JSON_Helper.getJSONCopy<PluginSettings>(player.Settings, MainSettings.createDefaultSettings(player.Name)));
         }
 
         private void b_ok_Click(object sender, EventArgs e)

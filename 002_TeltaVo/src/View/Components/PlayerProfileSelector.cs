@@ -187,7 +187,7 @@ namespace TeltaVo.View.Components
 				};
 				if (dial.ShowDialog() == DialogResult.OK)
 				{
-					EditPlayerProfile ppChange = new EditPlayerProfile(defaultPPCopy, null);
+					EditPlayerProfile ppChange = new EditPlayerProfile(dial.Result, null);
 					MainController.getInstance().commandQueue.enqueueCommand(ppChange);
 					MainController.getInstance().commandQueue.enqueueCommand(new SaveSettings(null));
 				}
