@@ -96,14 +96,19 @@ namespace TeltaVo.Tests {
             var added = new System.Collections.Concurrent.ConcurrentQueue<string>();
             Action<List<PlaylistEntry>> onAdded = l => l.ForEach(e => added.Enqueue(e.URL));
             pc.EntriesAdded += onAdded;
+            string missing = Path.Combine(dir, "missing.mp4"), failed = null;
+            ResolverManager.FinishedResolving_Delegate onList = (t, r, f, ex) => { if (ex != null) failed = t.FriendlyName; };
+            MainController.getInstance().resolverManager.FinishedResolving_List += onList;
             try {
                 queue.enqueueCommand(new ResolveURL(files[0]));
                 Assert.True(SpinWait.SpinUntil(() => added.Contains(files[0]), 30000));
                 Assert.Equal(files[0], ws.History.Last());
-                queue.enqueueCommand(new ResolveURLs(files.Skip(1).ToList()));
-                Assert.True(SpinWait.SpinUntil(() => files.All(added.Contains), 30000));
+                queue.enqueueCommand(new ResolveURLs(files.Skip(1).Append(missing).ToList()));
+                Assert.True(SpinWait.SpinUntil(() => files.All(added.Contains) && failed != null, 30000));
+                Assert.Equal(missing, failed); // the error names the link that failed
             } finally {
                 pc.EntriesAdded -= onAdded;
+                MainController.getInstance().resolverManager.FinishedResolving_List -= onList;
                 ws.KeepInHistory = keep;
                 ws.History.Remove(files[0]);
                 queue.enqueueCommand(new ClearPlaylist());
