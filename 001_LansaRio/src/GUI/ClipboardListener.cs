@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using System.Windows.Forms;
 using System.Threading;
 using System.Threading.Tasks;
@@ -17,19 +18,16 @@ namespace LansaRio.GUI
         /// </summary>
         private ManualResetEventSlim _wait = new ManualResetEventSlim(false);
         private Thread pollClipboard;
-        // Mono's clipboard may only be used on the UI thread; on Linux the poll thread reads it there.
-        private SynchronizationContext uiContext;
 
-        private T onUI<T>(Func<T> read)
+        /// <summary>
+        /// Reads the clipboard on Linux with xclip, given up after a second; null means no text or no
+        /// answer, and the next poll tries again. Mono's own read runs only on the UI thread and waits
+        /// without end once the program that copied has exited.
+        /// </summary>
+        private static string xclipText()
         {
-            if (uiContext == null)
-                return read();
-            T result = default(T);
-            Exception error = null;
-            uiContext.Send(_ => { try { result = read(); } catch (Exception ex) { error = ex; } }, null);
-            if (error != null)
-                throw error;
-            return result;
+            var read = Common.executeBlocking("xclip", "-o -selection clipboard", 1000, Encoding.UTF8, true);
+            return read.Item1 == 0 ? string.Join("\n", read.Item2) : null;
         }
 
         /// <summary>
@@ -72,7 +70,8 @@ namespace LansaRio.GUI
                 {
                     // This snapshot of the current content keeps text copied before listening
                     // started from being reported as new.
-                    clipboardValue = Clipboard.GetText(); //must not be in separate thread
+                    if (!Common.RunningOnLinux)
+                        clipboardValue = Clipboard.GetText(); //must not be in separate thread
                 }
                 catch (Exception)
                 { //clipbaord was empty
@@ -80,11 +79,14 @@ namespace LansaRio.GUI
                 // endListening left the event set. Without this reset the new thread would return
                 // at its first wait.
                 _wait.Reset();
-                uiContext = Common.RunningOnLinux ? SynchronizationContext.Current : null;
                 pollClipboard = new Thread(() =>
                 {
                     try
                     {
+                        // On Linux the snapshot is taken here: the UI thread must stay free to answer xclip
+                        // when this program holds the clipboard.
+                        if (Common.RunningOnLinux)
+                            clipboardValue = xclipText();
                         while (addFromClipboard)
                         {
                             // True means endListening was called. False is the normal 50 ms
@@ -94,15 +96,21 @@ namespace LansaRio.GUI
                                 return;
                             }
 
-                            if (onUI(Clipboard.ContainsText))
+                            string text = null;
+                            if (Common.RunningOnLinux)
                             {
-                                string text = null;
-                                try { text = onUI(Clipboard.GetText); } //must not be in separate method, since Clipboard can have only one thread, otherwise a try-catch doesn't catch the error.
+                                text = xclipText();
+                            }
+                            else if (Clipboard.ContainsText())
+                            {
+                                try { text = Clipboard.GetText(); } //must not be in separate method, since Clipboard can have only one thread, otherwise a try-catch doesn't catch the error.
                                 catch (Exception)
                                 {
                                     continue;
                                 }
-
+                            }
+                            if (text != null)
+                            {
                                 //if clipboard contains other text than given by user
                                 if (clipboardValue == null || (clipboardValue != text && !string.IsNullOrWhiteSpace(text)))
                                 {
