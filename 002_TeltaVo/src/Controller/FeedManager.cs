@@ -637,7 +637,7 @@ namespace TeltaVo.Controller
             {
                 // The dialog edits a deep copy, so cancelling it leaves the live settings
                 // untouched.
-                FeedSettingsDialog opt = new FeedSettingsDialog(MainController.getInstance().feedManager.Settings.getDeepCopy());
+                using FeedSettingsDialog opt = new FeedSettingsDialog(MainController.getInstance().feedManager.Settings.getDeepCopy());
                 opt.TopMost = TeltaVo.Model.MainSettings.getCurrent().WindowSettings.AlwaysOnTop;
                 if (opt.ShowDialog() == DialogResult.OK)
                 {
@@ -720,7 +720,7 @@ namespace TeltaVo.Controller
                 }));
                 cm.MenuItems.Add(new MenuItem("edit", (s, ev) =>
                 {
-                    FeedSettingsDialog opt = new FeedSettingsDialog(MainController.getInstance().feedManager.Settings.getDeepCopy());
+                    using FeedSettingsDialog opt = new FeedSettingsDialog(MainController.getInstance().feedManager.Settings.getDeepCopy());
                     // The index is read from the item's current position rather than captured, so
                     // it stays correct after other feeds are removed.
                     opt.PreselectedIndex = getFeedIndex(cur_tsmi);

@@ -175,7 +175,7 @@ namespace TeltaVo.View.SetupWizard
             if (steps.Count == 1)
                 singleStepMode = true;
             // display steps
-            WizardWindow w = new WizardWindow(steps, singleStepMode, false) { TopMost = true, Text = "TeltaVo - Plugin settings check" };
+            using WizardWindow w = new WizardWindow(steps, singleStepMode, false) { TopMost = true, Text = "TeltaVo - Plugin settings check" };
             // At startup, cancelling the check window asks the user whether to quit the whole
             // application.
             if (RunningAtStartup)
