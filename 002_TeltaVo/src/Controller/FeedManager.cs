@@ -870,6 +870,9 @@ namespace TeltaVo.Controller
                     // in AllFeeds.
                     var com = new Commands.Feeds.RemoveFeed(getFeedIndex(cur_tsmi));
                     MainController.getInstance().commandQueue.executeBlocking(com, 2000);
+                    // The rebuild may remove this item, so the open menus are closed first; Mono
+                    // fails on every later paint and click of a drop-down whose item was removed.
+                    (cur_tsmi.OwnerItem as ToolStripDropDownItem)?.HideDropDown();
                     refreshFeedMenuItems(false);
                 }));
 
