@@ -98,15 +98,17 @@ namespace TeltaVo.Plugins.StreamerProvider
         public static string getParameter(string url,string pipeName)
         {
             string parameters = "";
+            //On Linux the named pipe is a Unix socket in the temp folder, which ffmpeg writes to through its unix: protocol
+            string output = LansaRio.Common.RunningOnLinux ? "\"unix:" + Path.Combine(Path.GetTempPath(), "CoreFxPipe_" + pipeName) + "\"" : "\\\\.\\pipe\\" + pipeName;
             if (url.ToLower().StartsWith("ffmpeg:"))
             {
                 var ffmpegParameter = url.Remove(0, "ffmpeg:".Count());
                 //FFMPEG-Args are provided by url
-                parameters = " " + ffmpegParameter + " -hide_banner -y \\\\.\\pipe\\" + pipeName;
+                parameters = " " + ffmpegParameter + " -hide_banner -y " + output;
             }
             else
             {
-                parameters = "-i \"" + url.Replace("\"", "\\\"") + "\" -hide_banner -y -c copy \\\\.\\pipe\\" + pipeName;
+                parameters = "-i \"" + url.Replace("\"", "\\\"") + "\" -hide_banner -y -c copy " + output;
             }
             return parameters;
         }
