@@ -231,10 +231,10 @@ namespace TeltaVo.Tests {
         [InlineData("udp://127.0.0.1:5000", "UDP 127.0.0.1:5000", "udp")]
         [InlineData("\\\\.\\pipe\\cam", "Namepipe cam", "pipe")]
         [InlineData("ffmpeg: -f lavfi -i testsrc", "testsrc", "ffmpeg")]
-        [InlineData("desktop", "desktop", "ffmpeg")]
+        [InlineData("desktop", "$DISPLAY", "ffmpeg")] // x11grab records the X display
         public void RawInputs_GetTheirProtocol(string url, string name, string protocol) {
             var e = Assert.Single(resolve(url).Entries);
-            Assert.Equal((name, protocol), (e.FriendlyName, e.StreamInformation.SelectedQuality.Protocol));
+            Assert.Equal((name.Replace("$DISPLAY", Environment.GetEnvironmentVariable("DISPLAY")), protocol), (e.FriendlyName, e.StreamInformation.SelectedQuality.Protocol));
         }
 
         [Fact]

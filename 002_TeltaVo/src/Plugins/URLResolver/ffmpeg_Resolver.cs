@@ -81,8 +81,15 @@ namespace TeltaVo.Plugins.URLResolver {
 			Playlist ret = new Playlist();
 			List<QualityEntry> qualities = new List<QualityEntry>();
 
-			foreach (string win in getWindows()) {
-				qualities.Add(new QualityEntry("ffmpeg: -f gdigrab -i title=\"" + win + "\" -c:v libx264 -preset ultrafast", "", win, "ffmpeg", "mkv"));
+			if (LansaRio.Common.RunningOnLinux) {
+				// gdigrab is Windows only: x11grab takes the window by its X id on the display.
+				foreach (var win in LansaRio.GUI.WindowHelper.OpenWindowGetter.GetOpenWindows()) {
+					qualities.Add(new QualityEntry("ffmpeg: -f x11grab -window_id " + win.Key + " -i " + Environment.GetEnvironmentVariable("DISPLAY") + " -c:v libx264 -preset ultrafast", "", win.Value, "ffmpeg", "mkv"));
+				}
+			} else {
+				foreach (string win in getWindows()) {
+					qualities.Add(new QualityEntry("ffmpeg: -f gdigrab -i title=\"" + win + "\" -c:v libx264 -preset ultrafast", "", win, "ffmpeg", "mkv"));
+				}
 			}
 			// With no titled windows, the caller gets null, just as for an unrecognised address.
 			if (qualities.Count == 0) {
@@ -97,7 +104,7 @@ namespace TeltaVo.Plugins.URLResolver {
 		}
 
 		public PlaylistEntry getDesktopEntry() {
-			return getEntry("ffmpeg: -f gdigrab -i desktop -c:v libx264 -preset ultrafast");
+			return getEntry(LansaRio.Common.RunningOnLinux ? "ffmpeg: -f x11grab -i " + Environment.GetEnvironmentVariable("DISPLAY") + " -c:v libx264 -preset ultrafast" : "ffmpeg: -f gdigrab -i desktop -c:v libx264 -preset ultrafast");
 		}
 
 		public List<string> getWindows() {
