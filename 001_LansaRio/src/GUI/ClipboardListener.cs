@@ -90,8 +90,8 @@ namespace LansaRio.GUI
                         while (addFromClipboard)
                         {
                             // True means endListening was called. False is the normal 50 ms
-                            // timeout.
-                            if (_wait.Wait(50))
+                            // timeout (500 ms on Linux, where each read starts xclip).
+                            if (_wait.Wait(Common.RunningOnLinux ? 500 : 50))
                             {
                                 return;
                             }
