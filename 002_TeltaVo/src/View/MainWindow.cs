@@ -1221,6 +1221,7 @@ namespace TeltaVo.View
 				if (WindowState == FormWindowState.Minimized)
 				{
 					WindowState = FormWindowState.Normal;
+					ShowInTaskbar = true; // Mono raises no Resize on restoring, which would set it
 				}
 				else
 				{
@@ -1261,6 +1262,7 @@ namespace TeltaVo.View
                     if (this.WindowState == FormWindowState.Minimized)
                     {
                         this.WindowState = FormWindowState.Normal;
+                        this.ShowInTaskbar = true;
                     }
                     else
                     {
