@@ -216,8 +216,11 @@ namespace TeltaVo.Tests {
             var e = new PlaylistEntry("x", "http://127.0.0.1/x", new StreamInformation("http://127.0.0.1/x", "x", null, new List<QualityEntry> { lo, hi }));
             new ChangeQuality(e, ChangeQuality.QualityType.Lowest).execute();
             Assert.Same(lo, e.StreamInformation.SelectedQuality);
+            QualityEntry seen = null; // what the playlistentry_changed event reads
+            e.SelectedQualityChanged += (s, q) => seen = e.StreamInformation.SelectedQuality;
             new ChangeQuality(e, ChangeQuality.QualityType.Highest).execute();
             Assert.Same(hi, e.StreamInformation.SelectedQuality);
+            Assert.Same(hi, seen);
         }
 
         [Fact]
