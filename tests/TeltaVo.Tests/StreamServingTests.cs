@@ -102,6 +102,14 @@ namespace TeltaVo.Tests {
                 string consumer = buffer.Consumers.OfType<HTTP_StreamProvider>().Last().Address;
                 using (var wc = new WebClient())
                     Assert.Equal(data, wc.DownloadData(consumer.Replace("localhost", "127.0.0.1"))); // as another device on this machine
+                var range = (HttpWebRequest)WebRequest.Create(consumer);
+                range.AddRange(123456); // as a player reads an index at the file's end
+                using (var response = (HttpWebResponse)range.GetResponse())
+                using (var part = new MemoryStream()) {
+                    response.GetResponseStream().CopyTo(part);
+                    Assert.Equal((HttpStatusCode.PartialContent, "bytes 123456-299999/300000"), (response.StatusCode, response.Headers["Content-Range"]));
+                    Assert.Equal(data.Skip(123456), part.ToArray());
+                }
             } finally { entry.streamJob.stopDownloading(); }
 
             string url = freeAddress() + "file/";
