@@ -195,6 +195,7 @@ namespace TeltaVo.Tests {
             Assert.Equal((MPD_Resolver.PLUGINNAME, 10), (si.ResolverName, si.TotalLength));
             Assert.Equal(new[] { "audio", "video", "both" }, si.AvailableQualities.Select(q => q.AudioOnly ? "audio" : q.VideoOnly ? "video" : q.SeperatedVideoAndAudio ? "both" : "?"));
             Assert.All(si.AvailableQualities, q => Assert.Equal("mpd", q.Protocol));
+            Assert.True(si.SelectedQuality.SeperatedVideoAndAudio); // played directly with picture and sound
         }
 
         [Fact]
