@@ -21,6 +21,8 @@ namespace TeltaVo
         [STAThread]
         static void Main()
         {
+            // Players, pipes and providers each hold a pool thread while they run; Mono adds one beyond the minimum only every half second or slower.
+            System.Threading.ThreadPool.SetMinThreads(64, 64);
             #region logging setup
             // Outgoing HTTPS is limited to TLS 1.1 and 1.2, and this is set before the updater or
             // any plugin opens a connection.

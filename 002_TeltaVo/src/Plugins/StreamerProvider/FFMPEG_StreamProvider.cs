@@ -480,6 +480,10 @@ namespace TeltaVo.Plugins.StreamerProvider
                                 double.TryParse(timeStr, out seconds);
                                 this.TotalTime = TimeSpan.FromSeconds(seconds);
                             }
+                            if (this.TotalTime == TimeSpan.Zero)
+                            {
+                                this.TotalTime = null; // a live input (e.g. flv) reports 00:00:00.00: no length
+                            }
 
                         }
                         this.ReceivedTotalLength = true;
