@@ -217,6 +217,8 @@ namespace TeltaVo.View
 
 		private void MainWindow_Load(object sender, EventArgs e)
 		{
+			// Mono raises Load again whenever ShowInTaskbar rebuilds the window; the body runs once.
+			this.Load -= MainWindow_Load;
 			MainController.getInstance().feedManager.createToolStripMenu(this.tSMI_Feeds, MainSettings.getCurrent().WindowSettings.StartDirectly);
 
 			this.tSMI_Favourites.DropDown.Closing += (s, ev) =>
