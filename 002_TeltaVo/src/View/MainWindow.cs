@@ -368,6 +368,11 @@ namespace TeltaVo.View
 
 		private void MainWindow_Resize(object sender, EventArgs e)
 		{
+			// While Hide everything keeps the window hidden, a non-minimized resize is Mono's stale one
+			// from the rebuild; the restore branch of HideEverything sets the state itself.
+			if (TeltaVo.Controller.Commands.GUI.HideEverything.oldMainWindowState.HasValue
+				&& this.WindowState != FormWindowState.Minimized)
+				return;
 			if (this.WindowState == FormWindowState.Minimized)
 			{
 				if (MainSettings.getCurrent().WindowSettings.MinimizeToTray)
