@@ -217,13 +217,14 @@ namespace TeltaVo.Plugins.UserInterfaces
                     MainController.writeDebug(this, "disposing http remote controll");
                     Process p = NamedpipeToHTTP;
                     NamedpipeToHTTP = null;
+                    // The pipe ends first: the helper's death ends it on its polling thread, which then waits for this lock.
+                    if (namedPipe_Interface.Running)
+                        namedPipe_Interface.end();
+
                     if (!p.HasExited)
                     {
                         p.Kill();
                     }
-
-                    if (namedPipe_Interface.Running)
-                        namedPipe_Interface.end();
 
                     if (Disconnected != null)
                         Disconnected();
