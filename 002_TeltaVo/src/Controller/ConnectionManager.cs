@@ -403,6 +403,15 @@ namespace TeltaVo.Controller
             connection.connectionInfoChanged += Connection_connectionInfoChanged;
             connection.closedConnection += Connection_closedConnection;
             connection.establishedConnection += establishedConnection;
+            // Player events are subscribed only when the first connection is added;
+            // Connection_closedConnection unsubscribes them when the last one goes away.
+            if (getConnections().Count <= 0)
+            {
+                registerOwnEvents();
+            }
+            // The connection is registered with an empty contact list; establishedConnection fills
+            // it once the link is up.
+            Contacts.Add(connection, new List<Contact>());
             // connect runs in the background; a failure is handled like a closed connection, which
             // unsubscribes the handlers and removes the entry.
             System.Threading.Tasks.Task.Run(() =>
@@ -417,15 +426,6 @@ namespace TeltaVo.Controller
                     Connection_closedConnection(connection, null);
                 }
             });
-            // Player events are subscribed only when the first connection is added;
-            // Connection_closedConnection unsubscribes them when the last one goes away.
-            if (getConnections().Count <= 0)
-            {
-                registerOwnEvents();
-            }
-            // The connection is registered with an empty contact list; establishedConnection fills
-            // it once the link is up.
-            Contacts.Add(connection, new List<Contact>());
             if (CompleteUpdate != null)
             {
                 // CompleteUpdate runs on a worker thread, so UI subscribers must marshal to the UI
