@@ -21,6 +21,7 @@ namespace TeltaVo.Tests {
             // MainController.AppDataPath (settings.ini, log.txt) is this exe's shadow-copy folder.
             if (Assembly.GetEntryAssembly() == null)
                 AppDomain.CurrentDomain.ExecuteAssembly(typeof(ProgramFixture).Assembly.Location);
+            System.Threading.ThreadPool.SetMinThreads(64, 64); // as Program.Main
             MainController.licenseManagment = new LicenseManagment();
             MainController.getInstance().initialize(MainSettings.getCurrent());
             // The interfaces hand their lines to JSON_Handler once the main window exists.

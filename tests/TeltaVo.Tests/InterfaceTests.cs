@@ -214,9 +214,9 @@ namespace TeltaVo.Tests {
             Assert.Equal("back clicked", nextEnqueued<Controller.Commands.GUI.InformUser>().Title);
 
             var m2 = show("answered");
-            var output = new List<string>();
+            var output = new ConcurrentQueue<string>(); // program events arrive on other threads
             using (var handler = new JSON_Handler()) {
-                handler.jsonOutput += (s, e) => output.Add(e);
+                handler.jsonOutput += (s, e) => output.Enqueue(e);
                 handler.handle_JSON_input("{\"information\":{\"Popupoption\":{\"msgId\":" + m2.Id + ",\"optionName\":\"go back\"}}}");
             }
             Assert.Equal("back answered", nextEnqueued<Controller.Commands.GUI.InformUser>().Title);
