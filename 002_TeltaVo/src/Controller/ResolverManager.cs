@@ -120,7 +120,7 @@ namespace TeltaVo.Controller {
             /// </summary>
             private void resolve() {
                 // Naming the thread makes the resolving URL visible in debuggers and thread dumps.
-                Thread.CurrentThread.Name = "ResolvingTask: " + this.URL;
+                if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "ResolvingTask: " + this.URL;
                 try {
                     this.Result = ResolveURL(this.URL, this.URLResolver);
 

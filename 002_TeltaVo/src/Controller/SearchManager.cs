@@ -158,7 +158,7 @@ namespace TeltaVo.Controller
                 {
                     SearchTask st = new SearchTask(() =>
                     {
-                        Thread.CurrentThread.Name = "Search with " + sp.Name + " for: " + request.QueryString;
+                        if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "Search with " + sp.Name + " for: " + request.QueryString;
                         SearchResultList r = sp.search(request, 5000);
                         if (r == null)
                         {
@@ -187,7 +187,7 @@ namespace TeltaVo.Controller
                 {
                     Task<SearchResultList> st = new Task<SearchResultList>(() =>
                     {
-                        Thread.CurrentThread.Name = "Search with " + sp.Name + " for: " + request.QueryString;
+                        if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "Search with " + sp.Name + " for: " + request.QueryString;
                         SearchResultList r = sp.search(request, 5000);
                         if (r == null)
                         {

@@ -165,7 +165,7 @@ namespace TeltaVo.Plugins.Connection {
             this.writer = new BinaryWriter(this.stream);
 
             this.receivingThread = Task.Run(() => {
-                Thread.CurrentThread.Name = "NetworkConnection receiver";
+                if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "NetworkConnection receiver";
                 try {
                     while (true) {
                         Byte[] buffer = new Byte[8192];

@@ -1005,7 +1005,7 @@ namespace TeltaVo.Plugins.Connection
 
             Task.Run(() =>
             {
-                Thread.CurrentThread.Name = "Tox reconencting thread";
+                if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "Tox reconencting thread";
                 Thread.CurrentThread.IsBackground = true;
                 _waitForConnectionChange.Reset();
                 do

@@ -160,7 +160,7 @@ namespace TeltaVo.Plugins.StreamConsumer
          Task.Run(() =>
          {
             Thread.CurrentThread.IsBackground = true;
-            Thread.CurrentThread.Name = "Waiting if File_Writer will receive segments in time";
+            if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "Waiting if File_Writer will receive segments in time";
             Thread.Sleep(2 * 60 * 1000); // 2 minute delay generally indicate some error
             lock (_writtenIndices)
             {

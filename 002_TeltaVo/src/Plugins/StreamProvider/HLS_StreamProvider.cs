@@ -230,7 +230,7 @@ namespace TeltaVo.Plugins.StreamProvider
         /// </summary>
         public void startStreaming()
         {
-            Thread.CurrentThread.Name = "HLS Segment Provider";
+            if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "HLS Segment Provider";
             // The total count is known only for complete playlists. Live lists keep growing, so no
             // count is reported for them.
             if (m3u8File.PlayListType == M3U8File.PlaylistType.VOD ||

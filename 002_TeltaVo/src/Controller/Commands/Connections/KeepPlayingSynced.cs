@@ -92,7 +92,7 @@ namespace TeltaVo.Controller.Commands.Connections
             //runs in new thread cause it blocks until canceled
             Task.Run(() =>
             {
-                Thread.CurrentThread.Name = "KeepPlayingSynced for " + ContactId;
+                if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "KeepPlayingSynced for " + ContactId;
                 StartStreamSynced sss = new StartStreamSynced(ConnectionPlugin, ContactId, ContactPlayerId, null, OwnPlayer);
                 if (OwnPlayer == null)
                 {

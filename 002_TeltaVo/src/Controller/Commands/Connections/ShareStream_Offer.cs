@@ -51,7 +51,7 @@ namespace TeltaVo.Controller.Commands.Connections
             // caller's thread.
             System.Threading.Tasks.Task.Run(() =>
                 {
-                    System.Threading.Thread.CurrentThread.Name = "Waiting for streamoffer";
+                    if (System.Threading.Thread.CurrentThread.Name == null) System.Threading.Thread.CurrentThread.Name = "Waiting for streamoffer";
                     Contact theContact = MainController.getInstance().connectionManager.getContact(this.ConnectionId, this.ContactId);
                     if (theContact == null)
                     {

@@ -43,7 +43,7 @@ namespace TeltaVo.Controller.Commands.Connections
         {
             System.Threading.Tasks.Task.Run(() =>
                 {
-                    System.Threading.Thread.CurrentThread.Name = "Waiting to accept Streamshare";
+                    if (System.Threading.Thread.CurrentThread.Name == null) System.Threading.Thread.CurrentThread.Name = "Waiting to accept Streamshare";
                     Contact theContact = MainController.getInstance().connectionManager.getContact(this.ConnectionId, this.ContactId);
                     if (theContact == null)
                     {

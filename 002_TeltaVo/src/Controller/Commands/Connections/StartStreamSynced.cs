@@ -113,7 +113,7 @@ namespace TeltaVo.Controller.Commands.Connections {
         /// contact's position.
         /// </summary>
         public void startSyncing() {
-            Thread.CurrentThread.Name = "Stream syncing task";
+            if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "Stream syncing task";
             Stopwatch sw = new Stopwatch();
             ResponseTimestamp ret = getResponse();
             if(ret == null) {

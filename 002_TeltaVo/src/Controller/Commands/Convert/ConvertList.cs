@@ -161,7 +161,7 @@ namespace TeltaVo.Controller.Commands.Convert
 
             Task.Run(() =>
             {
-                System.Threading.Thread.CurrentThread.Name = "ConvertList Thread";
+                if (System.Threading.Thread.CurrentThread.Name == null) System.Threading.Thread.CurrentThread.Name = "ConvertList Thread";
 
                 for (int i = 0; i < EntryList.Count; i++)
                 {

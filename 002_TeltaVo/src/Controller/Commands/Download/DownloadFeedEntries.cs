@@ -85,7 +85,7 @@ namespace TeltaVo.Controller.Commands.Download {
             }).ToList();
 
             Task.Run(() => {
-                System.Threading.Thread.CurrentThread.Name = "DownloadFeed Thread";
+                if (System.Threading.Thread.CurrentThread.Name == null) System.Threading.Thread.CurrentThread.Name = "DownloadFeed Thread";
 
                 ResolveURLs rc = new Resolving.ResolveURLs(urls);
                 // Canceled is checked here because cancelling only sets the flag; the resolve

@@ -98,7 +98,7 @@ namespace TeltaVo.Controller.Commands.Download {
             // cancels it.
             MainController.getInstance().playlistController.EntryChanged += PlaylistController_EntryChanged;
             Task.Run(() => {
-                System.Threading.Thread.CurrentThread.Name = "DownloadList Thread";
+                if (System.Threading.Thread.CurrentThread.Name == null) System.Threading.Thread.CurrentThread.Name = "DownloadList Thread";
                 for (int i = 0; i < EntryList.Count; i++) {
                     // Each finished part sets the event once, after which the loop resets it and
                     // starts one more entry. The count is read without the lock used elsewhere.

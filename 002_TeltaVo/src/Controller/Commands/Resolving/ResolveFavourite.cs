@@ -89,7 +89,7 @@ namespace TeltaVo.Controller.Commands.Resolving
 
                     Task.Run(() =>
                     {
-                        System.Threading.Thread.CurrentThread.Name = "ResolvingOnly Favourite Thread: " + ifavourite.Name;
+                        if (System.Threading.Thread.CurrentThread.Name == null) System.Threading.Thread.CurrentThread.Name = "ResolvingOnly Favourite Thread: " + ifavourite.Name;
                         try
                         {
                             // If resolving throws, Result keeps its previous value, which is null

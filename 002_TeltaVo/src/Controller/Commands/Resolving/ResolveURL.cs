@@ -68,7 +68,7 @@ namespace TeltaVo.Controller.Commands.Resolving
                 {
                     if (resolveOnly)
                     {
-                        System.Threading.Thread.CurrentThread.Name = "ResolvingOnly Thread: " + this.URL;
+                        if (System.Threading.Thread.CurrentThread.Name == null) System.Threading.Thread.CurrentThread.Name = "ResolvingOnly Thread: " + this.URL;
 
                         try
                         {
