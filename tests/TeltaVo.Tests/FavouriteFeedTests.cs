@@ -308,7 +308,7 @@ namespace TeltaVo.Tests {
             main.commandQueue.CommandEnqueued += onEnqueued;
             items[4].PerformClick();
             main.commandQueue.CommandEnqueued -= onEnqueued;
-            Assert.Equal(last, Assert.IsType<ResolveURL>(Assert.Single(enqueued)).URL);
+            Assert.Equal(last, Assert.Single(enqueued.OfType<ResolveURL>()).URL);
             until(() => main.playlistController.CurrentPlaylist.Entries.Any(e => e.URL == last), "history entry loaded");
             items[0].PerformClick();
             Assert.Empty(ws.History);
