@@ -117,6 +117,21 @@ namespace TeltaVo.Tests {
         }
 
         [Fact]
+        public void RemoteMPV_ConnectsToAnMpvThatBindsItsSocketLate() {
+            string socket = Path.Combine(Path.GetTempPath(), "mpvlate_" + Guid.NewGuid().ToString("N"));
+            new TeltaVo.Plugins.Remote.RemoteMPV().playerStarted(Process.GetCurrentProcess(), socket);
+            Thread.Sleep(1500); // mpv binds its socket after the remote's first try at 500 ms
+            var listener = new Mono.Unix.UnixListener(socket);
+            listener.Start();
+            try {
+                Assert.True(Task.Run(() => listener.AcceptUnixClient().Close()).Wait(5000), "the remote never connected");
+            } finally {
+                listener.Stop();
+                File.Delete(socket);
+            }
+        }
+
+        [Fact]
         public void PlayStream_QualityFails_PlaylistFallsOverToNextQuality() {
             var l = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0); l.Start();
             string closed = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/gone.mp4"; l.Stop();

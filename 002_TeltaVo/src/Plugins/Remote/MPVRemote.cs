@@ -138,10 +138,17 @@ namespace TeltaVo.Plugins.Remote {
 					namedPipe = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
 					(namedPipe as NamedPipeClientStream).Connect(5000);
 				} else {
+					var connectUntil = DateTime.Now.AddMilliseconds(5000); // as the pipe's Connect(5000)
 					Thread.Sleep(500);
-					var x = Common.getUnixClient(pipeName);
-					namedPipe = (Stream)x.GetStream();
-					unixClient = x.Client;
+					while(unixClient == null) {
+						try {
+							var x = Common.getUnixClient(pipeName);
+							namedPipe = (Stream)x.GetStream();
+							unixClient = x.Client;
+						} catch(Exception) when (DateTime.Now < connectUntil) {
+							Thread.Sleep(100); // mpv has not bound its socket yet
+						}
+					}
 				}
 				streamWriter = new StreamWriter(namedPipe);
 				streamReader = new StreamReader(namedPipe);
@@ -149,7 +156,7 @@ namespace TeltaVo.Plugins.Remote {
 				// unparsable line, also ends it, and after that no events or replies arrive.
 				Task.Run(() => {
 					string line = null;
-					Thread.CurrentThread.Name = "RemoteMPV connection";
+					if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "RemoteMPV connection";
 					try {
 						while(true) {
 							if(!this.IsConnected)
