@@ -60,6 +60,7 @@ namespace TeltaVo.Tests {
                     while (listener.IsListening) {
                         HttpListenerContext ctx;
                         try { ctx = listener.GetContext(); } catch { return; }
+                        Thread.Sleep(700); // answers later than half a second, as a distant server does
                         ctx.Response.ContentLength64 = data.Length;
                         if (ctx.Request.HttpMethod != "HEAD") ctx.Response.OutputStream.Write(data, 0, data.Length);
                         ctx.Response.Close();

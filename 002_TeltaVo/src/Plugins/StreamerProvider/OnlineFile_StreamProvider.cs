@@ -380,7 +380,7 @@ namespace TeltaVo.Plugins.StreamerProvider
         /// </summary>
         private void streamNonRandomAccessFile()
         {
-            webclient = new EnhancedWebClient();
+            webclient = new EnhancedWebClient(10000); // as the length request and the range requests wait
             stream = webclient.OpenRead(URL);
 
             if (webclient.ResponseHeaders.AllKeys.Contains("Accept-Ranges") && webclient.ResponseHeaders["Accept-Ranges"] == "bytes")
