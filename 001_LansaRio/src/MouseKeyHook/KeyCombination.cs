@@ -114,7 +114,7 @@ namespace LansaRio.MouseKeyHook
                 return false;
             }
 
-            return pressedKeys.SequenceEqual(((KeyCombination)obj).pressedKeys);
+            return pressedKeys.SetEquals(((KeyCombination)obj).pressedKeys);
         }
 
         /// <summary>
@@ -126,9 +126,9 @@ namespace LansaRio.MouseKeyHook
             int prime = 17;
             foreach (Keys k in pressedKeys)
             {
-                // Key hashes are combined with the 17/23 scheme. The result follows the
+                // Key hashes are summed onto the seed of 17. The result does not depend on the
                 // enumeration order of the set.
-                prime = prime * 23 + k.GetHashCode();
+                prime = prime + k.GetHashCode();
             }
             return prime;
         }
