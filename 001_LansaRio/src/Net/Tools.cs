@@ -288,9 +288,9 @@ namespace LansaRio.Net
             {
                 // This runs on the callback thread once a request arrives. Only that first request
                 // is served, because finally stops the listener.
-                using (Stream stream = File.OpenRead(filepath))
+                try
                 {
-                    try
+                    using (Stream stream = File.OpenRead(filepath))
                     {
                         //success
                         var context = ((HttpListener)result.AsyncState).EndGetContext(result);
@@ -310,16 +310,16 @@ namespace LansaRio.Net
                         response.OutputStream.Dispose();
                         response.Close();
                     }
-                    catch (Exception ex)
-                    {
-                        // The exception is captured here and rethrown on the calling thread after
-                        // waitForFinish.
-                        occuredException = ex; //pass this event to the calling thread
-                    }
-                    finally
-                    {
-                        listener.Stop();
-                    }
+                }
+                catch (Exception ex)
+                {
+                    // The exception is captured here and rethrown on the calling thread after
+                    // waitForFinish.
+                    occuredException = ex; //pass this event to the calling thread
+                }
+                finally
+                {
+                    listener.Stop();
                 }
                 waitForFinish.Set();
             };
@@ -328,6 +328,7 @@ namespace LansaRio.Net
             var mutex = listener.BeginGetContext(new AsyncCallback(asyncServe.Invoke), listener).AsyncWaitHandle;
             if (!mutex.WaitOne(timeout_ms))
             {
+                listener.Stop();
                 throw new TimeoutException("No connection esstablished in given timeout of " + (timeout_ms) + " ms");
             }
 
