@@ -77,6 +77,7 @@ namespace LansaRio.Serialization
                 // NonSerialized or JsonIgnore. Attributes are looked up with inherit set to false.
                 if (prop.CanWrite
                     && prop.CanRead
+                    && prop.GetIndexParameters().Length == 0
                     && !prop.IsDefined(typeof(NonSerializedAttribute), false)
                     && !prop.IsDefined(typeof(JsonIgnoreAttribute), false))
                 {
@@ -309,9 +310,9 @@ namespace LansaRio.Serialization
             json = json.Replace(": \"True\"", ": true");
 
             //adjust faulty string numbers
-            Regex regexID = new Regex("\"([0-9.-]+)\"");
-            // The pattern is not tied to a value position, so any quoted run of digits, dots and
-            // minus signs loses its quotes, in arrays as well. Example: "id": "42" becomes "id":
+            Regex regexID = new Regex("\"(-?(?:0|[1-9][0-9]*)(?:\\.[0-9]+)?)\"");
+            // The pattern is not tied to a value position, so any quoted valid JSON number (optional
+            // minus, no leading zero, optional fraction) loses its quotes, in arrays as well. Example: "id": "42" becomes "id":
             // 42.
             json = regexID.Replace(json, "$1");
 
