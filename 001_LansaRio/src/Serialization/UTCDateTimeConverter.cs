@@ -36,6 +36,10 @@ namespace LansaRio.Serialization
             {
                 return null;
             }
+            if (reader.Value is DateTime)
+            {
+                return ((DateTime)reader.Value).ToUniversalTime();
+            }
             // The text must match exactly: seven fractional digits and a trailing Z, as WriteJson
             // produces. Anything else throws FormatException. The result has Kind Utc.
             return DateTime.ParseExact(reader.Value.ToString(), "yyyy-MM-dd'T'HH:mm:ss.fffffff'Z'", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
