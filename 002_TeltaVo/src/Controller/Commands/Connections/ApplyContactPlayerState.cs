@@ -139,7 +139,7 @@ namespace TeltaVo.Controller.Commands.Connections
         }
 
         /// <summary>
-        /// Only stored here; execute does not read it and it is not passed to the wrapped command.
+        /// Execute reads it to decide whether local players are closed; it is not passed to the wrapped command.
         /// </summary>
         public bool SyncClosingPlayer { get; set; }
         public StartStreamSynced WrappedCommand { get; set; }
@@ -186,14 +186,14 @@ namespace TeltaVo.Controller.Commands.Connections
                 MainController.writeDebug(this, "Contact " + ContactId + " from connection " + ConnectionName + " is not online anymore, closing players");
             }
 
-            // A contact who is offline or has no streams leads to all local players being closed,
-            // not just the player given as OwnPlayer.
+            // A contact who is offline or has no streams leads to all local players being closed
+            // when SyncClosingPlayer is set, not just the player given as OwnPlayer.
             if (theContact == null || theContact.Status.StreamingStati.Count <= 0)
             {
 
 
                 //close if contact not watching
-                if (MainController.getInstance().playerManager.getPlayers(null).Count > 0)
+                if (SyncClosingPlayer && MainController.getInstance().playerManager.getPlayers(null).Count > 0)
                 {
                     // Closing is queued rather than run inline, so it happens after this command
                     // returns.
