@@ -49,8 +49,8 @@ namespace TeltaVo.Controller.Commands.Connections {
             }
         }
         /// <summary>
-        /// With no name given, or a name matching nothing, ConnectionPlugin stays null and execute
-        /// disconnects all. If several share the name, the last one wins.
+        /// With no name given, ConnectionPlugin stays null and execute disconnects all. A name
+        /// matching nothing throws ArgumentException. If several share the name, the last one wins.
         /// </summary>
         public void JSON_Init(JObject parameter) {
             string con_name = CommandFactory_JSON.getPropertyValue(parameter, "conName", (string)null, false);
@@ -58,6 +58,9 @@ namespace TeltaVo.Controller.Commands.Connections {
                 if (connection.ConnectionSettings.ConnectionName == con_name) {
                     ConnectionPlugin = connection;
                 }
+            }
+            if (con_name != null && ConnectionPlugin == null) {
+                throw new ArgumentException("Unknown connection: " + con_name);
             }
         }
 
