@@ -36,8 +36,7 @@ namespace TeltaVo.Controller.Commands.Connections
         public string FriendlyName { get; set; }
 
         /// <summary>
-        /// Set by one constructor, but execute never sends it, so that constructor alone leads to
-        /// "No stream to recommend given".
+        /// Set by one constructor; execute sends it unless a URL or a list is given.
         /// </summary>
         public Model.Contacts.Messages.RecommendStream Message { get; set; }
 
@@ -112,7 +111,7 @@ namespace TeltaVo.Controller.Commands.Connections
                         MainController.writeDebug(this, "No valid connection given");
                         return;
                     }
-                    Model.Contacts.NetworkMessage message = null;
+                    Model.Contacts.NetworkMessage message = this.Message;
                     if (this.URL != null)
                         message = new Model.Contacts.Messages.RecommendStream(this.URL, this.FriendlyName, this.StreamPosition, dia.Result);
                     // When both a URL and a list are set, the list wins because its message is
@@ -126,7 +125,8 @@ namespace TeltaVo.Controller.Commands.Connections
                     }
                     // The receiver is set after building the message, since neither message
                     // constructor takes it.
-                    message.ReceiverId = this.ReceiverId;
+                    if (this.ReceiverId != null || message != this.Message)
+                        message.ReceiverId = this.ReceiverId;
 
                     SendMessage SC = new SendMessage(this.ConnectionPlugin, message);
                     MainController.getInstance().commandQueue.enqueueCommand(SC);
