@@ -93,7 +93,7 @@ namespace TeltaVo.Controller.Commands.Download {
             }
 
             Uri uri;
-            if (!Uri.TryCreate(this.Url, UriKind.RelativeOrAbsolute, out uri)) {
+            if (!Uri.TryCreate(this.Url, UriKind.Absolute, out uri)) {
                 inform("Invalid Url given: " + Url, true, null, true);
                 return;
             }
@@ -122,7 +122,7 @@ namespace TeltaVo.Controller.Commands.Download {
 
             var videoId = uri.Segments[2].Replace("/", "");
 
-            if (DestinationPath.EndsWith("/") || DestinationPath.EndsWith("\\"))
+            if (DestinationPath == null || DestinationPath.EndsWith("/") || DestinationPath.EndsWith("\\"))
                 DestinationPath += "Chatlog {datetime} - {info}";
 
             string finalFilename = null;
@@ -189,7 +189,7 @@ namespace TeltaVo.Controller.Commands.Download {
                     count++;
                 } catch (Exception e) {
                     var errMsg = "Failed to write chat as json from Url: " + Url + " to '" + jsonFilename + "' Reason: " + e.Message;
-                    inform(errMsg, true, null, true);
+                    inform(errMsg, true);
                     hadErrors = true;
                 }
             }
@@ -253,7 +253,7 @@ namespace TeltaVo.Controller.Commands.Download {
             if (count > 0)
                 openPath = Path.GetDirectoryName(finalFilename);
 
-            inform(startMsg, false, openPath, true);
+            inform(startMsg, hadErrors || count == 0, openPath, true);
         }
 
         public void JSON_Init(Newtonsoft.Json.Linq.JObject parameter) {
