@@ -203,6 +203,7 @@ namespace TeltaVo.Controller.Commands.Download
     public class DownloadSingleEntry : ICommand, JSON_Parsable, LongLasting, InformsWhenFinished, Cancelable
     {
         private File_Writer fileWriter;
+        private File_Writer audioFileWriter;
         private bool running { get { return fileWriter != null; } }
 
         public long StartIndex { get; set; }
@@ -280,6 +281,7 @@ namespace TeltaVo.Controller.Commands.Download
                 }
 
                 fw_audio = new File_Writer(this.AudioFilePath, Entry.streamJob.AudioStreamBuffer, 0, false);
+                audioFileWriter = fw_audio;
                 Entry.streamJob.AudioStreamBuffer.addStreamDestination(fw_audio, true);
             }
 
@@ -356,6 +358,8 @@ namespace TeltaVo.Controller.Commands.Download
             if (!running)
                 return;
             fileWriter.Dispose();
+            if (audioFileWriter != null)
+                audioFileWriter.Dispose();
             this.Canceled = true;
         }
 
