@@ -42,7 +42,7 @@ namespace TeltaVo.Controller.Commands.GUI
 
                     bool showInTaskbar = true;
                     if (MainSettings.getCurrent().WindowSettings.MinimizeToTray
-                        && oldMainWindowState.Value == FormWindowState.Minimized)
+                        && oldMainWindowState == FormWindowState.Minimized)
                         showInTaskbar = false;
 
 
