@@ -42,7 +42,7 @@ namespace TeltaVo.Controller.Commands.IO
             String fileName = Path.GetFileName(this.PluginPath);
 
             //just copy to plugin folder
-            File.Copy(PluginPath, Path.Combine(PluginFactory.PluginPath, fileName));
+            File.Copy(PluginPath, Path.Combine(PluginFactory.PluginPath, fileName), true);
 
             if (MessageBox.Show("To use the added plugin, TeltaVo needs to restart.\nDo you want to restart TeltaVo now?", "Restart TeltaVo?", MessageBoxButtons.YesNo) == DialogResult.Yes)
                 TeltaVo.Program.restart();
