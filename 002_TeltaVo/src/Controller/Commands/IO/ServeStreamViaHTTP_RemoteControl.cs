@@ -63,13 +63,14 @@ namespace TeltaVo.Controller.Commands.IO
             // The pipe reads from the main buffer of the entry's stream job, so Entry.streamJob
             // must already exist.
             NamedPipe_Provider pipe = new NamedPipe_Provider(null, streamjob.MainStreamBuffer, 0, true);
-            // The "pipe:" prefix is added before the null check, so this check never fails.
-            string pipeDesc = "pipe:" + pipe.waitTillReadyToConnect();
+            // The "pipe:" prefix is added after the null check.
+            string pipeDesc = pipe.waitTillReadyToConnect();
             if(pipeDesc == null)
             {
                 MainController.getInstance().informUser(new Model.Message("Error while serving stream", "Error while serving stream via remote control, namedpipe could not be created.", Model.Message.MessageType.Error));
                 return;
             }
+            pipeDesc = "pipe:" + pipeDesc;
             // The pipe becomes a consumer of the buffer only after it is ready to connect.
             streamjob.MainStreamBuffer.addStreamDestination(pipe, true);
 
@@ -122,8 +123,9 @@ namespace TeltaVo.Controller.Commands.IO
             paramObj["file"] = pipename;
             paramObj["filename"] = filename;
             // byteCount is sent only for buffers whose full size is known.
-            if(Entry.streamJob.MainStreamBuffer.KnownSize)
-                paramObj["byteCount"] = Entry.streamJob.MainStreamBuffer.CompleteByteCount;
+            var buffer = (url == URL_Audio && url != URL) ? Entry.streamJob.AudioStreamBuffer : Entry.streamJob.MainStreamBuffer;
+            if(buffer.KnownSize)
+                paramObj["byteCount"] = buffer.CompleteByteCount;
             //extract the uri path from our url
             String extractedURI = new Uri(url).PathAndQuery;
 
