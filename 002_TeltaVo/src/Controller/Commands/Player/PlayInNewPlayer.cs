@@ -60,9 +60,9 @@ namespace TeltaVo.Controller.Commands.Player
 
         private void PlayerManager_PlayerAdded(PlayerPlugin pp)
         {
-            // Only the player this command started counts. Other additions keep the handler
-            // subscribed.
-            if (this.PP == pp)
+            // Only the player this command started counts; when it is not known, the first added
+            // player counts. Other additions keep the handler subscribed.
+            if (this.PP == null || this.PP == pp)
             {
                 MainController.getInstance().playerManager.PlayerAdded -= PlayerManager_PlayerAdded;
                 if(this.Finished!=null)
