@@ -119,10 +119,10 @@ namespace TeltaVo.Controller.Commands.Player
                         this.handlePlayer(pp.RemoteControl);
                 }
 
+                return;
             }
 
-            // When both ApplyToAllPlayers and a single target are set, the single target is
-            // handled again after the loop, so a toggle on it runs twice.
+            // Reached only when ApplyToAllPlayers is false, so the single target is handled once.
             if (this.Remoteplayercontroller == null)
                 this.Remoteplayercontroller = this.Playerplugin.RemoteControl;
 
