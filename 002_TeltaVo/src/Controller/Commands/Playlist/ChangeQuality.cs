@@ -166,19 +166,20 @@ namespace TeltaVo.Controller.Commands.Playlist
             if (selectedQuality == null)
                 selectedQuality = getQualityDefaultQuality(this.Streaminformation);
 
+            QualityEntry result = selectedQuality;
             try{
                 this.Streaminformation.setSelectedQuality(selectedQuality);
             }
             catch(Exception ex){
                 ErrorWhileChanging = ex;
                 // A quality that fails to apply is removed from the available list, so it cannot
-                // be chosen again. Finished still receives it, even though the event documentation
-                // says null on error.
+                // be chosen again. Finished receives null in this case.
                 Streaminformation.AvailableQualities.Remove(selectedQuality);
+                result = null;
             }
             
             if (Finished != null)
-                Finished(this, selectedQuality);
+                Finished(this, result);
         }
 
         #endregion
