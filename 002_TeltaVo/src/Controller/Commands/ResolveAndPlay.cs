@@ -112,7 +112,9 @@ namespace TeltaVo.Controller.Commands {
 
 
 
-                if (PP == null) {
+                if (!result.Entries.Any()) {
+                    // Nothing to play.
+                } else if (PP == null) {
                     // Falls back to the player manager's selected profile when the name is null or
                     // unknown.
                     PlayerProfile playerProfile = MainSettings.getCurrent().getPlayerProfileByName(PlayerProfileName);
@@ -120,7 +122,7 @@ namespace TeltaVo.Controller.Commands {
                         playerProfile = MainController.getInstance().playerManager.SelectedPlayerProfile;
                     }
 
-                    // Only the first entry is played; an empty playlist throws here.
+                    // Only the first entry is played; an empty playlist plays nothing.
                     startPlayer(result.Entries[0], playerProfile);
                 } else {
                     showInRunningPlayer(result.Entries[0], PP);
@@ -146,7 +148,7 @@ namespace TeltaVo.Controller.Commands {
             } else {
                 ((Resolving.ResolveFavourite)resolveCommand).Finished -= FavouriteResolve_Finished;
                 Model.Playlist pl = result.Item1.Item2;
-                if (pl != null) {
+                if (pl != null && pl.Entries.Any()) {
 
 
                     if (PP == null) {
