@@ -90,12 +90,12 @@ namespace TeltaVo.Controller.Commands.Resolving
             // The friendly name may be null; the token label is always "URL list".
             Token = new ResolverManager.ResolverToken("URL list", _friendlyName);
             
-            //Resolve 
-            MainController.getInstance().resolverManager.resolveURLs(URL_Resolver, null, Token);
-
             //If finished event or add to playlist is given then add event
             if (Finished != null || AddToPlaylist)
                 MainController.getInstance().resolverManager.FinishedResolving_List += resolverManager_FinishedResolving_List;
+
+            //Resolve 
+            MainController.getInstance().resolverManager.resolveURLs(URL_Resolver, null, Token);
 
         }
 
@@ -112,8 +112,8 @@ namespace TeltaVo.Controller.Commands.Resolving
                 if (Finished != null)
                     Finished(this, new Tuple<Playlist, Exception>(result, ex));
 
-                // If resolving failed, result may be null, and reading Entries would then throw.
-                if (AddToPlaylist)
+                // If resolving failed, result may be null, and nothing is then added.
+                if (AddToPlaylist && result != null)
                     MainController.getInstance().commandQueue.enqueueCommand(new Commands.Playlist.AddPlaylistEntries(result.Entries));
             }
         }
