@@ -124,6 +124,8 @@ namespace TeltaVo.Controller
         {
             if (this.timer != null)
             {
+                CurPlaylist.EntryChanged -= playlist_EntryChanged;
+                CurPlaylist.EntryBufferdCompletly -= playlist_EntryBufferdCompletly;
                 timer.Stop();
                 timer.Dispose();
                 // Set to null so repeated Dispose calls skip the stop and dispose.
