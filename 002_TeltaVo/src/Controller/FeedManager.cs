@@ -455,7 +455,6 @@ namespace TeltaVo.Controller
             Dictionary<Feed, List<FeedEntry>> result = new Dictionary<Feed, List<FeedEntry>>();
             if (feedToCheck == null)
             {
-                lock (locker)
                 {
                     foreach (var feed in Feeds)
                     {
@@ -711,6 +710,7 @@ namespace TeltaVo.Controller
                     return;
                 }
                 ToolStripMenuItem cur_tsmi = sender as ToolStripMenuItem;
+                Feed curFeed = cur_tsmi.Tag as Feed ?? feed;
                 feed = cur_tsmi.Tag as Feed;
 
                 ContextMenu cm = new ContextMenu();
@@ -737,7 +737,12 @@ namespace TeltaVo.Controller
                     cm.MenuItems.Add(new MenuItem("create favourite", (s, ev) =>
                     {
                         var urls = new List<string>();
-                        foreach (var f in feed.CachedLinks)
+                        var links = curFeed.CachedLinks;
+                        if (links == null)
+                        {
+                            return;
+                        }
+                        foreach (var f in links)
                         {
                             urls.Add(f.URL);
                         }
@@ -745,30 +750,30 @@ namespace TeltaVo.Controller
                         // The URLs are reversed unless ReverseEntryOrder is set, and then cut to
                         // MaxLinkCount. For example, 12 links with a maximum of 10 keep the first
                         // 10 after reordering.
-                        if (!feed.ReverseEntryOrder)
+                        if (!curFeed.ReverseEntryOrder)
                         {
                             urls.Reverse();
                         }
 
-                        if (urls.Count > feed.MaxLinkCount)
+                        if (urls.Count > curFeed.MaxLinkCount)
                         {
-                            urls.RemoveRange(feed.MaxLinkCount, urls.Count - feed.MaxLinkCount);
+                            urls.RemoveRange(curFeed.MaxLinkCount, urls.Count - curFeed.MaxLinkCount);
                         }
 
 
 
-                        var cc = new ResolveAndFavourite(feed.Name, urls);
+                        var cc = new ResolveAndFavourite(curFeed.Name, urls);
                         MainController.getInstance().commandQueue.enqueueCommand(cc);
 
                     }));
                 }
 
                 //only display it when it makes sense
-                if (feed.CachedLinks != null && feed.CachedLinks.Count > 0)
+                if (curFeed.CachedLinks != null && curFeed.CachedLinks.Count > 0)
                 {
                     cm.MenuItems.Add(new MenuItem("mark entries as unseen", (s, ev) =>
                     {
-                        var c = new SetFeedEntriesSeenStatus(feed, false);
+                        var c = new SetFeedEntriesSeenStatus(curFeed, false);
                         // Waits up to 2 seconds for the command before refreshing, so the menu
                         // reflects the new status.
                         MainController.getInstance().commandQueue.executeBlocking(c, 2000);
@@ -779,7 +784,7 @@ namespace TeltaVo.Controller
 
                 cm.MenuItems.Add(new MenuItem("send feed", (s, ev) =>
                 {
-                    var com = new Commands.Connections.SendFeed_withGUI(null, null, feed);
+                    var com = new Commands.Connections.SendFeed_withGUI(null, null, curFeed);
                     MainController.getInstance().commandQueue.enqueueCommand(com);
                 }));
 
@@ -816,7 +821,7 @@ namespace TeltaVo.Controller
 
                             string destination = folderBrowser.SelectedPath;
 
-                            var taskC = new Commands.Tasks.AddTask(FeedChecker.GetDownloadTaskwrapper(feed, destination, true, true, 3, true, cp), true);
+                            var taskC = new Commands.Tasks.AddTask(FeedChecker.GetDownloadTaskwrapper(curFeed, destination, true, true, 3, true, cp), true);
                             MainController.getInstance().commandQueue.enqueueCommand(taskC);
                         });
                     };
@@ -843,7 +848,7 @@ namespace TeltaVo.Controller
                 {
                     // Lists only tasks bound to this feed's URI, and the submenu appears only when
                     // at least one exists.
-                    var allTasksWithFeed = FeedChecker.GetAllTasksForFeed(feed.Uri);
+                    var allTasksWithFeed = FeedChecker.GetAllTasksForFeed(curFeed.Uri);
                     if (allTasksWithFeed.Count > 0)
                     {
                         MenuItem removeAttachedTasks = new MenuItem("remove attached task");
@@ -1008,7 +1013,6 @@ namespace TeltaVo.Controller
         /// </summary>
         public bool refreshAllFeeds()
         {
-            lock (locker)
             {
                 var result = getAllNewLinks();
                 if (result == null)
