@@ -390,7 +390,8 @@ namespace TeltaVo.Controller
             var qr = getQueryResult((string) obj["type"], (JObject) obj["parameter"]);
 
             
-            string result = "{\"query_result\":{\"id\":\"" + id + "\",\"status\":\"" + qr.QueryStatus + "\",\"result\":" +qr.Result + "}}";
+            string resultJson = qr.QueryStatus == QUERYSTATUS_FAIL ? JsonConvert.ToString(qr.Result) : (string.IsNullOrEmpty(qr.Result) ? "null" : qr.Result);
+            string result = "{\"query_result\":{\"id\":\"" + id + "\",\"status\":\"" + qr.QueryStatus + "\",\"result\":" + resultJson + "}}";
 
             if (jsonOutput != null)
                 jsonOutput(this, result);
