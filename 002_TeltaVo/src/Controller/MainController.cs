@@ -31,6 +31,7 @@ namespace TeltaVo.Controller
         #region fields and properties
 
         private static object locker = new object();
+        private static bool reportingLogError = false;
         private Model.MainSettings settings;
         public static LicenseManagment licenseManagment;
         #region managers
@@ -327,6 +328,8 @@ namespace TeltaVo.Controller
                 }
                 catch (Exception ex)
                 {
+                    if (reportingLogError) return;
+                    reportingLogError = true;
                     try
                     {
                         MainController.getInstance().informUser(new Model.Message(
@@ -336,6 +339,10 @@ namespace TeltaVo.Controller
                     }
                     catch (Exception)
                     {
+                    }
+                    finally
+                    {
+                        reportingLogError = false;
                     }
                 }
             }
