@@ -761,35 +761,35 @@ namespace TeltaVo.Controller
             
             // Unregister subscribers
             try {
-                this.players.Remove(pp);
+                lock (locker) { this.players.Remove(pp); }
             } catch(Exception e) {
                 MainController.writeDebug(this, "Error while unregistering player: " + e.Message);
                 Task.Run(delegate {
                     Thread.Sleep(250);
-                    this.players.Remove(pp);
+                    lock (locker) { this.players.Remove(pp); }
                 });
             }
 
             try {
-                this.playerToEntry.Remove(pp);
+                lock (locker) { this.playerToEntry.Remove(pp); }
             } catch (Exception e) {
                 MainController.writeDebug(this, "Error while unregistering player: " + e.Message);
                 Task.Run(delegate {
                     Thread.Sleep(250);
-                    this.playerToEntry.Remove(pp);
+                    lock (locker) { this.playerToEntry.Remove(pp); }
                 });
             }
 
             try {
                 if(playerStati.ContainsKey(pp)) {
-                    this.playerStati.Remove(pp);
+                    lock (locker) { this.playerStati.Remove(pp); }
                 }
             } catch (Exception e) {
                 MainController.writeDebug(this, "Error while unregistering player: " + e.Message);
                 Task.Run(delegate {
                     Thread.Sleep(250);
                     if (playerStati.ContainsKey(pp)) {
-                        this.playerStati.Remove(pp);
+                        lock (locker) { this.playerStati.Remove(pp); }
                     }
                 });
             }
@@ -806,8 +806,10 @@ namespace TeltaVo.Controller
 						MainController.writeDebug(this, "Error while unregistering consumer: " + e.Message);
 					}
 				}
-				consumerCopy.Clear();
-				playerConsumer.Remove(pp);
+				lock (locker) {
+					consumerCopy.Clear();
+					playerConsumer.Remove(pp);
+				}
 			}
 
             if (PlayerRemoved != null) {
