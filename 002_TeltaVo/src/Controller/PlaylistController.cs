@@ -150,6 +150,9 @@ namespace TeltaVo.Controller
                 // A local copy so failed qualities can be dropped without touching the entry's
                 // list.
                 var availableQualities = new List<QualityEntry>(entry.StreamInformation.AvailableQualities);
+                // Unknown errors (e.g. the stream dropped while playing) are retried with the same
+                // settings, at most 3 times and 2 s apart, so a lasting error does not spin.
+                int unknownErrorRetries = 0;
 
                 // Repeats while the entry is still in the playlist, so removing the entry ends the
                 // retries; a clean close also ends it.
@@ -247,12 +250,12 @@ namespace TeltaVo.Controller
                         pp = MainController.getInstance().playerManager.getDefaultPlayerInstance();
                         usingDefaultPlayer = true;
                     }
-                    else if (ex != null)
+                    else if (!(ex is QualityNotAvailableException))
                     {
-                        // Unknown errors are only logged and the loop retries with the same
-                        // settings, so a lasting error repeats while the entry stays in the
-                        // playlist.
                         MainController.writeDebug(this, "Unknown error occured while starting playlist: " + ex.Message);
+                        if (++unknownErrorRetries > 3)
+                            break;
+                        System.Threading.Thread.Sleep(2000);
                     }
 
                     //try again, if an exception occured
