@@ -120,6 +120,10 @@ namespace TeltaVo.Controller
         {
             get
             {
+                if (parts == null)
+                {
+                    return false;
+                }
                 foreach (string part in parts)
                 {
                     if (part == null)
