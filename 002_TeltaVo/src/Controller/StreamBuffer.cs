@@ -227,7 +227,7 @@ namespace TeltaVo.Controller
         public float getTimeToEnd(long segmentIndex)
         {
             float res = BufferedTime;
-            long curIndex = bufferedSegments.Last().Key;
+            long curIndex = segmentIndex - 1;
             while (curIndex > bufferedSegments.First().Key - 1)
             {
                 res -= bufferedSegments.GetValue(curIndex).Length;
@@ -263,8 +263,9 @@ namespace TeltaVo.Controller
 
             #region return segment
             {
-                if (bufferedSegments.ContainsKey(index))
-                { return bufferedSegments[index]; }
+                MediaSegment buffered;
+                if (tryGetBufferedSegment(index, out buffered))
+                { return buffered; }
 
                 // When skipping is allowed, the source is told to continue from the requested
                 // index instead of downloading everything in between.
@@ -273,18 +274,28 @@ namespace TeltaVo.Controller
 
                 //wait for segment to get downloaded
                 MediaSegment res = null;
-                // This polls every 100 ms as well as waking on the event, so a closed event or a
-                // missed signal cannot block forever. The wait ends with null once no consumers
-                // are left.
-                while (!bufferedSegments.TryGetValue(index, out res))
+                // This polls every 100 ms as well as waking on the event, so a missed signal
+                // cannot block forever. The wait ends with null once no consumers are left, or
+                // once the download has stopped (event closed), as no segment can arrive then.
+                while (!tryGetBufferedSegment(index, out res))
                 {
-                    waitForNewSegments.WaitOne(100);
+                    try
+                    { waitForNewSegments.WaitOne(100); }
+                    catch (ObjectDisposedException)
+                    { return tryGetBufferedSegment(index, out res) ? res : null; }
                     if (this.Consumers.Count == 0) { return null; }
                 }
                 return res;
             }
             #endregion
         }
+        private bool tryGetBufferedSegment(long index, out MediaSegment res)
+        {
+            var segments = bufferedSegments;
+            if (segments == null) { res = null; return false; }
+            lock (segments) { return segments.TryGetValue(index, out res); }
+        }
+
         public long? getSegmentIndex(int seconds)
         {
             //seconds are negative, convert into positive
@@ -312,7 +323,7 @@ namespace TeltaVo.Controller
                     curIndex--;
                 }
 
-                var res2 = bufferedSegments.GetItem(2);
+                var res2 = bufferedSegments.GetItem(0);
                 res = res2.Key;
             }
             return res;
