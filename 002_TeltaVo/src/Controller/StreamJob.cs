@@ -174,7 +174,7 @@ namespace TeltaVo.Controller
         }
 
         /// <summary>
-        /// Starts unsignalled; set by the first arriving segment and by Dispose so waitForSegments
+        /// Starts unsignalled; set by each arriving segment and by Dispose so waitForSegments
         /// can wake up.
         /// </summary>
         private AutoResetEvent waitForSegment = new AutoResetEvent(initialState: false);
@@ -269,11 +269,14 @@ namespace TeltaVo.Controller
 
         private void MainStreamBuffer_MediaSegmentArrived(MediaSegment ms)
         {
-            this.waitForSegment.Set();
-
-            // One-shot handler: after the first segment it unsubscribes, so later arrivals no
-            // longer set waitForSegment.
-            MainStreamBuffer.MediaSegmentArrived -= MainStreamBuffer_MediaSegmentArrived;
+            try
+            {
+                this.waitForSegment.Set();
+            }
+            catch (ObjectDisposedException)
+            {
+                // The job was disposed while the segment arrived; nobody waits any more.
+            }
         }
 
         private void MainStreamBuffer_MediaSegmentRemoved(MediaSegment seg)
@@ -459,8 +462,17 @@ namespace TeltaVo.Controller
 
 
                 // A wake-up only rechecks the count, so each segment needs its own signal within
-                // 30 s; after the first segment nothing sets the event except Dispose.
-                if (!waitForSegment.WaitOne(waitTime))
+                // 30 s; every arriving segment sets the event, as does Dispose.
+                bool signalled;
+                try
+                {
+                    signalled = waitForSegment.WaitOne(waitTime);
+                }
+                catch (ObjectDisposedException)
+                {
+                    signalled = false;
+                }
+                if (!signalled)
                 {
                     throw new StreamEndedException("No Segment received in time",StreamEndedException.Reason.Disconnected);
                 }
