@@ -84,15 +84,19 @@ namespace TeltaVo.Controller.Tools
 
             List<Mapping> mappings = null;
             Task.Run(() => {
-                var task = device.GetAllMappingsAsync();
-                // The return value of this wait is ignored. Reading Result below blocks until the
-                // task finishes or rethrows its error inside the task, so the outer Wait(timeout)
-                // is what bounds the caller.
-                task.Wait(timeout);
-                if (task.Result == null) {
-                    return;
+                try {
+                    var task = device.GetAllMappingsAsync();
+                    // The return value of this wait is ignored. Reading Result below blocks until the
+                    // task finishes or rethrows its error inside the task, so the outer Wait(timeout)
+                    // is what bounds the caller.
+                    task.Wait(timeout);
+                    if (task.Result == null) {
+                        return;
+                    }
+                    mappings = task.Result.ToList();
+                } catch (Exception e) {
+                    writeToConsole("Could not list UPnP entries: " + e.Message);
                 }
-                mappings = task.Result.ToList();
             }).Wait(timeout);
 
             return mappings;
@@ -127,9 +131,14 @@ namespace TeltaVo.Controller.Tools
             // Success stays true if the outer wait times out before the inner one reports, so a
             // true result only means no timeout was observed.
             Task.Run(() => {
-                var addEntryTask = device.CreatePortMapAsync(new Mapping((useTCP_Protocol ? Protocol.Tcp : Protocol.Udp), privatePort, publicPort, entryName));
-                if (!addEntryTask.Wait(timeout)) {
-                    writeToConsole("UPNP entry could not be set bfore timing out, maybe upnp is not activated in router");
+                try {
+                    var addEntryTask = device.CreatePortMapAsync(new Mapping((useTCP_Protocol ? Protocol.Tcp : Protocol.Udp), privatePort, publicPort, entryName));
+                    if (!addEntryTask.Wait(timeout)) {
+                        writeToConsole("UPNP entry could not be set bfore timing out, maybe upnp is not activated in router");
+                        success = false;
+                    }
+                } catch (Exception e) {
+                    writeToConsole("UPNP entry could not be set: " + e.Message);
                     success = false;
                 }
             }).Wait(timeout);
