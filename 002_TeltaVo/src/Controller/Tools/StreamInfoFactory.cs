@@ -103,7 +103,8 @@ namespace TeltaVo.Controller.Tools
                     }
                     removeList.Sort(delegate (Tuple<string, StreamStatus> x, Tuple<string, StreamStatus> y)
                     {
-                        // This dereferences Item2 for every entry during the sort.
+                        // Null entries sort first, so they are evicted before any stored status.
+                        if (x.Item2 == null || y.Item2 == null) return (x.Item2 == null ? 0 : 1) - (y.Item2 == null ? 0 : 1);
                         return x.Item2.CreationTime.CompareTo(y.Item2.CreationTime);
                     });
 
