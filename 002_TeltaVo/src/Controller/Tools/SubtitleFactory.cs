@@ -7,7 +7,7 @@ namespace TeltaVo.Controller.Tools
 {
     /// <summary>
     /// Subtitles are offered only for YouTube hosts. Lookup results are cached per URL for the
-    /// process lifetime, without locking.
+    /// process lifetime, with access to the cache locked.
     /// </summary>
     public static class SubtitleFactory
     {
@@ -35,9 +35,12 @@ namespace TeltaVo.Controller.Tools
             List<Subtitle> subs = null;
             if (streamUrl == null) return new List<Subtitle>();
 
-            if (_cachedSubtitles.TryGetValue(streamUrl, out subs))
+            lock (_cachedSubtitles)
             {
-                return subs;
+                if (_cachedSubtitles.TryGetValue(streamUrl, out subs))
+                {
+                    return subs;
+                }
             }
 
             Uri uri = null;
@@ -52,7 +55,10 @@ namespace TeltaVo.Controller.Tools
             subs = Plugins.StreamInfoProvider.StreamInfo_Youtube.GetAvailableSubtitles(streamUrl);
             // A null result is cached as well, and TryGetValue then returns it on later calls
             // without asking again.
-            _cachedSubtitles[streamUrl] = subs;
+            lock (_cachedSubtitles)
+            {
+                _cachedSubtitles[streamUrl] = subs;
+            }
             return subs;
         }
 
