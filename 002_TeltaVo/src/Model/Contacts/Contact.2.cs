@@ -378,8 +378,8 @@ namespace TeltaVo.Model.Contacts
         {
             var progressObj = new JObject();
             progressObj.Add("PlayerId", JToken.FromObject(this.PlayerId));
-            progressObj.Add("CurrentlyWatching", JToken.FromObject(this.CurrentlyWatching));
-            progressObj.Add("CurrentlyWatching_URL", JToken.FromObject(this.CurrentlyWatching_URL));
+            progressObj.Add("CurrentlyWatching", this.CurrentlyWatching != null ? JToken.FromObject(this.CurrentlyWatching) : new JValue((object)null));
+            progressObj.Add("CurrentlyWatching_URL", this.CurrentlyWatching_URL != null ? JToken.FromObject(this.CurrentlyWatching_URL) : new JValue((object)null));
             progressObj.Add("PlayerStatus", JToken.FromObject(this.PlayerStatus));
             return progressObj;
         }
