@@ -80,7 +80,9 @@ namespace TeltaVo.Model.Contacts.Messages
 
         public void execute(ConnectionManager contactManager, ConnectionPlugin sender)
         {
-            var senderName = contactManager.getConnectionsAndContacts()[sender].Find(con => con.Id == SenderId).FriendlyName;
+            var connectionsAndContacts = contactManager.getConnectionsAndContacts();
+            var senderContact = connectionsAndContacts.ContainsKey(sender) ? connectionsAndContacts[sender].Find(con => con.Id == SenderId) : null;
+            var senderName = senderContact != null ? senderContact.FriendlyName : "Unknown contact";
             String contentString = "";
             var recStreams = new List<Tuple<String, String>>();
             foreach (var name2Url in this.Name2Url)
