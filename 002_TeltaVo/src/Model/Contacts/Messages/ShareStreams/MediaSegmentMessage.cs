@@ -44,6 +44,7 @@ namespace TeltaVo.Model.Contacts.Messages.ShareStreams
 
         public MediaSegmentMessage(JObject header, byte[] blob = null) : base(header)
         {
+            this.Blob = blob;
         }
 
         public void setSender(Contact contact)
