@@ -90,8 +90,7 @@ namespace TeltaVo.Model.Contacts.Messages.SyncStreams
                 errormsg += "Could not get Stream Url";
             }
 
-            // A null timestamp makes the ResponseTimestamp setter throw, so this line can fail
-            // before anything is sent.
+            // A null timestamp is sent without ATTACHED_TIMESTAMP; errormsg tells the asker why.
             ResponseTimestamp ts = new ResponseTimestamp(timestamp, this.MessageId, url, errormsg);
             // The reply is sent as coming from the id that this request was addressed to.
             ts.setSender(new Contact() { Id = ReceiverId });

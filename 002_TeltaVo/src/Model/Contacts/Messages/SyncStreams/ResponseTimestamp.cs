@@ -48,9 +48,12 @@ namespace TeltaVo.Model.Contacts.Messages.SyncStreams
             set
             {
                 attachedTimestamp = value;
-                // Setting null throws. This includes the constructor when the timestamp is
-                // unavailable.
-                Header[ATTACHED_TIMESTAMP] = attachedTimestamp.getSerializedJObj();
+                // Setting null leaves the header without a timestamp. This includes the constructor
+                // when the timestamp is unavailable.
+                if (attachedTimestamp != null)
+                {
+                    Header[ATTACHED_TIMESTAMP] = attachedTimestamp.getSerializedJObj();
+                }
             }
         }
 
