@@ -46,10 +46,10 @@ namespace TeltaVo.Model.Contacts.Messages
         }
 
         /// <summary>
-        /// SenderId is read from and written to the attached contact. It throws when the header
+        /// SenderId is read from and written to the attached contact. Reading it throws when the header
         /// holds no contact.
         /// </summary>
-        public override string SenderId { get => Contact.Id; set { base.SenderId = value; Contact.Id = value; } }
+        public override string SenderId { get => Contact.Id; set { base.SenderId = value; if (Contact != null) Contact.Id = value; } }
 
         public UpdateContact(Contact contact) : base(null)
         {
