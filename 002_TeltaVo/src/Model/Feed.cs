@@ -240,7 +240,7 @@ namespace TeltaVo.Model
                 oldEntries = this.CachedLinks.Select(en => en).ToList();
             }
 
-            if (this.CachedLinks == null || forceUpdate)
+            if (this.CachedLinks == null)
             {
                 this.CachedLinks = new List<FeedEntry>();
             }
