@@ -100,8 +100,8 @@ namespace TeltaVo.Model
 
         /// <summary>
         /// Private so instances come only from getCurrent, loadSettings or createDefaultSettings.
-        /// Every instance hooks saveSettings onto MainController.Exiting, so any instance built
-        /// here, including the one in loadSettings, saves on exit.
+        /// Every instance hooks saveSettings onto MainController.Exiting, but only the instance
+        /// that is the shared one at exit saves.
         /// </summary>
         private MainSettings()
         {
@@ -114,7 +114,10 @@ namespace TeltaVo.Model
             Favourites.Name = "Favourites";
             MainController.Exiting += () =>
             {
-                saveSettings();
+                if (MainSettings.instance == this)
+                {
+                    saveSettings();
+                }
             };
         }
 
