@@ -35,6 +35,8 @@ namespace TeltaVo.Model
             var additionalValues_Audio = new Dictionary<string, object>();
             var additionalValues_Video = new Dictionary<string, object>();
             bool isSplitted = false;
+            if (additionalValues == null)
+                return new Tuple<QualityEntry, QualityEntry>(qe, qe);
             foreach (var kvp in qe.AdditionalValues)
             {
                 if (kvp.Key.StartsWith(AUDIO_ONLY_PREFIX))
