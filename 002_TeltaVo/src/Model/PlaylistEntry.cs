@@ -399,6 +399,11 @@ namespace TeltaVo.Model
                             "Error while loading quality: " + exc.Message,
                             Message.MessageType.Error));
                 }
+                catch (Exception)
+                {
+                    this.currentlyCreatingStreamJob = false;
+                    throw;
+                }
             } while (MainSettings.getCurrent().WindowSettings.TryNextQualityOnFailure && !successfull && testedQualityEntries.Count < count && MainController.getInstance().playlistController.CurrentPlaylist.Entries.Contains(this));
 
             if (!successfull)
@@ -435,7 +440,16 @@ namespace TeltaVo.Model
                 }
             }
 
+            StreamJob oldJob = this.streamJob;
             this.streamJob = sj;
+            // A replaced job is disposed only when nothing reads from it any more; one that still
+            // feeds a download, a share or a player keeps running for that consumer.
+            if (oldJob != null && oldJob != sj
+                && (oldJob.MainStreamBuffer == null || oldJob.MainStreamBuffer.Consumers.Count == 0)
+                && (oldJob.AudioStreamBuffer == null || oldJob.AudioStreamBuffer.Consumers.Count == 0))
+            {
+                oldJob.Dispose();
+            }
             currentlyCreatingStreamJob = false;
 
             MainController.writeDebug(this, "finished creation of StreamJob for url: " + this.URL);
