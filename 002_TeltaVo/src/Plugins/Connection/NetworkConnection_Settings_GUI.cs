@@ -16,9 +16,10 @@ namespace TeltaVo.Plugins.Connection {
         }
 
         protected override void OnHandleDestroyed(EventArgs e) {
-            if (ncs_settings.GlobalConnection) {
+            if (ncs_settings != null && ncs_settings.GlobalConnection) {
                 NetworkTools.removeUPNP_Entry(ncs_settings.Port, NetworkConnection.DEFAULT_PORT);
             }
+            base.OnHandleDestroyed(e);
         }
 
         public override object Settings {
