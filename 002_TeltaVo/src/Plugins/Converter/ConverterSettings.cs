@@ -310,9 +310,9 @@ namespace TeltaVo.Plugins.Converter
         public string InputFile_Audio { get; set; }
         [JsonIgnore]
         public bool UsesSeperatedAudioFile { get {
-                // Returns true when InputFile_Audio is empty and false when it is set.
-                if (String.IsNullOrEmpty(InputFile_Audio)) return true;
-                return false;
+                // Returns false when InputFile_Audio is empty and true when it is set.
+                if (String.IsNullOrEmpty(InputFile_Audio)) return false;
+                return true;
             } }
         public bool KeepResolution { get; set; }
         public bool CopyVideo { get; set; }
@@ -372,10 +372,13 @@ namespace TeltaVo.Plugins.Converter
             ResolutionX_Input = inf.Width;
             ResolutionY_Input = inf.Height;
 
-            // The output resolution is always overwritten with the input size, which replaces any
-            // preset resolution.
-            ResolutionX_Output = inf.Width;
-            ResolutionY_Output = inf.Height;
+            // The output resolution is filled with the input size only when no preset resolution
+            // is set.
+            if (ResolutionX_Output == 0 && ResolutionY_Output == 0)
+            {
+                ResolutionX_Output = inf.Width;
+                ResolutionY_Output = inf.Height;
+            }
 
             A_InputCodec = inf.AudioCodec;
             V_InputCodec = inf.VideoCodec;
