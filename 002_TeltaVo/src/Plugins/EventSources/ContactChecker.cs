@@ -262,9 +262,8 @@ namespace TeltaVo.Plugins.EventSources
                 {
                     state[connectionName] = new Dictionary<string, TeltaVo.Model.Contacts.Contact>();
                 }
-                // An offline contact is removed from the new state. The online and offline checks
-                // below only find a contact that is still in the state, since a removed one
-                // appears in neither list.
+                // An offline contact is removed from the new state. The offline check below counts
+                // the updated contact as offline when it is missing from the new state.
                 if (contact.Status.StatusMessage == "offline")
                 {
                     state[connectionName].Remove(contact.Id);
@@ -330,10 +329,10 @@ namespace TeltaVo.Plugins.EventSources
                                 tempContacts_old = getContacts(_contactCache, connectionID, contactID);
                                 foreach(KeyValuePair<String,Contact> pair in tempContacts_old)
                                 {
-                                    if (tempContacts.ContainsKey(pair.Key))
+                                    if (tempContacts.ContainsKey(pair.Key) || pair.Key == contact.Id)
                                     {
                                         // is offline now?
-                                        Boolean nowOnline = tempContacts[pair.Key].Status.StatusMessage != "offline";
+                                        Boolean nowOnline = tempContacts.ContainsKey(pair.Key) && tempContacts[pair.Key].Status.StatusMessage != "offline";
                                         Boolean wasOnline = tempContacts_old[pair.Key].Status.StatusMessage != "offline";
                                         if (!nowOnline && wasOnline)
                                         {
@@ -559,7 +558,8 @@ namespace TeltaVo.Plugins.EventSources
                                         }
                                         else
                                         {
-                                            _contactCache.Remove(disconnectedCon);
+                                            // The cache of this connection is removed after all
+                                            // triggers have been checked.
                                         }
                                     }
                                 }
