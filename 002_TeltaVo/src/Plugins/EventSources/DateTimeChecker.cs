@@ -85,7 +85,7 @@ namespace TeltaVo.Plugins.EventSources
         {
             // ToString writes the value as given and adds no conversion, so triggerDT is expected
             // to already be in UTC.
-            return new EventTrigger(DateTimeChecker.PLUGINNAME, new Dictionary<string, string>{ { TRIGGERPARAM_DATETIME, triggerDT.ToString(DATETIME_FORMAT) } } );
+            return new EventTrigger(DateTimeChecker.PLUGINNAME, new Dictionary<string, string>{ { TRIGGERPARAM_DATETIME, triggerDT.ToString(DATETIME_FORMAT, CultureInfo.InvariantCulture) } } );
         }
         public const String TRIGGERPARAM_DATETIME = "datetime";
         public const String TRIGGERPARAM_REPEAT = "repeat";
@@ -305,7 +305,7 @@ namespace TeltaVo.Plugins.EventSources
         {
             // The default trigger is one hour from now, in UTC.
             DateTime now = DateTime.UtcNow + TimeSpan.FromHours(1);
-            String dt = now.ToString(DATETIME_FORMAT);
+            String dt = now.ToString(DATETIME_FORMAT, CultureInfo.InvariantCulture);
             return new EventTrigger(this.Name, new Dictionary<string, string> { { TRIGGERPARAM_DATETIME, dt } });
         }
 
