@@ -379,10 +379,9 @@ namespace TeltaVo.Plugins.EventSources
                 {
                     _customTrigger.Remove(trigger);
                     string url = trigger.TriggerParams[TRIGGERPARAM_STREAMURL];
-                    if (!string.IsNullOrWhiteSpace(url))
+                    if (!string.IsNullOrWhiteSpace(url) && !_customTrigger.Any(et => et.TriggerParams != null && et.TriggerParams.Contains(new KeyValuePair<string, string>(TRIGGERPARAM_STREAMURL, url))))
                     {
-                        // Drops the cached URL even if other triggers still use it; those stop
-                        // being checked until they are registered again.
+                        // Drops the cached URL only when no other trigger still uses it.
                         _onlineCache.Remove(url);
                     }
                 }
@@ -457,9 +456,10 @@ namespace TeltaVo.Plugins.EventSources
                 return Settings.IsActivated;
             }
             set {
-                // Starts the thread only on a switch from off to on and only when URLs are cached.
+                // Starts the thread only on a switch from off to on, only when URLs are cached and
+                // only when none is running yet.
                 if (!Settings.IsActivated & value) {
-                    if (_onlineCache.Count > 0) {
+                    if (_onlineCache.Count > 0 && _checkerThread == null) {
                         startThread();
                     }
                 }
