@@ -90,6 +90,10 @@ namespace TeltaVo.Plugins.ExternalApp
             WindowWidth = -1;
             WindowHeight = -1;
             AdditionalParameter = "";
+            Chatty_WindowX = -1;
+            Chatty_WindowY = -1;
+            Chatty_WindowWidth = -1;
+            Chatty_WindowHeight = -1;
         }
 
         public static bool IsChromiumBased(string programName)
