@@ -28,14 +28,14 @@ namespace TeltaVo.Plugins.LinkProvider
                 return null;
             }
 
-            // Host is read without checking whether the URI is absolute; a relative URI throws
+            // Only an absolute URI has a host; a relative URI is rejected
             // here.
-            if (!parsed.Host.ToLower().Contains("dailymotion.com"))
+            if (!parsed.IsAbsoluteUri || !parsed.Host.ToLower().Contains("dailymotion.com"))
             {
                 return null;
             }
 
-            if (parsed.Segments.Length > 3 || parsed.Segments.Length < 1 || parsed.Segments[1].ToLower() != "video/")
+            if (parsed.Segments.Length != 3 || parsed.Segments[1].ToLower() != "video/")
             {
                 return null;
             }
@@ -103,7 +103,7 @@ namespace TeltaVo.Plugins.LinkProvider
                 return null;
             }
 
-            if (!parsed.Host.ToLower().Contains("dailymotion.com"))
+            if (!parsed.IsAbsoluteUri || !parsed.Host.ToLower().Contains("dailymotion.com"))
             {
                 return null;
             }
