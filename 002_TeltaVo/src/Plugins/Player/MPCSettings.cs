@@ -164,7 +164,7 @@ namespace TeltaVo.Plugins.Player
             {
                 Version mpcVersion;
 
-                Version.TryParse(FileVersionInfo.GetVersionInfo(ExecutablePath).FileVersion.Replace(',', '.'), out mpcVersion);
+                Version.TryParse((FileVersionInfo.GetVersionInfo(ExecutablePath).FileVersion ?? "").Replace(',', '.'), out mpcVersion);
 
                 return mpcVersion;
             }
