@@ -65,14 +65,16 @@ namespace TeltaVo.Plugins.Player
 
                 if (mpcSettings.advancedSettings != null)
                 {
-                    // Entries are joined with no separator. The text box writes back a single
+                    // Entries are joined with a space. The text box writes back a single
                     // entry, so a loaded list of several becomes one on the next edit.
                     var advSettings = "";
                     foreach (string a in mpcSettings.advancedSettings)
                     {
-                        advSettings += a;
+                        advSettings += (advSettings.Length > 0 ? " " : "") + a;
                     }
+                    ignoreChange = true;
                     tb_advancedSettings.Text = advSettings;
+                    ignoreChange = false;
                 }
                 
                 rectangleSelector1.SelectedRectangle = new Rectangle(mpcSettings.WindowX, mpcSettings.WindowY,
@@ -208,6 +210,7 @@ namespace TeltaVo.Plugins.Player
 
         private void tb_advancedSettings_TextChanged(object sender, EventArgs e)
         {
+            if (ignoreChange) return;
             // Empty or whitespace-only text is stored as null, not as an empty list.
             if (string.IsNullOrWhiteSpace(tb_advancedSettings.Text))
             {
