@@ -26,6 +26,16 @@ namespace TeltaVo.Plugins.Player
         /// </summary>
         private PlayerInfo playerInfo = null;
 
+        /// <summary>
+        /// True while a background start is in progress; guarded by _startLock.
+        /// </summary>
+        private bool _startPending = false;
+        private readonly object _startLock = new object();
+        /// <summary>
+        /// The newest stream asked for while a start was in progress; opened once the player runs.
+        /// </summary>
+        private Tuple<string, string, string> _requestWhileStarting;
+
         public bool PlayerIsRunning
         { get { return playerInfo != null; } }
 
@@ -97,6 +107,17 @@ namespace TeltaVo.Plugins.Player
             RemoteMPCControl.setTitle(streamName);
             if (!PlayerIsRunning)
             {
+                lock (_startLock)
+                {
+                    if (_startPending)
+                    {
+                        // A start is under way: the newest request is kept instead of launching a
+                        // second process, and handed over once the player runs.
+                        _requestWhileStarting = Tuple.Create(url, streamName, soundURL);
+                        return;
+                    }
+                    _startPending = true;
+                }
                 // The slave connection needs a window handle, so it is created on the UI thread.
                 // The background start waits at most one second for it, because Args reads the
                 // receiver handle of that connection.
@@ -111,7 +132,10 @@ namespace TeltaVo.Plugins.Player
                             waitForSlaveConnection.Set();
                         }));
                     else
+                    {
+                        lock (_startLock) { _startPending = false; }
                         throw new Exception("Could not create handle for MPC slave");
+                    }
                 }
 
                 Task.Run(() =>
@@ -217,6 +241,18 @@ namespace TeltaVo.Plugins.Player
                         // A failed start raises PlayerClosed so listeners do not keep waiting for
                         // a player that never started.
                         PlayerClosed?.Invoke(this, null);
+                    }
+                    finally
+                    {
+                        Tuple<string, string, string> next;
+                        lock (_startLock)
+                        {
+                            _startPending = false;
+                            next = _requestWhileStarting;
+                            _requestWhileStarting = null;
+                        }
+                        if (next != null && PlayerIsRunning)
+                            startPlayer(next.Item1, next.Item2, next.Item3);
                     }
                 });
             }
