@@ -72,10 +72,14 @@ namespace TeltaVo.Plugins.Player
                 if (mpvSettings.advancedSettings != null)
                 {
                     string advancedSettings = "";
-                    // The entries are joined with no separator. Saving writes the whole text back
-                    // as one entry.
+                    // The entries are joined with a space. Saving writes the whole text back as one
+                    // entry, which MPV appends to the command line the same way.
                     foreach(string setting in mpvSettings.advancedSettings)
                     {
+                        if (advancedSettings.Length > 0)
+                        {
+                            advancedSettings += " ";
+                        }
                         advancedSettings += setting;
                     }
                     this.tb_advancedSettings.Text = advancedSettings;
