@@ -316,6 +316,7 @@ namespace TeltaVo.Plugins.Player
                     }
 
 
+                    playerInfo = new PlayerInfo(player.Id);
                     player.EnableRaisingEvents = true;
                     player.Exited += delegate (object sender, EventArgs args)
                     {
@@ -335,9 +336,8 @@ namespace TeltaVo.Plugins.Player
                     }
 
 
-                    // playerInfo is set only after handlers and PlayerStarted have run, so
-                    // PlayerIsRunning turns true last.
-                    playerInfo = new PlayerInfo(player.Id);
+                    // playerInfo is set before the Exited handler is attached, so an early exit
+                    // still clears it.
                     RemoteVLCControl.playerStarted(player, VLCSettings);
                 });
             }
@@ -356,12 +356,13 @@ namespace TeltaVo.Plugins.Player
                 this.RemoteControl.openStream(url);
             }
             // Only the logged copy is truncated to 500 characters.
-            if (url.Length > 500)
+            string loggedUrl = url;
+            if (loggedUrl.Length > 500)
             {
-                url = url.Substring(0, 500);
+                loggedUrl = loggedUrl.Substring(0, 500);
             }
 
-            MainController.writeDebug(this, "Stream opened while player is running with url: " + url);
+            MainController.writeDebug(this, "Stream opened while player is running with url: " + loggedUrl);
         }
 
         /// <summary>
