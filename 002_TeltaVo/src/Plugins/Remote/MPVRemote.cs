@@ -165,13 +165,14 @@ namespace TeltaVo.Plugins.Remote {
 							if(line == null)
 								return;
 							JObject json = JObject.Parse(line);
-							// Events are also stored as the last message and signal the waiter;
-							// SendCommand skips them because they carry no request_id.
+							// Only replies carrying a request_id are stored as the last message and
+							// signal the waiter, so events cannot overwrite an awaited reply.
 							if(json["event"] != null) {
 								handleEvent(json);
+							} else if(json["request_id"] != null) {
+								lastReceivedMessage = json;
+								WaitForRespone.Set();
 							}
-							lastReceivedMessage = json;
-							WaitForRespone.Set();
 						}
 					} catch(Exception e) {
 						Console.WriteLine("Exception occured while reading stream: " + e.Message);
@@ -268,7 +269,7 @@ namespace TeltaVo.Plugins.Remote {
 								});
 								break;
 							case "paused-for-cache":
-								if(cacheRanLow != null)
+								if(com["data"].ToString() == "yes" && cacheRanLow != null)
 									cacheRanLow();
 								break;
 							case "term-status-msg":
@@ -503,11 +504,12 @@ namespace TeltaVo.Plugins.Remote {
 				try {
 					string val = dataFromResponse(response);
 					// A missing size comes back as the text "null"; sizes above int.MaxValue cause
-					// an OverflowException, which the catch does not handle.
+					// an OverflowException and are reported as 0.
 					if(val == null || val == "null")
 						return -1;
 					return int.Parse(val);
 				} catch(FormatException) {
+				} catch(OverflowException) {
 				}
 				return 0;
 			}
