@@ -103,12 +103,15 @@ namespace TeltaVo.Plugins.Remote
             {
                 if (value)
                 {
-                    oldVolume = Volume;
+                    if (oldVolume < 0)
+                    {
+                        oldVolume = Volume;
+                    }
                     Volume = 0;
                 }
                 else
                 {
-                    if (oldVolume > 0)
+                    if (oldVolume > -1)
                     {
                         Volume = oldVolume;
                         oldVolume = -1;
@@ -139,7 +142,10 @@ namespace TeltaVo.Plugins.Remote
 
         public void Dispose()
         {
-            unregisterEvents();
+            if (mpvRemote != null)
+            {
+                unregisterEvents();
+            }
         }
 
         public Playerstatus getPlayerStatus()
@@ -424,7 +430,7 @@ namespace TeltaVo.Plugins.Remote
             if(obj == 1 && Model.MainSettings.getCurrent().WindowSettings.AutomaticSubtitlesForPlayer )
             {
                 var playingEntry = MainController.getInstance().playerManager.getEntryFromRemote(this);
-                if (playingEntry.URL != _lastSubtitledUrl)
+                if (playingEntry != null && playingEntry.URL != _lastSubtitledUrl)
                 {
                     _lastSubtitledUrl = playingEntry.URL;
                     Task.Run(() => {
