@@ -211,7 +211,16 @@ namespace TeltaVo.Plugins
         private static readonly object locker = new object();
         PlayerStatus getNewPlayerStatus()
         {
-            string newState = hc.DownloadString(Address + "/variables.html");
+            string newState;
+            try
+            {
+                newState = hc.DownloadString(Address + "/variables.html");
+            }
+            catch (WebException ex)
+            {
+                MainController.writeDebug("RemoteMPC", "Error occured while polling: " + ex.Message);
+                return null;
+            }
 
             if (newState == null)
                 return null;
@@ -549,9 +558,9 @@ namespace TeltaVo.Plugins
                         _startupAction = null;
                     }
 
-                    // The comparison and the cache update run on a separate task, so the loop can
-                    // fetch the next state before this one is stored. Until this task assigns
-                    // _cachedPlayStatus, the next poll still compares against the older state.
+                    // The comparison and the cache update run on a separate task, and the loop
+                    // waits for it, so the next poll compares against this stored state. A failing
+                    // event handler is logged and does not end the polling.
                     Task.Run(() =>
                     {
                         var remaining_time = newState.StreamLength - newState.Position;
@@ -635,7 +644,7 @@ namespace TeltaVo.Plugins
                         }
 
                         _cachedPlayStatus = newState;
-                    });
+                    }).ContinueWith(t => { if (t.IsFaulted) MainController.writeDebug(this, "Error while handling the player state: " + t.Exception.InnerException.Message); }).Wait();
                 }
 
                 MainController.writeDebug(this, "Player closed - poll closed");
@@ -657,6 +666,8 @@ namespace TeltaVo.Plugins
             // playPause toggles, so it is sent only when the cached state is not already Paused.
             if (pause && _cachedPlayStatus != null && _cachedPlayStatus.State != PlayerStatus.PlayingState.Paused)
                 playPause();
+            if (mute)
+                IsMuted = true;
             var wnd = Process.GetProcessById(_playerProcessID).MainWindowHandle;
             var state = getWindowState(wnd);
             // The previous state is only saved when the window is not already minimized. This
