@@ -109,7 +109,8 @@ namespace TeltaVo.Plugins
             {
                 if (value)
                 {
-                    oldVolume = this.Volume;
+                    if (oldVolume == -1)
+                        oldVolume = this.Volume;
                     this.Volume = 0;
                 }
                 else
@@ -242,7 +243,8 @@ namespace TeltaVo.Plugins
         /// </summary>
         private void pollStatus()
         {
-            Thread.CurrentThread.Name = "RemoteVLC Polling";
+            if (Thread.CurrentThread.Name == null)
+                Thread.CurrentThread.Name = "RemoteVLC Polling";
             PlayerState curState = null;
             // The loop ends when vlcRemote is set to null by playerClosed, quit or Dispose; the
             // check after the sleep avoids one more query on a closed connection.
@@ -276,13 +278,12 @@ namespace TeltaVo.Plugins
                         }
                         if (curState.PlayerStatus != _cachedPlayStatus.PlayerStatus)
                         {
-                            // These three events are invoked without a null check and throw inside
-                            // the task if no handler is attached.
-                            if (curState.PlayerStatus == PlayerManager.Playerstatus.Playing)
+                            // These three events are raised only when a handler is attached.
+                            if (curState.PlayerStatus == PlayerManager.Playerstatus.Playing && this.StreamResumed != null)
                                 this.StreamResumed(this, null);
-                            if (curState.PlayerStatus == PlayerManager.Playerstatus.Paused)
+                            if (curState.PlayerStatus == PlayerManager.Playerstatus.Paused && this.StreamPaused != null)
                                 this.StreamPaused(this, null);
-                            if (curState.PlayerStatus == PlayerManager.Playerstatus.Stopped)
+                            if (curState.PlayerStatus == PlayerManager.Playerstatus.Stopped && this.StreamStopped != null)
                                 this.StreamStopped(this, null);
                         }
                         if (curState.Volume != _cachedPlayStatus.Volume)
