@@ -36,9 +36,9 @@ namespace TeltaVo.Plugins.Search {
             SearchResultList result = new SearchResultList(DisplayName);
             if (String.IsNullOrWhiteSpace(request.QueryString)) { return result; }
                         
-            // At most 20 results. Spaces become '+', and no other characters of the query are
+            // At most 20 results. Spaces become '+', and other reserved characters of the query are
             // escaped.
-            string site = LansaRio.Common.getSite("https://api.dailymotion.com/videos?fields=description,duration,id,owner.username,thumbnail_360_url,title,&limit=20&search="+ request.QueryString.Replace(" ", "+"), timeout);
+            string site = LansaRio.Common.getSite("https://api.dailymotion.com/videos?fields=description,duration,id,owner.username,thumbnail_360_url,title,&limit=20&search="+ WebUtility.UrlEncode(request.QueryString), timeout);
 
             if (String.IsNullOrWhiteSpace(site)) {
                 // An empty response is reported as a WebException instead of an empty list.
