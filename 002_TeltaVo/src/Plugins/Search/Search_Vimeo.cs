@@ -32,8 +32,12 @@ namespace TeltaVo.Plugins.Search {
             if (string.IsNullOrWhiteSpace(request.QueryString)) { return result; }
 
             // Search page:
-            string searchPageUrl = "https://vimeo.com/search/page:1?q=" + request.QueryString;
-            var searchPageLines = Common.getSite(searchPageUrl, 2000, "Mozilla/5.0 (Windows NT 6.1; WOW64; rv:52.9) Gecko/20100101 Goanna/4.1 Firefox/52.9 PaleMoon/28.0.0").Split('\n');
+            string searchPageUrl = "https://vimeo.com/search/page:1?q=" + Uri.EscapeDataString(request.QueryString);
+            var searchPage = Common.getSite(searchPageUrl, 2000, "Mozilla/5.0 (Windows NT 6.1; WOW64; rv:52.9) Gecko/20100101 Goanna/4.1 Firefox/52.9 PaleMoon/28.0.0");
+            if (searchPage == null) {
+                return null;
+            }
+            var searchPageLines = searchPage.Split('\n');
             // The results are embedded in the line that starts with four spaces followed by
             // "vimeo.config ="; the comparison is done in lower case.
             var rawJson = searchPageLines.FirstOrDefault(line => line.ToLower().StartsWith("    vimeo.config ="));
