@@ -581,7 +581,7 @@ namespace TeltaVo.Plugins.Search
         }
 
         /// <summary>
-        /// Null entries are always dropped. Every non-live entry, playlists included, also needs
+        /// Null entries are always dropped. Every non-live entry other than a playlist also needs
         /// IncludeVODs.
         /// </summary>
         private bool _keepEntry(SearchRequest request, SearchResult entry)
@@ -592,7 +592,7 @@ namespace TeltaVo.Plugins.Search
                 return false;
             if (entry.IsLive && !request.IncludeLivestreams)
                 return false;
-            if (!entry.IsLive && !request.IncludeVODs)
+            if (!entry.IsPlaylist && !entry.IsLive && !request.IncludeVODs)
                 return false;
             return true;
         }
