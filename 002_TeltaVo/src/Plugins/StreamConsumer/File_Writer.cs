@@ -128,7 +128,7 @@ namespace TeltaVo.Plugins.StreamConsumer
                //and the check "its complete"  would more complex
                //since this case does not occur often its ok so see it this way
                if(streambuffer.Complete || !MainSettings.getCurrent().BufferingSettings.IgnoreForFixedLengthStreams)
-                  writeCompleteStreamBuffer();
+                  writeCompleteStreamBuffer(streambuffer.Complete);
             }
          }
       }
@@ -141,7 +141,7 @@ namespace TeltaVo.Plugins.StreamConsumer
             // FileMode.Create truncates any existing file at this path.
             fileStream = new FileStream(FilePath, System.IO.FileMode.Create);
          }
-         catch(IOException ex)
+         catch(Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
          {
             MainController.getInstance().informUser(new Message("Error while downloading: ", ex.Message, Message.MessageType.Error));
             if(Disconnected!=null)
@@ -184,9 +184,17 @@ namespace TeltaVo.Plugins.StreamConsumer
       /// Writes all segments in the complete buffer file
       /// </summary>
       public void writeCompleteStreamBuffer()
-      {      
-         if(streambuffer.HeaderInfo!=null)
+      {
+         writeCompleteStreamBuffer(true);
+      }
+
+      private void writeCompleteStreamBuffer(bool finish)
+      {
+         if(streambuffer.HeaderInfo!=null && !_headdataWritten)
+         {
             fileStream.Write(streambuffer.HeaderInfo, 0, streambuffer.HeaderInfo.Length);
+            _headdataWritten = true;
+         }
 
          // Runs from the start index up to the count of complete segments. Indices already written
          // are skipped, and the loop stops at the first segment the buffer no longer holds, so the
@@ -209,7 +217,18 @@ namespace TeltaVo.Plugins.StreamConsumer
             writeSegmentToFile(seg, false);
          }
 
-         fileStream.Flush();
+         lock (_writtenIndices)
+         {
+            if (_disposed)
+               return;
+            fileStream.Flush();
+            // A buffer that drops old segments never becomes complete; the file is finished once
+            // every segment from the start index is written.
+            finish = finish || _writtenIndices.Count >= streambuffer.CompleteSegmentCount - StartSegmentInfo.Index;
+         }
+
+         if (!finish)
+            return;
 
          if (Disconnected != null)
             Disconnected(this);
@@ -244,20 +263,23 @@ namespace TeltaVo.Plugins.StreamConsumer
          _writtenSegments.Add(segment.Index);
 
          //if we are closing in a multithreaded environment there could be writes after the filestream was disposed
-         if (!_disposed)
-            fileStream.Write(segment.Data, 0, segment.Data.Length);
+         lock (_writtenIndices)
+         {
+            if (!_disposed)
+               fileStream.Write(segment.Data, 0, segment.Data.Length);
 
-         this._writtenBytesDelta += segment.Data.Length;
-         if (flushDirectly && !_disposed)
-         {
-            // Flush(true) also pushes OS buffers to disk. This happens for every live segment, so
-            // a partial file stays readable if the process dies.
-            fileStream.Flush(true);
-         }
-         else if (_writtenBytesDelta > BYTES_TILL_FLUSH)
-         {
-            fileStream.Flush();
-            _writtenBytesDelta = 0;
+            this._writtenBytesDelta += segment.Data.Length;
+            if (flushDirectly && !_disposed)
+            {
+               // Flush(true) also pushes OS buffers to disk. This happens for every live segment, so
+               // a partial file stays readable if the process dies.
+               fileStream.Flush(true);
+            }
+            else if (!_disposed && _writtenBytesDelta > BYTES_TILL_FLUSH)
+            {
+               fileStream.Flush();
+               _writtenBytesDelta = 0;
+            }
          }
 
          LastReceivedSegment = segment;
@@ -286,16 +308,19 @@ namespace TeltaVo.Plugins.StreamConsumer
       {
          // Repeated calls are no-ops. _disposed is set before the stream is closed so that
          // concurrent writers skip their Write.
-         if (_disposed)
-            return;
-
-         _disposed = true;
-         WaitToFinish.Set();
-     
-         if (fileStream != null)
+         lock (_writtenIndices)
          {
-            fileStream.Dispose();
-            fileStream = null;
+            if (_disposed)
+               return;
+
+            _disposed = true;
+            WaitToFinish.Set();
+     
+            if (fileStream != null)
+            {
+               fileStream.Dispose();
+               fileStream = null;
+            }
          }
       }
       #endregion
