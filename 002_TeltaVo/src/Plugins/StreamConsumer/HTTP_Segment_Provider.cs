@@ -145,7 +145,7 @@ namespace TeltaVo.Plugins.StreamConsumer
             if (url == HLS_NAME.ToUpper())
             {
                //se the cached file up until a specific index to improve loading times for large streams
-               if (_manifest_cached == null)
+               if (_manifest_cached == null || !streamBuffer.KnownSize)
                   _manifest_cached = getHLSIndexFile(streamBuffer);
 
                if (firstRun && Connected != null)
@@ -229,7 +229,7 @@ namespace TeltaVo.Plugins.StreamConsumer
 
          //we guess that first segment has the target duration
          float durationForFirstElement = 2;
-         if (durations != null)
+         if (durations != null && durations.Count > 0)
             durationForFirstElement = durations.First();
          else
          {
@@ -266,10 +266,10 @@ namespace TeltaVo.Plugins.StreamConsumer
             if (firstSeg != null && lastSeg != null)
             {
                // The media sequence starts at the oldest buffered index. Entries are listed from
-               // the newest index down to that one.
+               // that index up to the newest one.
                manifest.Append("#EXT-X-MEDIA-SEQUENCE:").Append(firstSeg.Index).Append("\n");
-               //we have to revert the loop 
-               for (long i = lastSeg.Index; i >= firstSeg.Index; i--)
+               //the loop runs from oldest to newest
+               for (long i = firstSeg.Index; i <= lastSeg.Index; i++)
                {
                   // Every index between the first and last segment must still be in the buffer, or
                   // getSegment returns null and the resulting exception ends the request.
@@ -305,9 +305,8 @@ namespace TeltaVo.Plugins.StreamConsumer
           */
 
          List<float> durations = streambuffer.SegmentDurations;
-         // Aggregate throws on an empty list, so the MPD can only be built once at least one
-         // duration exists.
-         float totaldur = durations.Aggregate((float a, float b) => a + b);
+         // Sum yields 0 for an empty list.
+         float totaldur = durations.Sum();
 
          StringBuilder manifest = new StringBuilder((int)streambuffer.CompleteSegmentCount * 20);
          manifest.Append(@"<?xml version=""1.0"" encoding=""UTF-8""?>
@@ -446,7 +445,7 @@ namespace TeltaVo.Plugins.StreamConsumer
       /// </summary>
       public string waitTillReadyToConnect()
       {
-         if (address == null)
+         if (baseUrl == null || address == baseUrl)
          {
             waitForConnection.WaitOne();
 
