@@ -128,6 +128,10 @@ namespace TeltaVo.Plugins.StreamConsumer {
                 if (i < 0) {
                     return;
                 }
+                if (this.streambuffer.HeaderInfo != null && !this.headIsWritten) {
+                    this.namedPipe.Write(this.streambuffer.HeaderInfo, 0, this.streambuffer.HeaderInfo.Length);
+                    this.headIsWritten = true;
+                }
                 // While the size is unknown it keeps reading until getSegment returns null or
                 // throws; with a known size it stops at CompleteSegmentCount.
                 while (!this.streambuffer.KnownSize || i < this.streambuffer.CompleteSegmentCount) {
@@ -340,6 +344,9 @@ namespace TeltaVo.Plugins.StreamConsumer {
             try {
                 WaitToFinish.Set();
                 WaitToFinish.Close();
+                if (unixListener != null) {
+                    unixListener.Stop();
+                }
             } catch (Exception) {
                 MainController.writeDebug(this, "Error occured while disposing, ignored");
             }
