@@ -55,7 +55,7 @@ namespace TeltaVo.Plugins.StreamInfoProvider
                 uri = new Uri("https://clips.twitch.tv/" + clipToken);
                 return GetClipInfoHTML(uri);
             }
-            else if (uri.Segments[1].Replace("/","").ToLower() == "videos" && uri.Segments.Length == 3) // Video
+            else if (uri.Segments.Length == 3 && uri.Segments[1].Replace("/","").ToLower() == "videos") // Video
             {
                 return GetVideoInfoHTML(uri);
             }
