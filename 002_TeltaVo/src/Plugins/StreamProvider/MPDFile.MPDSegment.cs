@@ -309,7 +309,7 @@ namespace TeltaVo.Plugins.StreamProvider
 
                             double durationMS = segmentSeconds * 1000;
 
-                            long count = (long)((double)template.OverallDurationMS / durationMS);
+                            long count = durationMS > 0 ? (long)((double)template.OverallDurationMS / durationMS) : 0;
                             for (long i = template.StartNumber; i < count + template.StartNumber; i++)
                             {
                                 MPDSegment segment = new MPDSegment(template.LinkTemplate, i, (float)durationMS / 1000);

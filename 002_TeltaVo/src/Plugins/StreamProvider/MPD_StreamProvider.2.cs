@@ -37,7 +37,7 @@ namespace TeltaVo.Plugins.StreamProvider
 
                 var durationValue = getParentAttributeValue(node, "duration");
                 if (durationValue != null)
-                    duration = uint.Parse(durationValue);
+                    uint.TryParse(durationValue, out duration);
 
 
                 return (double)duration / (double)timescale;
@@ -285,6 +285,7 @@ namespace TeltaVo.Plugins.StreamProvider
                 int firstSegmentI = 0;
                 foreach (MPDSegment seg in segments)
                 {
+                    firstSegmentI++;
                     if (seg.index < 0)
                         continue;
 
@@ -298,7 +299,6 @@ namespace TeltaVo.Plugins.StreamProvider
                     if (firstSegmentAfterStartindex <= 0)
                         firstSegmentAfterStartindex = firstSegmentI;
                     seg.index = startIndex++;
-                    firstSegmentI++;
                 }
 
                 if (firstSegmentAfterStartindex > 0)
