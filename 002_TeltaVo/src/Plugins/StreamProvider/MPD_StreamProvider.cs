@@ -280,6 +280,7 @@ namespace TeltaVo.Plugins.StreamProvider
             this.Finished = true;
             this.stopped = true;
             pauseTillNextDownload.Set();
+            waitForResume.Set();
             this.Dispose();
         }
 
@@ -310,6 +311,8 @@ namespace TeltaVo.Plugins.StreamProvider
                 {
                     if (this.Paused)
                         this.waitForResume.WaitOne();
+                    if (this.stopped)
+                        break;
 
                     // Returns how long to wait before refetching the manifest: -1 for a static
                     // manifest, half the buffer target when nothing new was queued (10 s initial
