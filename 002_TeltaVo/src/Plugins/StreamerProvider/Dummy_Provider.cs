@@ -109,7 +109,7 @@ namespace TeltaVo.Plugins.StreamerProvider
                 }
                 if (RetrievedCompleteStreamTime != null)
                 {
-                    RetrievedCompleteStreamTime((int)SegmentDurations.Sum());
+                    RetrievedCompleteStreamTime(SegmentDurations == null ? 0 : (int)SegmentDurations.Sum());
                 }
                 if (CompleteSegmentCount_Received != null)
                 {
