@@ -329,10 +329,18 @@ namespace TeltaVo.Plugins.StreamerProvider
                         }
                     }
                 }
+                foreach (var s in waitingSegments)
+                {
+                    if (SegmentReceived != null && s != null)
+                    {
+                        SegmentReceived(s);
+                    }
+                }
+                waitingSegments.Clear();
                 if (ms.Position > 0)
                 {
                     //report last segment
-                    if (SegmentReceived != null)
+                    if (SegmentReceived != null && cur != null)
                     {
                         SegmentReceived(cur);
                     }
