@@ -28,6 +28,7 @@ namespace TeltaVo.Plugins.StreamerProvider
         private bool stop = false;
         private int curIndex = 0;
         private int newIndex = -1;
+        private long lastReadIndex = -1;
 
         private bool isDisposed = false;
         private AutoResetEvent waitForResume = new AutoResetEvent(false);
@@ -194,6 +195,7 @@ namespace TeltaVo.Plugins.StreamerProvider
                 {
                     curIndex = newIndex;
                     newIndex = -1;
+                    lastReadIndex = -2;
                     return true;
                 }
                 else if (downloadedSegments.Contains(curIndex))
@@ -203,7 +205,7 @@ namespace TeltaVo.Plugins.StreamerProvider
                         if (!downloadedSegments.Contains(i))
                         {
                             curIndex = i;
-                            return false;
+                            return i != lastReadIndex + 1;
                         }
                     }
 
@@ -287,6 +289,7 @@ namespace TeltaVo.Plugins.StreamerProvider
                         }
 
                         downloadedSegments.Add(curIndex);
+                        lastReadIndex = curIndex;
  
                         total += d.Length;
                         DownloadedBytes = total;
