@@ -159,8 +159,14 @@ namespace TeltaVo.Plugins.StreamerProvider
                 }
                 else
                 {
-                    waitForEmptyQueue.Set();
-                    waitForSegment.Reset();
+                    lock (_locker)
+                    {
+                        if (waitForEntryToDownload.IsEmpty)
+                        {
+                            waitForEmptyQueue.Set();
+                            waitForSegment.Reset();
+                        }
+                    }
                 }
             }
 
