@@ -84,7 +84,7 @@ namespace TeltaVo.Plugins.StreamerProvider
 
         public bool Paused { get; private set; }
 
-        private ManualResetEvent waitEndOfPause = new ManualResetEvent(false);
+        private ManualResetEvent waitEndOfPause = new ManualResetEvent(true);
         private bool disposing;
         private const int RECEIVE_TIMEOUT = 2000;
         private const int PACKET_LENGTH_MS = 1000;
@@ -115,7 +115,7 @@ namespace TeltaVo.Plugins.StreamerProvider
         public void startStreaming()
         {
             listener = new TcpClient(Host, Port);
-            var endpoint = new IPEndPoint(IPAddress.Parse(Host), Port);
+            var endpoint = (IPEndPoint)listener.Client.RemoteEndPoint;
             var stream = new BufferedStream(listener.GetStream(), 1024 * 8);
             sw = new Stopwatch();
             long index = 0;
@@ -125,8 +125,13 @@ namespace TeltaVo.Plugins.StreamerProvider
             {
                 while (!disposing)
                 {
+                    waitEndOfPause.WaitOne();
                     if (!sw.IsRunning) sw.Restart();
                     int read = stream.Read(buffer, 0, TCP_Provider.MAX_SEGMENT_SIZE);
+                    if (read == 0)
+                    {
+                        break;
+                    }
                     contentBuffer = new byte[read];
                     Array.Copy(buffer, contentBuffer, read);
                     float seconds = sw.ElapsedMilliseconds / (float)1000;
@@ -146,12 +151,24 @@ namespace TeltaVo.Plugins.StreamerProvider
                     listener.Close();
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
+                if (!disposing && ErrorOccured != null) ErrorOccured(e);
                 return;
             }
-            catch (System.Net.Sockets.SocketException)
+            catch (System.Net.Sockets.SocketException e)
             {
+                if (!disposing && ErrorOccured != null) ErrorOccured(e);
+                return;
+            }
+            catch (IOException e)
+            {
+                if (!disposing && ErrorOccured != null) ErrorOccured(e);
+                return;
+            }
+            catch (ObjectDisposedException e)
+            {
+                if (!disposing && ErrorOccured != null) ErrorOccured(e);
                 return;
             }
 
