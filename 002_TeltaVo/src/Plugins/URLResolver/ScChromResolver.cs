@@ -47,7 +47,7 @@ namespace TeltaVo.Plugins.URLResolver
 
         public static ScChromResolver_Script fromString(string filepath, string scriptText)
         {
-            string[] splitted = scriptText.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            string[] splitted = scriptText.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             return fromLines(filepath, splitted);
         }
 
@@ -226,7 +226,7 @@ namespace TeltaVo.Plugins.URLResolver
                 }
             }
 
-            string[] lines = updateFileRawContent.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            string[] lines = updateFileRawContent.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             if (lines.Count() <= 0)
             {
                 return null;
@@ -421,6 +421,7 @@ namespace TeltaVo.Plugins.URLResolver
             string newVersionAvailableString = ScChrom_Resolver.ExecuteScChrom("latest_version_info", true, true, 30000);
             if (newVersionAvailableString != null && newVersionAvailableString.Split("\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).Last().ToLower().EndsWith("false"))
             {
+                _availableScriptUpdates = null;
                 return true;
             }
 
