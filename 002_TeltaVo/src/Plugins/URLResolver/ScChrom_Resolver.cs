@@ -592,6 +592,7 @@ namespace TeltaVo.Plugins.URLResolver {
             BlockUntilNoScChromRunning();
             // Configs over 32768 characters are rejected before any process starts.
             if (config.Length > 32768) {
+                _waitForScChromToFinish.Set();
                 throw new System.ArgumentException("config is too long to be used outside of a config file");
             }
             String parameter = config;
