@@ -663,7 +663,7 @@ namespace TeltaVo.Plugins.URLResolver
             {
                 // abr is used only when its text is all digits, so "128.5" leaves abr 0; a value
                 // too large for int gives 1.
-                if (format["abr"] != null && ((JValue)format["abr"]).Value.ToString().All(char.IsDigit))
+                if (format["abr"] != null && ((JValue)format["abr"]).Value != null && ((JValue)format["abr"]).Value.ToString().All(char.IsDigit))
                 {
                     abr = Convert.ToInt32(((JValue)format["abr"]).ToString());
                 }
