@@ -155,16 +155,19 @@ namespace TeltaVo.Plugins.URLResolver
                     target_path = DEFAULT_YTDL_FILE_PATH;
                 }
 
+                bool copied = false;
                 if (LansaRio.Common.RunningOnLinux && File.Exists(target_path))
                 {
                     if (LinuxProcessHelper.OnlySudoAvailable)
                     {
                         Console.WriteLine("Please enter password for sudo to authenticate the copying of youtube-dl");
                         System.Windows.Forms.MessageBox.Show("Please authenticate the copying of youtube-dl in the console.");
+                        copied = LinuxProcessHelper.ExecuteLinuxProcessAsRoot("cp", "-f \"" + downloadedFile_Path + "\" \"" + target_path + "\"", 30000).Item1 == 0;
                     }
                 }
 
-                File.Copy(downloadedFile_Path, target_path, true);
+                if (!copied)
+                    File.Copy(downloadedFile_Path, target_path, true);
 
                 if (LansaRio.Common.RunningOnLinux)
                 {
