@@ -88,7 +88,7 @@ namespace TeltaVo.Plugins.URLResolver {
 				}
 			} else {
 				foreach (string win in getWindows()) {
-					qualities.Add(new QualityEntry("ffmpeg: -f gdigrab -i title=\"" + win + "\" -c:v libx264 -preset ultrafast", "", win, "ffmpeg", "mkv"));
+					qualities.Add(new QualityEntry("ffmpeg: -f gdigrab -i title=\"" + escapeQuotedArgument(win) + "\" -c:v libx264 -preset ultrafast", "", win, "ffmpeg", "mkv"));
 				}
 			}
 			// With no titled windows, the caller gets null, just as for an unrecognised address.
@@ -101,6 +101,26 @@ namespace TeltaVo.Plugins.URLResolver {
 			StreamInformation si = new StreamInformation("window", "window recording", this.Name, qualities);
 			ret.Add(new PlaylistEntry("window recording", "window", si));
 			return ret;
+		}
+
+		private static string escapeQuotedArgument(string s) {
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			int backslashes = 0;
+			foreach (char c in s) {
+				if (c == '\\') {
+					backslashes++;
+					continue;
+				}
+				if (c == '\"') {
+					sb.Append('\\', backslashes * 2 + 1);
+				} else {
+					sb.Append('\\', backslashes);
+				}
+				backslashes = 0;
+				sb.Append(c);
+			}
+			sb.Append('\\', backslashes * 2);
+			return sb.ToString();
 		}
 
 		public PlaylistEntry getDesktopEntry() {
