@@ -183,6 +183,7 @@ namespace TeltaVo.Plugins.UserInterfaces
                         // once.
                         cb_activate.Checked = false;
                         gh_settings.IsActivated = false;
+                        return;
                     }
                 }
                 else
