@@ -57,6 +57,9 @@ namespace TeltaVo.Plugins.UserInterfaces
 
                 ignoreChange = false;
 
+                tb_rootPath.Enabled = cb_useCustomHTMLRoot.Checked;
+                b_searchFolder.Enabled = cb_useCustomHTMLRoot.Checked;
+
                 ResumeLayout(false);
 
             }
