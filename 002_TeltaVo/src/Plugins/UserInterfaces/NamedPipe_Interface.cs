@@ -489,6 +489,11 @@ namespace TeltaVo.Plugins.UserInterfaces
                         serverStream.Dispose();
                         serverStream = null;
                     }
+                    if (unixListener != null)
+                    {
+                        unixListener.Stop();
+                        unixListener = null;
+                    }
                     // Unsubscribing stops the handler from writing to the disposed stream.
                     json_Handler.jsonOutput -= json_Handler_jsonOutput;
                     // Its program events are let go too, else every ended interface keeps building them.
