@@ -66,7 +66,7 @@ namespace TeltaVo.View.Common
             {
                 var pAndV = param.Split(':');
                 if (pAndV.Length == 2)
-                    ret.Add(pAndV[0].ToLower(), pAndV[1]);
+                    ret.Add(pAndV[0].Trim().ToLower(), pAndV[1]);
             }
             return ret;
         }
@@ -208,12 +208,17 @@ namespace TeltaVo.View.Common
 
         private void addToCache(string href, Dictionary<string, string> attributes)
         {
-            if (_imageCache.ContainsKey(href))
-                return;
+            lock (_locker)
+            {
+                if (_imageCache.ContainsKey(href))
+                    return;
+                // The placeholder is stored before the task starts, so the finished picture
+                // replaces it and is never overwritten by it.
+                _imageCache[href] = _loadingImage;
+            }
 
-            // The download runs off the calling thread; downloadImage touches _imageCache without
-            // taking _locker, so it can race with addImagesToCache, removeImageFromCache and
-            // ClearCache.
+            // The download runs off the calling thread; downloadImage takes _locker while it
+            // touches _imageCache.
             Task.Run(() =>
             {
                 try
@@ -230,11 +235,6 @@ namespace TeltaVo.View.Common
                         throw;
                 }
             });
-
-            // The placeholder is stored after the task starts, so a fast download may finish
-            // first; downloadImage then finds the key present and overwrites it, while this line
-            // can put the placeholder back over the finished picture.
-            _imageCache[href] = _loadingImage;
         }
 
         private RImage downloadImage(string href, Dictionary<string, string> attributes)
@@ -280,6 +280,7 @@ namespace TeltaVo.View.Common
                     addInfoToImage(ret, attributes);
                 }
             }
+            lock (_locker)
             if (_imageCache != null)
             {
                 // Only a background download finds the key absent after removal or ClearCache; a
@@ -464,7 +465,10 @@ namespace TeltaVo.View.Common
                 return _loadingImage;
 
             RImage img = null;
-            if (_imageCache.TryGetValue(href, out img))
+            bool found;
+            lock (_locker)
+                found = _imageCache.TryGetValue(href, out img);
+            if (found)
             {
                 return img;
             }
