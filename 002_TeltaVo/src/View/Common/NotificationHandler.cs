@@ -223,7 +223,8 @@ namespace TeltaVo.View.Common
             if (NotificationClosed != null)
                 NotificationClosed(msg.Id);
 
-            _displayedMessages.RemoveAll(mt => mt.Item1 == msg);
+            lock (_locker)
+                _displayedMessages.RemoveAll(mt => mt.Item1 == msg);
             refreshNotificationWindow();
 
             if (string.IsNullOrEmpty(s) && msg.AttachedCommand != null)
@@ -272,7 +273,10 @@ namespace TeltaVo.View.Common
                     // An empty list ends the loop; the ticker field is then cleared so addMessage
                     // can start another.
                     if (_displayedMessages.Count <= 0)
-                        break;
+                    {
+                        _backgroundTicker = null;
+                        return;
+                    }
                 }
             }
 
@@ -314,12 +318,16 @@ namespace TeltaVo.View.Common
                         string html = "";
                         bool useDark = MainSettings.getCurrent().WindowSettings.UseDarkThemeNotifications;
 
-                        for (int i = 0; i < _displayedMessages.Count; i++)
-                            html += getHtml(_displayedMessages[i].Item1, i == _displayedMessages.Count - 1, useDark);
+                        List<Tuple<Message, DateTime>> shown;
+                        lock (_locker)
+                            shown = new List<Tuple<Message, DateTime>>(_displayedMessages);
+
+                        for (int i = 0; i < shown.Count; i++)
+                            html += getHtml(shown[i].Item1, i == shown.Count - 1, useDark);
 
                         // Only a lone message animates in; redrawing a stack does so without
                         // animation.
-                        NotificationWindow.OpenAnimation = _displayedMessages.Count > 1 ? HTMLWindow.OpeningAnimation.None : HTMLWindow.OpeningAnimation.ExpandFromBottom;
+                        NotificationWindow.OpenAnimation = shown.Count > 1 ? HTMLWindow.OpeningAnimation.None : HTMLWindow.OpeningAnimation.ExpandFromBottom;
 
                         NotificationWindow.Show(MainWindow.WindowInstance, getLocation(), html, new Size(400, 1080), true, null, s =>
                         {
