@@ -102,6 +102,16 @@ namespace TeltaVo.View.Components.DataGridViewCells
             this.Value = ctl.Text;
         }
 
+        public override void DetachEditingControl()
+        {
+            var ctl = DataGridView == null ? null : DataGridView.EditingControl as ConnectionSelectionCellControl;
+            if (ctl != null)
+            {
+                ctl.TextChanged -= ctl_TextChanged;
+            }
+            base.DetachEditingControl();
+        }
+
         public override Type EditType
         {
             get
