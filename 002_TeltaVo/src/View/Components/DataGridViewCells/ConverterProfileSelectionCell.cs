@@ -41,6 +41,13 @@ namespace TeltaVo.View.Components.DataGridViewCells {
             _ctl.TextChanged += ctl_TextChanged;
         }
 
+        public override void DetachEditingControl() {
+            var _ctl = this.DataGridView != null ? this.DataGridView.EditingControl as ConverterProfileEditingCellControl : null;
+            if(_ctl != null)
+                _ctl.TextChanged -= ctl_TextChanged;
+            base.DetachEditingControl();
+        }
+
         void GenericCtrl_GotFocus(object sender, EventArgs e) {
             DataGridViewTextBoxEditingControl tb = sender as DataGridViewTextBoxEditingControl;
 
