@@ -37,6 +37,16 @@ namespace TeltaVo.View.Components.DataGridViewCells
             ctl.TextChanged += ctl_TextChanged;
 
         }
+        public override void DetachEditingControl()
+        {
+            var ctl = DataGridView == null ? null : DataGridView.EditingControl as DirectorySelectionCellControl;
+            if (ctl != null)
+            {
+                ctl.TextChanged -= ctl_TextChanged;
+            }
+            base.DetachEditingControl();
+        }
+
         private void GenericCtrl_GotFocus(object sender, EventArgs e)
         {
             var control = sender as DataGridViewTextBoxEditingControl;
