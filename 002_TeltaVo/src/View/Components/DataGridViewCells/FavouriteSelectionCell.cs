@@ -109,6 +109,16 @@ namespace TeltaVo.View.Components.DataGridViewCells
             Value = ctl.Text;
         }
 
+        public override void DetachEditingControl()
+        {
+            var control = DataGridView != null ? DataGridView.EditingControl as FavourteEditingCellControl : null;
+            if (control != null)
+            {
+                control.TextChanged -= ctl_TextChanged;
+            }
+            base.DetachEditingControl();
+        }
+
         public override Type EditType
         {
             get
