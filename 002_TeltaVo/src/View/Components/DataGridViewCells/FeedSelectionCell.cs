@@ -42,6 +42,13 @@ namespace TeltaVo.View.Components.DataGridViewCells {
             _ctl.TextChanged += ctl_TextChanged;
         }
 
+        public override void DetachEditingControl() {
+            var _ctl = this.DataGridView == null ? null : this.DataGridView.EditingControl as FeedSelectionCellControl;
+            if(_ctl != null)
+                _ctl.TextChanged -= ctl_TextChanged;
+            base.DetachEditingControl();
+        }
+
         /// <summary>
         /// Builds and shows a menu listing the feeds, plus a remove entry, at the mouse position.
         /// </summary>
