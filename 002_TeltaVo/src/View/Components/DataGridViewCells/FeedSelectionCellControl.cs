@@ -145,6 +145,8 @@ namespace TeltaVo.View.Components.DataGridViewCells {
                 return;
 
             Text = tag;
+            valueIsChanged = true;
+            this.EditingControlDataGridView.NotifyCurrentCellDirty(true);
         }
 
         /// <summary>
