@@ -66,11 +66,27 @@ namespace TeltaVo.View.Components.DataGridViewCells
 
             // Each picked path is written straight into the cell value, so the choice is kept even
             // if the edit ends without a commit.
-            _ctl.PathChanged += delegate (object sender, string e)
-            {
-                FileOrDirectorySelectionCellControl ctl = (FileOrDirectorySelectionCellControl) sender;
-                this.Value = ctl.Text;
-            };
+            _ctl.PathChanged += Ctl_PathChanged;
+        }
+
+        /// <summary>
+        /// Writes the picked path of the dedicated control into the cell value.
+        /// </summary>
+        private void Ctl_PathChanged(object sender, string e)
+        {
+            FileOrDirectorySelectionCellControl ctl = (FileOrDirectorySelectionCellControl) sender;
+            this.Value = ctl.Text;
+        }
+
+        /// <summary>
+        /// Detaches the editing control and unhooks this cell from the shared control.
+        /// </summary>
+        public override void DetachEditingControl()
+        {
+            var ctl = this.DataGridView == null ? null : this.DataGridView.EditingControl as FileOrDirectorySelectionCellControl;
+            if (ctl != null)
+                ctl.PathChanged -= Ctl_PathChanged;
+            base.DetachEditingControl();
         }
 
         /// <summary>
