@@ -98,6 +98,15 @@ namespace TeltaVo.View.Components.DataGridViewCells {
             this.Value = ctl.Text;
         }
 
+        public override void DetachEditingControl() {
+            if(this.DataGridView != null) {
+                var _ctl = this.DataGridView.EditingControl as PlayerProfileEditingCellControl;
+                if(_ctl != null)
+                    _ctl.TextChanged -= ctl_TextChanged;
+            }
+            base.DetachEditingControl();
+        }
+
 
         /// <summary>
         /// Gets the type of the cell edit.
