@@ -501,9 +501,9 @@ namespace TeltaVo.View.Components
                                 b = UseDarkmode ? Brushes.DarkRed : Brushes.Red;
                             // The dark background brush is disposed each pass; the colour brushes
                             // made for dark mode are not disposed here.
+                            g.FillRectangle(b, progressRec);
                             if (UseDarkmode)
                                 backgroundBrush.Dispose();
-                            g.FillRectangle(b, progressRec);
                         }
                     }
                 }
@@ -513,7 +513,11 @@ namespace TeltaVo.View.Components
                 // Returning here skips the final blit, so with no value the cell is not drawn by
                 // this handler at all.
                 if(cell.Value == null)
+                {
+                    g.Dispose();
+                    img.Dispose();
                     return;
+                }
                 string input = cell.Value.ToString();
                 int yoffset = 3;
                 // Empty text shows the gray hint in place of the value.
@@ -546,6 +550,8 @@ namespace TeltaVo.View.Components
                 {
 
                 }
+                g.Dispose();
+                img.Dispose();
                 e.Handled = true;
             }
         }
