@@ -221,9 +221,9 @@ namespace TeltaVo.View.Components.Settings
         {
             get
             {
-                // Throws if CheckIfFinished was never set, and finished() reads this on every
-                // status refresh.
-                return CheckIfFinished();
+                // Counts as not set up when CheckIfFinished was never set; finished() reads this
+                // on every status refresh.
+                return CheckIfFinished != null && CheckIfFinished();
             }
         }
 
