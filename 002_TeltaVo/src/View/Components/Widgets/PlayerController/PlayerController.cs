@@ -340,7 +340,7 @@ namespace TeltaVo.View.Components.Widgets.PlayerController
             var chatPopoutMenus = chatPopouts.getPlaylistMenuItems(new PlaylistEntry[] { MainController.getInstance().playerManager.getEntryFromPlayer(SelectedPlayer) });
             if (chatPopoutMenus != null) contextMenu.Items.AddRange(chatPopoutMenus);
 
-            if (SelectedPlayer.RemoteControl.IsVisible)
+            if (SelectedPlayer.RemoteControl != null && SelectedPlayer.RemoteControl.IsVisible)
             {
                 TeltaVo.View.Controls.ToolStripMenuItemEx hidePLayerItem = new Controls.ToolStripMenuItemEx("Hide player", null, new EventHandler((object s, EventArgs ev) =>
                 {
@@ -349,7 +349,7 @@ namespace TeltaVo.View.Components.Widgets.PlayerController
                 }));
                 contextMenu.Items.Add(hidePLayerItem);
             }
-            else
+            else if (SelectedPlayer.RemoteControl != null)
             {
                 TeltaVo.View.Controls.ToolStripMenuItemEx showPlayerItem = new Controls.ToolStripMenuItemEx("Show player", null, new EventHandler((object s, EventArgs ev) =>
                 {
@@ -459,7 +459,7 @@ namespace TeltaVo.View.Components.Widgets.PlayerController
         /// </summary>
         private void updatePlayerValues()
         {
-            if (selectedPlayer == null)
+            if (selectedPlayer == null || selectedPlayer.RemoteControl == null)
             {
                 tp_playTime.CurrentSeconds = 0;
                 tp_playTime.TotalSeconds = 0;
