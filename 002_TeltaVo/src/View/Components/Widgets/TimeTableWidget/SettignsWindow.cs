@@ -31,9 +31,9 @@ namespace TeltaVo.View.Components.Widgets.TimeTableWidget {
             PluginFactory.copySettingsInto(settings, Result);
 
             if (Result.TTPSettings != null) {
-                // Gives the caller its own dictionary so edits in the editor do not reach the
+                // Gives the dialog its own dictionary so edits in the editor do not reach the
                 // original.
-                settings.TTPSettings = new Dictionary<string, string>(Result.TTPSettings);
+                Result.TTPSettings = new Dictionary<string, string>(Result.TTPSettings);
             }
 
             // Blocks setValues while controls are filled, because each assignment fires a change
