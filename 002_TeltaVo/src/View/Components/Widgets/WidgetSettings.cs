@@ -46,6 +46,10 @@ namespace TeltaVo.View.Components.Widgets {
                                 "Error loading Widget settings.",
                                 "Will use default settings.\n" + "Error was: " + ex,
                                 Message.MessageType.Error));
+                            // Not hooked to exit, so the unreadable file is kept unless the user
+                            // changes widgets (TaskbarPreviewWindow.Dismiss saves the list).
+                            instance = new WidgetSettings(settings);
+                            return instance;
                         }
                         instance = new WidgetSettings(settings);
                     } else {
