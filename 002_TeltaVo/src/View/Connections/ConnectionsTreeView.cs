@@ -63,8 +63,11 @@ namespace TeltaVo.View.Connections {
         public void ContactManager_ConnectionUpdate(ConnectionPlugin connection, List<Contact> contacts) {
 
             // Contact updates arrive off the UI thread, so the tree is changed only inside
-            // BeginInvoke. Unlike the other handlers this one does not check IsHandleCreated, and
+            // BeginInvoke. Like the other handlers this one checks IsHandleCreated, because
             // BeginInvoke throws if the handle does not exist yet.
+            if (!this.IsHandleCreated) {
+                return;
+            }
             this.BeginInvoke(
                 new Action(() => {
                     tv_Contacts.BeginUpdate();
