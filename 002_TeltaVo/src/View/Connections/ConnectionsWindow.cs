@@ -399,7 +399,8 @@ namespace TeltaVo.View.Connections
             registerWindow();
             Form form = Form.ActiveForm;
             // TopMost is taken from whichever form is active at load time.
-            TopMost = form.TopMost;
+            if (form != null)
+                TopMost = form.TopMost;
             // Sets the mute icon and tooltip to the manager's current state, since the designer
             // only sets a default.
             connectionManager_MuteChanged(MainController.getInstance().connectionManager.Muted);
