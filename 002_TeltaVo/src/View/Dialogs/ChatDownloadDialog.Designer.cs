@@ -260,6 +260,7 @@ namespace TeltaVo.View.Dialogs
             this.ptb_url.Size = new System.Drawing.Size(384, 20);
             this.ptb_url.TabIndex = 2;
             this.ptb_url.UseDarkmode = false;
+            this.ptb_url.TextChanged += new System.EventHandler(this.ptb_destination_TextChanged);
             // 
             // l_noLicense
             // 
