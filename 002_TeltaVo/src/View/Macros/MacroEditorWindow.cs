@@ -99,6 +99,7 @@ namespace TeltaVo.View.Macros
             // The flag is set only after the initial command is applied, so selection events
             // raised while the list is filled and preselected do not replace Result.
             _isInitialized = true;
+            checkMacroValues();
         }
 
         /// <summary>
