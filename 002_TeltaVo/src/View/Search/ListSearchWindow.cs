@@ -29,6 +29,7 @@ namespace TeltaVo.View.Search {
         private int _lastEnteredRow = 0;
         private Task _searchTask = null;
         private bool _breakSearch;
+        private int _searchGeneration = 0;
 
         private Controller.SearchPlugin _curSearchPlugin = null;
 
@@ -76,6 +77,7 @@ namespace TeltaVo.View.Search {
                 dgv_SearchResults.Rows.Add(i + 1, _searchQueries[i], "");
             }
             _breakSearch = true;
+            _searchGeneration++;
             if(_searchTask != null) {
                 // Task.Dispose throws on a task that has not finished, so only finished tasks are
                 // disposed. A running one is only dropped.
@@ -102,11 +104,12 @@ namespace TeltaVo.View.Search {
             b_search.Image = Resources.Status_Stopped;
             cb_SearchPlugin.Enabled = false;
             toolTip1.SetToolTip(b_search, "Reset search");
+            int generation = _searchGeneration;
             // Runs off the UI thread, so every grid change goes through Invoke.
             _searchTask = Task.Run(() => {
                 int currentRow = 0;
                 foreach(String searchValue in _searchQueries) {
-                    if(_breakSearch) return;
+                    if(_breakSearch || generation != _searchGeneration) return;
 
                     this.Invoke(new Action(() => {
                         dgv_SearchResults.Rows[currentRow].Cells["Result_URL"].Value = "searching...";
@@ -117,12 +120,13 @@ namespace TeltaVo.View.Search {
                     // A leading "!" marks a failure. It is stripped before display and turns the
                     // cell red.
                     String resultURL = "!No results found";
+                    bool addResult = false;
                     try {
                         Uri uri;
                         // Absolute URIs are taken as they are, without searching.
                         if(Uri.TryCreate(searchValue, UriKind.Absolute, out uri)) {
                             resultURL = searchValue;
-                            _result.Add(resultURL);
+                            addResult = true;
                         } else {
                             // Only the first result is kept. _result gets one entry per row, even
                             // on no results, unless the search throws.
@@ -131,7 +135,7 @@ namespace TeltaVo.View.Search {
                                 var topResult = results.First();
                                 resultURL = topResult.URL;
                             }
-                            _result.Add(resultURL);
+                            addResult = true;
                         }
                     } catch(Exception) {
                         resultURL = "!Error while searching";
@@ -139,12 +143,14 @@ namespace TeltaVo.View.Search {
 
                     // Checked again after the slow search, so a reset during it does not write
                     // into the rebuilt rows.
-                    if(_breakSearch) return;
+                    if(_breakSearch || generation != _searchGeneration) return;
                     try {
                         // Invoke needs a window handle, which is gone once the form is closed.
                         if(!IsHandleCreated)
                             return;
                         this.Invoke(new Action(() => {
+                            if(generation != _searchGeneration) return;
+                            if(addResult) _result.Add(resultURL.StartsWith("!") ? null : resultURL);
                             if(resultURL.StartsWith("!")) {
                                 resultURL = resultURL.Substring(1);
                                 dgv_SearchResults.Rows[currentRow].Cells["Result_URL"].Style.BackColor = Color.Red;
@@ -215,8 +221,11 @@ namespace TeltaVo.View.Search {
             _breakSearch = true;
             Close();
             // Nothing is queued when no row produced a result.
-            if(_result != null && _result.Count() > 0)
-                MainController.getInstance().commandQueue.enqueueCommand(new ResolveURLs(_result, true));
+            if(_result != null) {
+                var urls = _result.Where(r => r != null).ToList();
+                if(urls.Count > 0)
+                    MainController.getInstance().commandQueue.enqueueCommand(new ResolveURLs(urls, true));
+            }
         }
 
         private void b_cancel_Click(object sender, EventArgs e) {
