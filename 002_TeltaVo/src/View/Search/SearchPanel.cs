@@ -29,6 +29,7 @@ namespace TeltaVo.View.Search {
                     this.BackColor = SystemColors.Control;
                     this.ForeColor = SystemColors.ControlText;
                     placeholderTextbox1.BackColor = SystemColors.Window;
+                    placeholderTextbox1.ForeColor = SystemColors.WindowText;
                     placeholderTextbox1.BorderStyle = BorderStyle.Fixed3D;
 
                 }
