@@ -65,6 +65,7 @@ namespace TeltaVo.View.Search {
         private HTML_Element _draggedLink;
         private IDictionary<string, int> _cachedPlaybackpositions;
         private object locker = new object();
+        private SearchResults_Async _currentSearch;
 
         private System.ComponentModel.IContainer components = null;
         private TheArtOfDev.HtmlRenderer.WinForms.HtmlPanel htmlPanel1;
@@ -104,6 +105,7 @@ namespace TeltaVo.View.Search {
             }
             init(searchQuery);
 
+            _currentSearch = searchResults;
             searchResults.TaskFinished += SearchResults_TaskFinished;
             searchResults.RunTasks();
 
@@ -149,9 +151,12 @@ namespace TeltaVo.View.Search {
                 Size = size;
                 Tools.ensureWindowInsideDesktopBounds(size, this);
 
-                _results = new List<ViewedResults>();
-                foreach (string provider in searchResults.Providers) {
-                    _results.Add(new ViewedResults() { results = new SearchResultList(provider) { Loading = true } });
+                lock (locker) {
+                    _currentSearch = searchResults;
+                    _results = new List<ViewedResults>();
+                    foreach (string provider in searchResults.Providers) {
+                        _results.Add(new ViewedResults() { results = new SearchResultList(provider) { Loading = true } });
+                    }
                 }
 
                 searchResults.TaskFinished += SearchResults_TaskFinished;
@@ -435,7 +440,9 @@ namespace TeltaVo.View.Search {
                     // events raised by the new layout. Without it, a hover could start another
                     // refresh.
                     _refreshing = true;
-                    htmlPanel1.Text = createCompleteHTML(_results);
+                    lock (locker) {
+                        htmlPanel1.Text = createCompleteHTML(_results);
+                    }
                     _refreshing = false;
                 }));
             }
@@ -956,6 +963,7 @@ namespace TeltaVo.View.Search {
         /// </summary>
         private void SearchResultWindow_Shown(object sender, EventArgs e) {
             SearchResultWindow_ResizeEnd(this, null);
+            refresh();
         }
 
         /// <summary>
@@ -973,6 +981,11 @@ namespace TeltaVo.View.Search {
                 SearchResults_Async serach = sender as SearchResults_Async;
                 if (serach == null) {                    
                     // Only events from SearchResults_Async are handled.
+                    return;
+                }
+                // Events from a search this window no longer shows are not handled.
+                if (serach != _currentSearch) {
+                    serach.TaskFinished -= SearchResults_TaskFinished;
                     return;
                 }
                 // Unsubscribing here means later tasks of the same search are not handled.
@@ -999,7 +1012,8 @@ namespace TeltaVo.View.Search {
                     // The loading placeholder is replaced at the same index, so provider order
                     // does not depend on which search finishes first. Collapsed and
                     // ShowDescription come from the saved provider settings.
-                    _results.RemoveAt(i);
+                    var updated = new List<ViewedResults>(_results);
+                    updated.RemoveAt(i);
                     ViewedResults res = new ViewedResults() { results = e.Result };
                     var sps = MainSettings.getCurrent().SearchSettings.getSettingsForSearchProvider(e.SearchingPlugin.DisplayName, true);
                     if (sps != null) {
@@ -1010,7 +1024,8 @@ namespace TeltaVo.View.Search {
                     // Live thumbnails change over time, so cached copies are dropped before the
                     // new results are shown.
                     removeLiveStreamImagesFromCache(res);
-                    _results.Insert(i, res);
+                    updated.Insert(i, res);
+                    _results = updated;
                 }
                 adjustColumnCount();
                 refresh();
