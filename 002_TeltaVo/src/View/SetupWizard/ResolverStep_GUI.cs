@@ -143,10 +143,13 @@ namespace TeltaVo.View.SetupWizard
                     // TopMost. It is raised on the UI thread through Invoke.
                     if (LansaRio.Common.RunningOnLinux && !this.FindForm().TopMost)
                     {
+                        DialogResult answer = DialogResult.Yes;
                         this.Invoke(new Action(() =>
                         {
-                            MessageBox.Show(this, "Do you want to use apt to install phantomjs?\nThis might ask for sudo authentification.", "Installing phantomjs", MessageBoxButtons.YesNo);
+                            answer = MessageBox.Show(this, "Do you want to use apt to install phantomjs?\nThis might ask for sudo authentification.", "Installing phantomjs", MessageBoxButtons.YesNo);
                         }));
+                        if (answer != DialogResult.Yes)
+                            return;
                     }
                     PhantomJS_Resolver_Settings.afterDownload(downloadedFile);
                 });
