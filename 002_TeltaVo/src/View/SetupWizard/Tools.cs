@@ -161,7 +161,7 @@ namespace TeltaVo.View.SetupWizard
                 var ps2 = p.Settings;
                 IStep_GUI gui = ps2.getCheckSettingsGUI();
                 if (gui != null)
-                    steps.Add(new Step(pName, gui, ps.Last() == p));
+                    steps.Add(new Step(pName, gui, false));
             }
             if (player)
                 steps.Add(new Step("MPV and VLC", new PlayerStep_GUI("At least mpv must be setup correctly!"), false));
