@@ -117,7 +117,7 @@ namespace TeltaVo.View.SetupWizard {
 					this.DownloadedFile_Path = this.DownloadedFile_Path.Substring(0, this.DownloadedFile_Path.IndexOf("?"));
 				}
 				if (LansaRio.Common.RunningOnLinux) {
-					this.DownloadedFile_Path = this.DownloadedFile_Path.Replace("/", "\\");
+					this.DownloadedFile_Path = this.DownloadedFile_Path.Replace("\\", "/");
 				}
 			}
 			if(this.CustomAction != null) {
@@ -274,7 +274,9 @@ namespace TeltaVo.View.SetupWizard {
 				}
 				MainController.writeDebug(this, "Download completed and written to " + this.DownloadedFile_Path);
 				if (this.AfterDownload != null) {
-					this.AfterDownload(this.DownloadedFile_Path);
+					this.Invoke(new Action(() => {
+						this.AfterDownload(this.DownloadedFile_Path);
+					}));
 				}
 
 				// Delete downloaded File
