@@ -27,6 +27,7 @@ namespace TeltaVo.View
 
 
         private volatile bool _stopAutoscrolling = true;
+        private bool _sliderWidthAdded = false;
 
         private bool stayOpen = false;
         private bool MouseEntered = false;
@@ -981,6 +982,7 @@ namespace TeltaVo.View
             else if (this.Height < previewMaxHeight)
             {
                 this.Width += TaskbarPreviewWindow.VERTICAL_SLIDER_WIDTH;
+                _sliderWidthAdded = true;
                 widget.Width = this.Width - TaskbarPreviewWindow.WIDGET_WIDTH_OFFSET - TaskbarPreviewWindow.VERTICAL_SLIDER_WIDTH;
                 this.Height = previewMaxHeight;
             }
@@ -1052,7 +1054,11 @@ namespace TeltaVo.View
                 if (panelHeight - summedWidgetHeight > 0)
                 {
                     this.Height -= (panelHeight - summedWidgetHeight);
-                    this.Width -= TaskbarPreviewWindow.VERTICAL_SLIDER_WIDTH;
+                    if (_sliderWidthAdded)
+                    {
+                        this.Width -= TaskbarPreviewWindow.VERTICAL_SLIDER_WIDTH;
+                        _sliderWidthAdded = false;
+                    }
                 }
             }
             setCorrectLocation();
