@@ -737,23 +737,25 @@ namespace TeltaVo.View
     }
 
     /// <summary>
-    /// The drop data is read on a worker thread so the UI is not blocked. Files take priority over
+    /// The drop data is read on the calling thread and handled on a worker thread so the UI is not blocked. Files take priority over
     /// text. A single line of text is queued directly as one URL to resolve.
     /// </summary>
     public static void HandleDrop(DragEventArgs e)
     {
+      string[] formats = e.Data.GetFormats();
+      string[] droppedFiles = formats.Contains(DataFormats.FileDrop) ? (string[])e.Data.GetData(DataFormats.FileDrop) : null;
+      string droppedText = (!formats.Contains(DataFormats.FileDrop) && formats.Contains(DataFormats.Text)) ? e.Data.GetData(DataFormats.Text) as string : null;
       Task.Run(() =>
       {
-        string[] formats = e.Data.GetFormats();
 
         if (formats.Contains(DataFormats.FileDrop))
         {
-          string[] filenames = (string[])e.Data.GetData(DataFormats.FileDrop);
+          string[] filenames = droppedFiles;
           HandleFileDrop(filenames);
         }
         else if (formats.Contains(DataFormats.Text))
         {
-          string data = e.Data.GetData(DataFormats.Text) as string;
+          string data = droppedText;
 
           string[] lines = data.Replace("\r", "").Split('\n');
 
