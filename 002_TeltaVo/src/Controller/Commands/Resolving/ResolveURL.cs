@@ -90,10 +90,8 @@ namespace TeltaVo.Controller.Commands.Resolving
                         // The token's third argument carries whether the manager should add the
                         // results to the playlist.
                         Token = new ResolverManager.ResolverToken(this.URL,friendlyName, !dontAddToPlaylist);
-                        MainController.getInstance().resolverManager.resolveURL(this.URL, this.URLResolver, null, Token);
-                        // The handler is subscribed after resolveURL is called. A resolve that
-                        // finishes before this line is therefore not reported to this command.
                         MainController.getInstance().resolverManager.FinishedResolving += ResolverManager_FinishedResolving;
+                        MainController.getInstance().resolverManager.resolveURL(this.URL, this.URLResolver, null, Token);
                     }
                 }
                 );
