@@ -149,7 +149,7 @@ namespace TeltaVo.Plugins.Player
             {
                 FileVersionInfo info = FileVersionInfo.GetVersionInfo(path);
                 System.Version v;
-                System.Version.TryParse(info.ProductVersion.Replace(',', '.'), out v);
+                System.Version.TryParse((info.ProductVersion ?? "").Replace(',', '.'), out v);
                 if (v == null)
                 {
                     return true;
