@@ -82,14 +82,13 @@ namespace TeltaVo.Plugins.Player
 
         addAudioDevices(vlcSettings.AudioDevice);
 
-        // The list is joined with no separator; the text box only ever stores a single entry, so a
-        // list written here comes back unchanged.
+        // The list is joined with a space; the text box stores it back as a single entry.
         if (vlcSettings.advancedSettings != null)
         {
           string val = "";
           foreach (string s in vlcSettings.advancedSettings)
           {
-            val += s;
+            val += (val.Length > 0 ? " " : "") + s;
           }
           tb_advancedSettings.Text = val;
         }
