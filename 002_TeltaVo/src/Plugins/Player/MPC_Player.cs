@@ -232,6 +232,8 @@ namespace TeltaVo.Plugins.Player
                         // playerInfo is set last, so PlayerIsRunning stays false if any earlier
                         // step throws.
                         playerInfo = new PlayerInfo(player.Id);
+                        // An exit before this line may already have run the Exited handler.
+                        if (player.HasExited) playerInfo = null;
                     }
                     catch (Exception ex)
                     {

@@ -235,6 +235,8 @@ namespace TeltaVo.Plugins.Player {
 				// playerInfo is set only after PlayerStarted fires; handlers therefore still see
 				// PlayerIsRunning as false.
 				playerInfo = new PlayerInfo(p.Id);
+				// An exit before this line may already have run the Exited handler.
+				if (p.HasExited) playerInfo = null;
 				RemoteMPVControl.playerStarted(p, MPVSettings.NamedPipePrefix);
 			} else {
 				string options = "\n";
