@@ -115,9 +115,7 @@ namespace TeltaVo.Plugins
                 }
                 else
                 {
-                    // Unmuting only restores a saved volume above 0, so muting at volume 0 keeps
-                    // IsMuted true afterwards.
-                    if (oldVolume > 0)
+                    if (oldVolume > -1)
                     {
                         this.Volume = oldVolume;
                         oldVolume = -1;
