@@ -499,7 +499,7 @@ namespace TeltaVo.Plugins
             _closed = false;
             Task.Run(() =>
             {
-                Thread.CurrentThread.Name = "RemoteMPC Polling Slave";
+                if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "RemoteMPC Polling Slave";
                 while (!_closed)
                 {
                     // The companion connection is asked for the position roughly every 100 ms.
@@ -517,7 +517,7 @@ namespace TeltaVo.Plugins
             _closed = false;
             Task.Run(() =>
             {
-                Thread.CurrentThread.Name = "RemoteMPC Polling";
+                if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "RemoteMPC Polling";
                 // The first request waits one second after the connection is established.
                 Thread.Sleep(1000);
 

@@ -378,7 +378,7 @@ namespace TeltaVo.Plugins.UserInterfaces
         {
             streamReader = new StreamReader(stream);
             MainController.writeDebug(this, "start reading from pipe");
-            Thread.CurrentThread.Name = "Namedpipe polling thread";
+            if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "Namedpipe polling thread";
             while (Running && !_disposed)
             {
                 String line = null;
@@ -446,7 +446,7 @@ namespace TeltaVo.Plugins.UserInterfaces
         private void pollConnectionStatus(System.IO.Stream stream)
         {
             MainController.writeDebug(this, "start checking pipe status");
-            Thread.CurrentThread.Name = "Namedpipe state check";
+            if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "Namedpipe state check";
             if (Common.RunningOnLinux)
             {
                 // Loops only while _disposed is true, so on Linux this returns at once.
