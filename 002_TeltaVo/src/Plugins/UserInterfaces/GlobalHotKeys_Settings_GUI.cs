@@ -291,7 +291,8 @@ namespace TeltaVo.Plugins.UserInterfaces
         /// </summary>
         private bool setHotkeyvalue(PropertyInfo property, string hotkey)
         {
-            if (property.GetValue(gh_settings) as string == hotkey)
+            var current = property.GetValue(gh_settings) as string;
+            if (current == hotkey || (current != null && hotkey != null && new KeyCombination(current).Equals(new KeyCombination(hotkey))))
             {
                 return true;
             }
