@@ -86,7 +86,10 @@ namespace TeltaVo.Controller.Commands.IO
                 {
                     System.Threading.Thread.Sleep(500);
                     NamedPipe_Provider pipe_audio = new NamedPipe_Provider(null, streamjob.AudioStreamBuffer, 0, true);
-                    string pipeDesc_audio = "pipe:" + pipe_audio.waitTillReadyToConnect();
+                    string pipeDesc_audio = pipe_audio.waitTillReadyToConnect();
+                    if (pipeDesc_audio == null)
+                        return;
+                    pipeDesc_audio = "pipe:" + pipeDesc_audio;
                     String filename_audio = LansaRio.Common.getCleanFileName(this.Entry.FriendlyName) + "_audio." + this.Entry.StreamInformation.SelectedQuality.Extension_Audio;
                     streamjob.AudioStreamBuffer.addStreamDestination(pipe_audio, true);
                     this.sendCommand(filename_audio, pipeDesc_audio, URL_Audio);
