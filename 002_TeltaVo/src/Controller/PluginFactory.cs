@@ -211,6 +211,7 @@ namespace TeltaVo.Controller
                 var pPath = System.IO.Path.Combine(PluginPath, pFileName);
 
                 //the update file is extracted into the plugins folder on the next start
+                System.IO.File.Delete(pPath + ".pluginUpdate");
                 System.IO.File.Move(downloadedFile_Path, pPath + ".pluginUpdate");
             };
         }
