@@ -16,7 +16,7 @@ namespace LansaRio.Serialization {
             List<PropertyInfo> result = new List<PropertyInfo>();
 
             foreach (PropertyInfo prop in type.GetProperties()) {
-                if (!prop.CanWrite || !prop.CanRead || prop.IsDefined(typeof(NonSerializedAttribute), false) || prop.IsDefined(typeof(XmlIgnoreAttribute), false))
+                if (!prop.CanWrite || !prop.CanRead || prop.GetIndexParameters().Length > 0 || prop.IsDefined(typeof(NonSerializedAttribute), false) || prop.IsDefined(typeof(XmlIgnoreAttribute), false))
                     continue;
 
                 result.Add(prop);

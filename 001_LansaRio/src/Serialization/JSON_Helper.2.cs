@@ -12,7 +12,7 @@ namespace LansaRio.Serialization {
         public static void JsonToObject(Dictionary<string, object> values, ref object obj) {
             foreach (var prop in obj.GetType().GetProperties()) {
                 object value;
-                if (!prop.CanWrite || !prop.CanRead || prop.IsDefined(typeof(NonSerializedAttribute), false) || !values.TryGetValue(prop.Name, out value))
+                if (!prop.CanWrite || !prop.CanRead || prop.GetIndexParameters().Length > 0 || prop.IsDefined(typeof(NonSerializedAttribute), false) || !values.TryGetValue(prop.Name, out value))
                     continue;
                 prop.SetValue(obj, value == null ? null : JToken.FromObject(value).ToObject(prop.PropertyType));
             }

@@ -128,6 +128,7 @@ namespace LansaRio.Serialization
                 // overwrite obj with the new instance's defaults.
                 if (prop.CanWrite 
                     && prop.CanRead 
+                    && prop.GetIndexParameters().Length == 0
                     && !prop.IsDefined(typeof(NonSerializedAttribute), false))
                 {
                     prop.SetValue(obj, prop.GetValue(deserialized_obj));
