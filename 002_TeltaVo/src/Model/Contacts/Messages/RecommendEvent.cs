@@ -39,7 +39,9 @@ namespace TeltaVo.Model.Contacts.Messages
 
         public void execute(ConnectionManager contactManager, ConnectionPlugin sender)
         {
-            var senderName = contactManager.getConnectionsAndContacts()[sender].Find(con => con.Id == SenderId).FriendlyName;
+            var connectionsAndContacts = contactManager.getConnectionsAndContacts();
+            var senderContact = connectionsAndContacts.ContainsKey(sender) ? connectionsAndContacts[sender].Find(con => con.Id == SenderId) : null;
+            var senderName = senderContact != null ? senderContact.FriendlyName : "Unknown contact";
             if (!MainController.licenseManagment.HasFullLicense)
             {
                 var message2 = new Message("An event was recommended to you by " + senderName,

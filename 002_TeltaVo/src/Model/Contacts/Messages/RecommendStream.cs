@@ -55,7 +55,9 @@ namespace TeltaVo.Model.Contacts.Messages
 
         public void execute(ConnectionManager contactManager, ConnectionPlugin sender)
         {
-            var senderName = contactManager.getConnectionsAndContacts()[sender].Find(con => con.Id == SenderId).FriendlyName;
+            var connectionsAndContacts = contactManager.getConnectionsAndContacts();
+            var senderContact = connectionsAndContacts.ContainsKey(sender) ? connectionsAndContacts[sender].Find(con => con.Id == SenderId) : null;
+            var senderName = senderContact != null ? senderContact.FriendlyName : "Unknown contact";
             MainController.getInstance().commandQueue.enqueueCommand(new InformUser(senderName + " recommended " + this.FriendlyName, this.Comment, this.URL, 45));
         }
 
