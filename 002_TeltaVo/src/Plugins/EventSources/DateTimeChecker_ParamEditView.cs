@@ -52,7 +52,7 @@ namespace TeltaVo.Plugins.EventSources
         private void dtp_DateTime_ValueChanged(object sender, EventArgs e)
         {
             if (DesignMode || _ignoreChange || _result == null) return;
-            _result.TriggerParams[DateTimeChecker.TRIGGERPARAM_DATETIME] = dtp_DateTime.Value.ToUniversalTime().ToString(DateTimeChecker.DATETIME_FORMAT);
+            _result.TriggerParams[DateTimeChecker.TRIGGERPARAM_DATETIME] = dtp_DateTime.Value.ToUniversalTime().ToString(DateTimeChecker.DATETIME_FORMAT, System.Globalization.CultureInfo.InvariantCulture);
             if (ResultChanged != null)
                 ResultChanged(this, _result);
         }
