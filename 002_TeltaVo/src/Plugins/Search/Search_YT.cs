@@ -68,7 +68,7 @@ namespace TeltaVo.Plugins.Search
 
         public SearchResultList search(SearchRequest request, int timeout = 5000)
         {
-            string query = "https://www.youtube.com/results?search_query=" + request.QueryString;
+            string query = "https://www.youtube.com/results?search_query=" + Uri.EscapeDataString(request.QueryString);
 
             // Only livestreams requested
             if (!request.IncludeVODs && !request.IncludePlaylists && request.IncludeLivestreams)

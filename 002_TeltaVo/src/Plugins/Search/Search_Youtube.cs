@@ -309,7 +309,7 @@ namespace TeltaVo.Plugins.Search
         {
             // With a null request the null-conditional yields an empty term, giving the bare
             // search page URL.
-            return "https://www.twitch.tv/search?term=" + request?.QueryString;
+            return "https://www.twitch.tv/search?term=" + Uri.EscapeDataString(request?.QueryString ?? "");
         }
 
         public ToolStripMenuItem[] getAdditionalMenustripItems(SearchResult result)
