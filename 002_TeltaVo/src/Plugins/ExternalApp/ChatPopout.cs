@@ -84,7 +84,7 @@ namespace TeltaVo.Plugins.ExternalApp
                     {
                         return null;
                     }
-                    if (uri.Segments.Length == 0 || uri.Segments.Length > 2)
+                    if (uri.Segments.Length < 2 || uri.Segments.Length > 2)
                     {
                         return null;
                     }
@@ -113,7 +113,7 @@ namespace TeltaVo.Plugins.ExternalApp
                         return null;
                     }
 
-                    if (uri.Segments.Length == 0 || uri.Segments.Length > 2)
+                    if (uri.Segments.Length < 2 || uri.Segments.Length > 2)
                     {
                         return null;
                     }
