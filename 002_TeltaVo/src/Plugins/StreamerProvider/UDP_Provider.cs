@@ -113,7 +113,7 @@ namespace TeltaVo.Plugins.StreamerProvider
             this.Finished = false;
             listener = new UdpClient(Port);
             listener.Client.ReceiveTimeout = RECEIVE_TIMEOUT;
-            var endpoint = new IPEndPoint(IPAddress.Parse(Host), Port);
+            var endpoint = new IPEndPoint(IPAddress.Any, 0);
             sw = new Stopwatch();
             long index = 0;
             byte[] buffer = new byte[SEGMENT_SIZE * 128];
@@ -152,7 +152,7 @@ namespace TeltaVo.Plugins.StreamerProvider
                 if (ms.Position > 0)
                 {
                     //report last segment
-                    if (SegmentReceived != null)
+                    if (SegmentReceived != null && cur != null)
                     {
                         SegmentReceived(cur);
                     }
