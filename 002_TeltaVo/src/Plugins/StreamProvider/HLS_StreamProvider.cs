@@ -256,6 +256,8 @@ namespace TeltaVo.Plugins.StreamProvider
                 {
                     if (Paused)
                         waitForResume.WaitOne();
+                    if (stopped)
+                        break;
                     addNewSegmentsToQueue(currentUrl, timeToBuffer, bufferFromEnd, lastURL);
                     if (m3u8File.isLast)
                     {
