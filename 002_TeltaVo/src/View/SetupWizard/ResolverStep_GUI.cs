@@ -207,7 +207,7 @@ namespace TeltaVo.View.SetupWizard
                     try
                     {
                         if (TeltaVo.Controller.Tools.LinuxProcessHelper.OnlySudoAvailable)
-                            MessageBox.Show("youtube-dl needs execution rights. Please verify the sudo command in the console.");
+                            this.Invoke(new Action(() => MessageBox.Show("youtube-dl needs execution rights. Please verify the sudo command in the console.")));
 
                         // After the move, the file is made readable and executable for all users
                         // through chmod run as root. Failures are only logged, so the executable
