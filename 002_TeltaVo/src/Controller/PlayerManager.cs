@@ -706,9 +706,12 @@ namespace TeltaVo.Controller
             rpc.EstablishedConnection += remote_EstablishedConnection;
             rpc.StreamEnded += remote_StreamEnded;
 
-            this.players.Add(pp, index);
-            this.playerStati.Add(pp, Playerstatus.Unknown);
-            this.playerConsumer.Add(pp, new List<StreamDestination>());
+            lock (locker)
+            {
+                this.players.Add(pp, index);
+                this.playerStati.Add(pp, Playerstatus.Unknown);
+                this.playerConsumer.Add(pp, new List<StreamDestination>());
+            }
 
             if(this.PlayerAdded != null) {
                 this.PlayerAdded(pp);
