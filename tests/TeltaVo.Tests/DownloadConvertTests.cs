@@ -66,11 +66,17 @@ namespace TeltaVo.Tests {
                         ctx.Response.Close();
                     }
                 });
-                string file = Path.Combine(dir, "clip.mp4");
-                var com = new DownloadSingleEntry(entry(url), file, false);
-                waitFinished(h => com.Finished += h, () => MainController.getInstance().commandQueue.enqueueCommand(com));
-                com.Entry.streamJob.stopDownloading();
-                Assert.Equal(data, File.ReadAllBytes(file));
+                var buffering = MainSettings.getCurrent().BufferingSettings;
+                try {
+                    foreach (bool whole in new[] { true, false }) { // false: written segment by segment
+                        buffering.IgnoreForFixedLengthStreams = whole;
+                        string file = Path.Combine(dir, "clip" + whole + ".mp4");
+                        var com = new DownloadSingleEntry(entry(url), file, false);
+                        waitFinished(h => com.Finished += h, () => MainController.getInstance().commandQueue.enqueueCommand(com));
+                        com.Entry.streamJob.stopDownloading();
+                        Assert.Equal(data, File.ReadAllBytes(file));
+                    }
+                } finally { buffering.IgnoreForFixedLengthStreams = true; }
             }
         }
 

@@ -282,6 +282,7 @@ namespace TeltaVo.Tests {
             Assert.Empty(feed.checkFeed(false)); // not due yet
             feed.SecondsBetweenChecks = -1; // always due
             Assert.Empty(feed.checkFeed());
+            Assert.Empty(feed.checkFeed(true)); // a forced check finds nothing new either
             files["f.rss"] = rss("c", "a", "b");
             Assert.Equal(new[] { "c" }, feed.checkFeed().Select(e => e.Name));
             Assert.Equal((1, true), (feed.NewEntriesCount, feed.CachedLinks.Single(e => e.Name == "a").Watched));

@@ -57,6 +57,8 @@ namespace TeltaVo.Tests {
                 using (var writer = new StreamWriter(stream) { AutoFlush = true }) {
                     writer.WriteLine("{\"query\":{\"id\":\"q7\",\"type\":\"GetFeeds\"}}");
                     Assert.Equal("{\"query_result\":{\"id\":\"q7\",\"status\":\"success\",\"result\":[]}}", readUntil(reader.ReadLine, "query_result"));
+                    writer.WriteLine("{\"query\":{\"id\":\"q8\",\"type\":\"NoSuchQuery\"}}");
+                    Assert.Equal("Unknown query type 'NoSuchQuery'", (string)JObject.Parse(readUntil(reader.ReadLine, "query_result"))["query_result"]["result"]);
 
                     writer.WriteLine("{\"command\":{\"type\":\"InformUser\",\"parameter\":{\"title\":\"From socket\",\"content\":\"x\"}}}");
                     nextEnqueued<Controller.Commands.GUI.InformUser>();
@@ -123,6 +125,9 @@ namespace TeltaVo.Tests {
             hotkeys.handleKeyDown(this, new KeyEventArgs(Keys.M | Keys.Control));
             var mute = nextEnqueued<ToggleMutePlayer>();
             Assert.True(mute.Toggle);
+            hotkeys.handleKeyDown(this, new KeyEventArgs(Keys.M | Keys.Control)); // the same keys in the other order
+            hotkeys.handleKeyDown(this, new KeyEventArgs(Keys.ControlKey | Keys.Control));
+            Assert.True(nextEnqueued<ToggleMutePlayer>().Toggle);
 
             var messages = new List<string>();
             Action<Model.Message> onMessage = m => messages.Add(m.Content);

@@ -109,8 +109,11 @@ namespace TeltaVo.Tests {
                 wait(() => !r.IsMuted && r.Volume == 40, "not unmuted");
                 json("HidePlayer", "{}");
                 wait(() => r.IsMuted && r.Volume == 0 && state() == PlayerManager.Playerstatus.Paused, "hide did not pause and mute");
+                json("HidePlayer", "{}"); // hiding twice keeps the volume to restore
                 json("ShowPlayer", "{}");
                 wait(() => !r.IsMuted && r.Volume == 40 && state() == PlayerManager.Playerstatus.Playing, "show did not resume and unmute");
+                json("PlayPausePlayer", "{\"applyToAllPlayers\":true}");
+                wait(() => state() == PlayerManager.Playerstatus.Paused, "not paused as one of all players");
                 json("ClosePlayer", "{}");
                 wait(() => pm.getPlayers().Count == 0, "player not closed");
             });

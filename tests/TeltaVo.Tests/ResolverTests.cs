@@ -118,8 +118,8 @@ namespace TeltaVo.Tests {
 
         [Fact]
         public void YoutubeDL_FormatsBecomeQualities_PlaylistGivesEntries() {
-            // c: a direct media link, whose codecs yt-dlp leaves unknown (vcodec null, no acodec)
-            answer(video("a", Formats) + video("b", Formats) + video("c", "{\"format\":\"mp4 - unknown\",\"format_id\":\"mp4\",\"ext\":\"mp4\",\"protocol\":\"http\",\"url\":\"http://v.test/c\",\"vcodec\":null}"),
+            // c: a direct media link, whose codecs and audio bitrate yt-dlp leaves unknown (vcodec and abr null, no acodec)
+            answer(video("a", Formats) + video("b", Formats) + video("c", "{\"format\":\"mp4 - unknown\",\"format_id\":\"mp4\",\"ext\":\"mp4\",\"protocol\":\"http\",\"url\":\"http://v.test/c\",\"vcodec\":null,\"abr\":null}"),
                 "WARNING: [generic] Falling back on generic information extractor\n");
             var pl = resolve("http://site.test/list", Youtube_DL.PluginName);
 

@@ -136,6 +136,11 @@ namespace TeltaVo.Tests {
             Assert.EndsWith("&sp=EgJAAQ%253D%253D", Assert.Single(ProviderSites.Requested));
             Assert.Equal("https://www.youtube.com/watch?v=live1", Assert.Single(live).URL);
 
+            ProviderSites.Serve(url => youtubeAnswer);
+            var playlists = yt.search(new SearchRequest("big & buck", 10, false, false, true));
+            Assert.Contains("search_query=big%20%26%20buck", Assert.Single(ProviderSites.Requested));
+            Assert.Equal("https://www.youtube.com/playlist?list=PL1", Assert.Single(playlists).URL);
+
             ProviderSites.Serve(url => "<html>no data</html>");
             Assert.Throws<Exception>(() => yt.search(new SearchRequest("x")));
         }

@@ -235,6 +235,10 @@ namespace TeltaVo.Tests {
             Assert.True(trigger.IsCurrent(10000, at.AddSeconds(4)));
             Assert.False(trigger.IsCurrent(10000, at.AddSeconds(12)));
             Assert.False(trigger.IsCurrent(10000, at.AddSeconds(-12)));
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("th-TH"); // a Buddhist-era calendar
+            try { Assert.Equal(at, new DateTimeChecker.CustomTrigger(DateTimeChecker.GetEventTrigger(at)).actualDT.ToUniversalTime()); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 
             foreach (var kind in new[] { StreamOnlineChecker.InformOnChange.GoingOnline, StreamOnlineChecker.InformOnChange.StatusChange, StreamOnlineChecker.InformOnChange.GoingOffline })
                 Assert.Equal(kind, StreamOnlineChecker.GetTriggerType(StreamOnlineChecker.GetEventTrigger("u", kind).TriggerParams));
