@@ -59,11 +59,11 @@ namespace TeltaVo.Tests {
             Action<ICommand> onEnqueued = enqueued.Add;
             cm.MessageArrived += onArrived;
             MainController.getInstance().commandQueue.CommandEnqueued += onEnqueued;
-            var server = listen("P14 server");
-            var client = (NetworkConnection)cm.startNewConnection(new NetworkConnectionSettings { ConnectionName = "P14 client", IPAddress = "127.0.0.1", Port = server.NetworkConnectionSettings.Port });
+            var server = listen("server");
+            var client = (NetworkConnection)cm.startNewConnection(new NetworkConnectionSettings { ConnectionName = "client", IPAddress = "127.0.0.1", Port = server.NetworkConnectionSettings.Port });
             try {
                 waitUntil(() => cm.getConnectionsAndContacts().TryGetValue(server, out var c) && c.Count == 1 && cm.getConnectionsAndContacts()[client].Count == 1, "no contact on both ends");
-                Assert.Same(client, cm.getConnection("P14 client"));
+                Assert.Same(client, cm.getConnection("client"));
                 string clientId = cm.getConnectionsAndContacts()[server][0].Id, serverId = cm.getConnectionsAndContacts()[client][0].Id;
                 T next<T>(ConnectionPlugin on) where T : NetworkMessage {
                     Tuple<ConnectionPlugin, NetworkMessage> a;
@@ -71,16 +71,16 @@ namespace TeltaVo.Tests {
                     return (T)a.Item2;
                 }
 
-                // G3: the own state goes out as UpdateContact (as Mute does) and lands in the peer's contact list
+                // the own state goes out as UpdateContact (as Mute does) and lands in the peer's contact list
                 var updates = new BlockingCollection<Contact>();
                 Action<ConnectionPlugin, Contact> onUpdate = (c, k) => { if (c == server) updates.Add(k); };
                 cm.ContactUpdate += onUpdate;
                 cm.Muted = false;
                 Assert.Equal(clientId, next<UpdateContact>(server).Contact.Id);
                 cm.ContactUpdate -= onUpdate;
-                Assert.Equal("online", cm.getContact("P14 server", clientId).Status.StatusMessage);
+                Assert.Equal("online", cm.getContact("server", clientId).Status.StatusMessage);
 
-                // G4: a recommendation becomes the receiver's notification with the stream's URL
+                // a recommendation becomes the receiver's notification with the stream's URL
                 new SendMessage(client, new RecommendStream("http://127.0.0.1:9/clip.mp4", "clip", 0, "Watch this!") { ReceiverId = serverId }).execute();
                 next<RecommendStream>(server);
                 ICommand cmd;
@@ -88,14 +88,14 @@ namespace TeltaVo.Tests {
                 var inform = (InformUser)cmd;
                 Assert.Equal(cm.getContact(server, clientId).FriendlyName + " recommended clip", inform.Title);
 
-                // G5: favourite and feeds reach the other side whole
+                // favourite and feeds reach the other side whole
                 new SendMessage(client, new SendFavourite(new Favourite { Name = "fav", Address = "http://127.0.0.1:9/a" }, "for you")).execute();
                 var fav = (Favourite)next<SendFavourite>(server).Attached_Favourite;
                 Assert.Equal(("fav", "http://127.0.0.1:9/a"), (fav.Name, fav.Address));
                 new SendMessage(server, new SendFeed(new List<Feed> { new Feed("feed", "http://127.0.0.1:9/rss", "RSS") }, "")).execute();
                 Assert.Equal("http://127.0.0.1:9/rss", next<SendFeed>(client).Attached_Feeds.Single().Uri);
 
-                // G8 past the licence check: the receiver's ContactStream_Provider asks for the share and puts segments in order
+                // past the licence check, the receiver's ContactStream_Provider asks for the share and puts segments in order
                 var info = new Dictionary<string, object> { { "SenderId", clientId }, { "StreamInfo", new StreamInformation("http://127.0.0.1:9/clip.mp4", "clip", "test", new List<QualityEntry> { new QualityEntry("http://127.0.0.1:9/clip.mp4", protocol: "http", extension: "mp4") }) },
                     { "SegmentCount", 3L }, { "CompleteByteCount", 0L }, { "PorvidesHeader", false }, { "Connection", server }, { "StreamId", 7 }, { "Startindex", 0L } };
                 var provider = Stream_Factory.getStreamSource("clip", "contact_stream://7", "contact_stream", info);
@@ -125,14 +125,14 @@ namespace TeltaVo.Tests {
             new Random(3).NextBytes(data);
             string file = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllBytes(file, data);
-            var server = listen("P14b receiver");
-            var client = (NetworkConnection)cm.startNewConnection(new NetworkConnectionSettings { ConnectionName = "P14b sender", IPAddress = "127.0.0.1", Port = server.NetworkConnectionSettings.Port });
+            var server = listen("receiver");
+            var client = (NetworkConnection)cm.startNewConnection(new NetworkConnectionSettings { ConnectionName = "sender", IPAddress = "127.0.0.1", Port = server.NetworkConnectionSettings.Port });
             var entry = new PlaylistEntry("clip", file, new StreamInformation(file, "clip", "test", new List<QualityEntry> { new QualityEntry(file, protocol: "local", extension: "mp4") }));
             try {
                 waitUntil(() => cm.getConnectionsAndContacts().TryGetValue(server, out var c) && c.Count == 1 && cm.getConnectionsAndContacts()[client].Count == 1, "no contact on both ends");
                 string clientId = cm.getConnectionsAndContacts()[server][0].Id, serverId = cm.getConnectionsAndContacts()[client][0].Id;
                 // sender: what ShareStream_Offer enqueues once the contact accepted (past the licence check)
-                new ShareStream(entry, "P14b sender", serverId, 8).execute();
+                new ShareStream(entry, "sender", serverId, 8).execute();
                 // receiver: the accepted entry's quality values, as AskToAcceptShare sets them
                 var info = new Dictionary<string, object> { { "SenderId", clientId }, { "StreamInfo", entry.StreamInformation }, { "SegmentCount", 0L }, { "CompleteByteCount", 0L },
                     { "PorvidesHeader", false }, { "Connection", server }, { "StreamId", 8 }, { "Startindex", 0L } };
@@ -154,7 +154,7 @@ namespace TeltaVo.Tests {
 
         [Fact]
         public void ContactUpdate_ReportsChangesButNotTheSameStateAgainWithinFiveSeconds() {
-            var server = listen("P14 status");
+            var server = listen("status");
             var reported = new List<string>();
             Action<ConnectionPlugin, Contact> onUpdate = (c, k) => { if (c == server) reported.Add(k.Status.StatusMessage); };
             cm.ContactUpdate += onUpdate;

@@ -126,7 +126,7 @@ namespace TeltaVo.Tests {
         [Fact]
         public void AddFavourite_FromMenuAndJson_FreeVersionRefusesThirdTopLevel() {
             var settings = MainSettings.getCurrent();
-            var profile = new PlayerProfile("P11 profile", PlayerProfile.getDefaultPlayerProfile().Settings);
+            var profile = new PlayerProfile("fav profile", PlayerProfile.getDefaultPlayerProfile().Settings);
             settings.PlayerProfiles.Add(profile);
             settings.WindowSettings.DirectlyAddPlayerProfileToFavourite = true;
             try {
@@ -134,12 +134,12 @@ namespace TeltaVo.Tests {
                 Assert.Null(run(new ClearPlaylist()));
                 Assert.Null(run(new AddPlaylistEntries(new[] { a, entry("b") })));
                 Assert.Null(run(new AddFavourite() { Entry = a })); // as the Favourites menu does
-                var json = (JSON_Parsable)CommandFactory_JSON.getCommandFromJSON(JObject.Parse("{\"type\":\"AddFavourite\",\"parameter\":{\"index\":1,\"PlayerProfileName\":\"P11 profile\"}}"));
+                var json = (JSON_Parsable)CommandFactory_JSON.getCommandFromJSON(JObject.Parse("{\"type\":\"AddFavourite\",\"parameter\":{\"index\":1,\"PlayerProfileName\":\"fav profile\"}}"));
                 Assert.Null(run((ICommand)json));
                 settings.Favourites.SubFolders.Add(new FavouriteFolder() { Name = "folders do not count" });
 
                 Assert.IsType<MissingFullLicenseException>(run(new AddFavourite() { Entry = a }));
-                Assert.Equal(new[] { ("a", a.URL, (string)null), ("b", "http://127.0.0.1:1/b", "P11 profile") },
+                Assert.Equal(new[] { ("a", a.URL, (string)null), ("b", "http://127.0.0.1:1/b", "fav profile") },
                     settings.Favourites.Favourites.Select(f => (f.Name, f.Address, f.Player == null ? null : f.Player.Name)));
             } finally {
                 settings.PlayerProfiles.Remove(profile);

@@ -32,7 +32,7 @@ namespace TeltaVo.Tests {
         /// <summary>Adds the entry made for a 30 s mp4 and runs body with mpv as the program starts it, without window and
         /// sound; paths gets each stream a player opens. Closes the players and removes the entry after.</summary>
         static void withMpv(Func<string, PlaylistEntry> makeEntry, Action<PlaylistEntry, BlockingCollection<string>> body) {
-            string file = Path.Combine(Path.GetTempPath(), "p9_" + Guid.NewGuid().ToString("N") + ".mp4");
+            string file = Path.Combine(Path.GetTempPath(), "clip_" + Guid.NewGuid().ToString("N") + ".mp4");
             Process.Start(new ProcessStartInfo("ffmpeg", "-v error -f lavfi -i testsrc=duration=30:size=160x120:rate=10 -movflags +faststart \"" + file + "\"") { UseShellExecute = false }).WaitForExit();
             var e = makeEntry(file);
             var pm = MainController.getInstance().playerManager;
@@ -61,7 +61,7 @@ namespace TeltaVo.Tests {
 
         [Fact]
         public void PlayStream_PlayerReadsEntryFromLocalProvider_FreeVersionRefusesSecondPlayer() {
-            withMpv(file => new PlaylistEntry("p9b", file, new StreamInformation(file, "p9b", null, new List<QualityEntry> { new QualityEntry(file, protocol: "local", extension: "mp4") })), (e, paths) => {
+            withMpv(file => new PlaylistEntry("clip b", file, new StreamInformation(file, "clip b", null, new List<QualityEntry> { new QualityEntry(file, protocol: "local", extension: "mp4") })), (e, paths) => {
                 new PlayStream(e).execute();
                 string path;
                 Assert.True(paths.TryTake(out path, 20000), "player got no stream");
@@ -86,7 +86,7 @@ namespace TeltaVo.Tests {
 
         [Fact]
         public void PlayerControls_AsJsonInterfaceQueuesThem_PauseJumpVolumeMuteHideShowClose() {
-            withMpv(file => new PlaylistEntry("p9d", file, new StreamInformation(file, "p9d", null, new List<QualityEntry> { new QualityEntry(file, protocol: "local", extension: "mp4") })), (e, paths) => {
+            withMpv(file => new PlaylistEntry("clip d", file, new StreamInformation(file, "clip d", null, new List<QualityEntry> { new QualityEntry(file, protocol: "local", extension: "mp4") })), (e, paths) => {
                 var pm = MainController.getInstance().playerManager;
                 void json(string type, string p) => Assert.Null(MainController.getInstance().commandQueue.executeBlocking(CommandFactory_JSON.getCommandFromJSON(JObject.Parse("{\"type\":\"" + type + "\",\"parameter\":" + p + "}"))));
                 void wait(Func<bool> done, string what) { for (int i = 0; i < 50 && !done(); i++) Thread.Sleep(200); Assert.True(done(), what); }
@@ -138,7 +138,7 @@ namespace TeltaVo.Tests {
         public void PlayStream_QualityFails_PlaylistFallsOverToNextQuality() {
             var l = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0); l.Start();
             string closed = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/gone.mp4"; l.Stop();
-            withMpv(file => new PlaylistEntry("p9c", file, new StreamInformation(file, "p9c", null, new List<QualityEntry> {
+            withMpv(file => new PlaylistEntry("clip c", file, new StreamInformation(file, "clip c", null, new List<QualityEntry> {
                 new QualityEntry(closed, protocol: "http", extension: "mp4", width: 320, height: 240), new QualityEntry(file, protocol: "local", extension: "mp4") })), (e, paths) => {
                 e.StreamInformation.setSelectedQuality(e.StreamInformation.AvailableQualities.Single(q => q.Stream_url == closed));
                 new PlayStream(e).execute();
@@ -173,7 +173,7 @@ namespace TeltaVo.Tests {
                     });
                 }
             });
-            var buffer = new StreamBuffer(Stream_Factory.getStreamSource("p9c", url, "http"));
+            var buffer = new StreamBuffer(Stream_Factory.getStreamSource("clip c", url, "http"));
             var arrived = new BlockingCollection<long>();
             buffer.MediaSegmentArrived += s => arrived.Add(s.Index);
             try {
@@ -202,10 +202,10 @@ namespace TeltaVo.Tests {
                 Func<bool> canAdd = () => ((ContextMenuStrip)typeof(PlayerProfileSelector).GetMethod("createContextMenu", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(selector, null)).Items[0].Enabled;
                 Assert.Empty(profiles);
                 Assert.True(canAdd());
-                var pp = PlayerProfile.getDefaultPlayerProfile().getCopy("P9c profile"); // "add new" -> PlayerProfileDialog -> OK
+                var pp = PlayerProfile.getDefaultPlayerProfile().getCopy("new profile"); // "add new" -> PlayerProfileDialog -> OK
                 run(new AddPlayerProfile(pp)); run(new SaveSettings(null)); run(new SelectPlayerProfile(pp));
                 Assert.Same(pp, pm.SelectedPlayerProfile);
-                Assert.Equal("P9c profile", MainSettings.getCurrent().WindowSettings.LastSelectedPlayer);
+                Assert.Equal("new profile", MainSettings.getCurrent().WindowSettings.LastSelectedPlayer);
                 Assert.False(canAdd()); // the free version keeps one profile
                 PlayerProfile edited;
                 using (var dial = new PlayerProfileDialog(pp.getCopy(null), null)) { // "edit selected" -> player box: VLC -> OK

@@ -218,7 +218,7 @@ namespace TeltaVo.Tests {
         }
 
         [Fact]
-        public void E1_SearchButton_ShowsEachProvidersOutcome_AndResultActionsQueueTheirCommands() {
+        public void SearchButton_ShowsEachProvidersOutcome_AndResultActionsQueueTheirCommands() {
             ProviderSites.Serve(mixedAnswers);
             var resolverView = FindControl<TeltaVo.View.Components.ResolverView>(MainWindow.WindowInstance);
             resolverView.CurrentText = "big buck";
@@ -270,7 +270,7 @@ namespace TeltaVo.Tests {
         }
 
         [Fact]
-        public void E2_QuickSearchDialog_SearchesAtItsLocation() {
+        public void QuickSearchDialog_SearchesAtItsLocation() {
             ProviderSites.Serve(mixedAnswers);
             queue.enqueueCommand(new Search_showQuicksearchGUI(new System.Drawing.Point(40, 30)));
             QuickSearchDialog dialog = null;
@@ -288,7 +288,7 @@ namespace TeltaVo.Tests {
         }
 
         [Fact]
-        public void E3_DroppedTitleList_FindsAStreamForEachTitle_AndResolvesThem() {
+        public void DroppedTitleList_FindsAStreamForEachTitle_AndResolvesThem() {
             ProviderSites.Serve(mixedAnswers);
             var before = Application.OpenForms.OfType<ListSearchWindow>().ToList();
             var lines = "first title\nhttp://127.0.0.1/already-a-link\n\nsecond title\nthird\nfourth\nfifth";
@@ -315,7 +315,7 @@ namespace TeltaVo.Tests {
         }
 
         [Fact]
-        public void E4_RemoteSearch_AnswersWithItsId_AndSendsResultsAsEvent() {
+        public void RemoteSearch_AnswersWithItsId_AndSendsResultsAsEvent() {
             ProviderSites.Serve(mixedAnswers);
             var output = new BlockingCollection<string>();
             using (var handler = new JSON_Handler()) {
