@@ -116,6 +116,21 @@ namespace TeltaVo.Tests {
             Assert.Equal(new Dictionary<string, InvalidParametersException.InvalidationType> { ["title"] = InvalidParametersException.InvalidationType.missing }, invalid.InvalidParameter);
         }
 
+        class Slow : ICommand {
+            public string Name => "Slow";
+            public void execute() { System.Threading.Thread.Sleep(1000); }
+        }
+
+        [Fact]
+        public void Queue_BlockingCallKeepsItsTimeout_DisposeLeavesQueuedCommands() {
+            var own = new CommandQueue();
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            Assert.Throws<TimeoutException>(() => own.executeBlocking(new Slow(), 300));
+            Assert.InRange(watch.ElapsedMilliseconds, 300, 900);
+            own.enqueueCommand(new Slow());
+            own.Dispose(); // while the first still runs; the queue thread ends without touching the closed handles
+        }
+
         [Fact]
         public void PlaylistCommands_ChangePlaylist() {
             var playlist = MainController.getInstance().playlistController.CurrentPlaylist;

@@ -53,7 +53,7 @@ namespace TeltaVo.Controller
                 // AutoResetEvent folds several Set() calls into one wake-up, so the inner loop
                 // drains the whole queue rather than taking one command per signal.
                 waitForCommand.WaitOne(); // We stay here until a command is Set() and peek the command after we gain control.
-                while (jobQueue.Count > 0)
+                while (jobQueue.Count > 0 && !disposed)
                 {
                     ICommand currentCommand = null;
                     if (jobQueue.TryDequeue(out currentCommand))
@@ -237,7 +237,7 @@ namespace TeltaVo.Controller
         public Exception executeBlocking(ICommand command, int timeout = 2000)
         {
             enqueueCommand(command);
-            return waitTillFinishedExecution(command);
+            return waitTillFinishedExecution(command, timeout);
         }
 
         /// <summary>
