@@ -44,6 +44,7 @@ namespace TeltaVo.Controller.Commands.Connections
         public KeepPlayingSynced(ConnectionPlugin connectionPlugin, string receiverId, int contactPlayerId, PlayerPlugin ownPlayer = null, string playerprofile = null)
         {
             this.ConnectionPlugin = connectionPlugin;
+            this.ConnectionName = connectionPlugin.ConnectionSettings.ConnectionName;
             this.ContactId = receiverId;
             this.ContactPlayerId = contactPlayerId;
             this.OwnPlayer = ownPlayer;
