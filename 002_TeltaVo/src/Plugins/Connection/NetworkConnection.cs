@@ -140,7 +140,7 @@ namespace TeltaVo.Plugins.Connection {
                 Int32 port = Tools.getNextAvailableTCPPort(NetworkConnection.DEFAULT_PORT);
                 this.NetworkConnectionSettings.Port = port;
                 if (!this.NetworkConnectionSettings.GlobalConnection) {
-                    this.server = new TcpListener(IPAddress.Parse("127.0.0.1"), port);
+                    this.server = new TcpListener(IPAddress.Any, port);
                     this.setConnectionInfo("waiting for client at " + this.server.LocalEndpoint);
                 } else {
                     this.publicIpAddress = NetworkTools.getPublicIpAddress();
