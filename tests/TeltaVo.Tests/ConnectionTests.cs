@@ -2,6 +2,9 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using TeltaVo.Controller;
@@ -60,11 +63,15 @@ namespace TeltaVo.Tests {
             cm.MessageArrived += onArrived;
             MainController.getInstance().commandQueue.CommandEnqueued += onEnqueued;
             var server = listen("server");
-            var client = (NetworkConnection)cm.startNewConnection(new NetworkConnectionSettings { ConnectionName = "client", IPAddress = "127.0.0.1", Port = server.NetworkConnectionSettings.Port });
+            // as a peer on the LAN: to this machine's own network address
+            string lan = NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(a => a.Address)
+                .FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(a))?.ToString() ?? "127.0.0.1";
+            var client = (NetworkConnection)cm.startNewConnection(new NetworkConnectionSettings { ConnectionName = "client", IPAddress = lan, Port = server.NetworkConnectionSettings.Port });
             try {
                 waitUntil(() => cm.getConnectionsAndContacts().TryGetValue(server, out var c) && c.Count == 1 && cm.getConnectionsAndContacts()[client].Count == 1, "no contact on both ends");
                 Assert.Same(client, cm.getConnection("client"));
                 string clientId = cm.getConnectionsAndContacts()[server][0].Id, serverId = cm.getConnectionsAndContacts()[client][0].Id;
+                Assert.Null(cm.getContact("no such connection", clientId));
                 T next<T>(ConnectionPlugin on) where T : NetworkMessage {
                     Tuple<ConnectionPlugin, NetworkMessage> a;
                     do Assert.True(arrived.TryTake(out a, 5000), typeof(T).Name + " did not arrive"); while (!(a.Item1 == on && a.Item2 is T));

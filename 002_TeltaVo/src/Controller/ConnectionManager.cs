@@ -227,7 +227,7 @@ namespace TeltaVo.Controller
             }
             // Returns null when the connection is unknown, including when a null connection came
             // from a failed name lookup.
-            if (!conconAll.ContainsKey(connection)) { return null; }
+            if (connection == null || !conconAll.ContainsKey(connection)) { return null; }
             return conconAll[connection].Find(con => con.Id == contactId);
         }
 
@@ -660,13 +660,13 @@ namespace TeltaVo.Controller
             var ret = new ToolStripMenuItemEx("Invite to watch", Resources.icon_invite_watch);
             ret.ToolTipText = "Invite the contact to watch this stream together with you";
             var playerToEntry = MainController.getInstance().playerManager.getPlayersToEntry();
-            // With exactly one playing entry the item itself is clickable and uses the main
-            // player; otherwise a submenu lists every player with its entry.
+            // With exactly one playing entry the item itself is clickable and uses the player
+            // that plays it; otherwise a submenu lists every player with its entry.
             if (playerToEntry.Count == 1)
             {
                 ret.Click += (e, s) =>
                 {
-                    var foundPlayer = MainController.getInstance().playerManager.MainPlayer;
+                    var foundPlayer = playerToEntry.Keys.First();
 
                     var playerIndex = MainController.getInstance().playerManager.getIndexOf(foundPlayer.RemoteControl);
                     var entry = playerToEntry[foundPlayer];
