@@ -116,9 +116,9 @@ namespace TeltaVo.Plugins.EventSources
             {
                 if (!Settings.IsActivated && value)
                 {
-                    // The thread starts only if triggers exist; otherwise RegisterTrigger starts
-                    // it on the first add.
-                    if (_customTrigger.Count > 0)
+                    // The thread starts only if triggers exist and RegisterTrigger has not
+                    // started it already; otherwise RegisterTrigger starts it on the first add.
+                    if (_customTrigger.Count > 0 && _checkerThread == null)
                     {
                         startThread();
                     }
