@@ -305,12 +305,11 @@ namespace TeltaVo.Plugins.StreamProvider
                             m3u8File = renewed_m3u8File;
                             currentUrl = renewed_url;
                             segmentLoopStarttime = DateTime.Now;
-                            // On failure isRenewingToken stays true, so no further renewal is
-                            // started for this provider.
                             isRenewingToken = false;
                             MainController.writeDebug(this, "Successfull renewed stream token of " + FriendlyName);
                         }
                         else {
+                            isRenewingToken = false;
                             lastURL = m3u8File.SegmentEntries.Last().URL;
                             setNextM3U8File(currentUrl);
                         }
@@ -817,9 +816,10 @@ namespace TeltaVo.Plugins.StreamProvider
                 else
                     url = keyUri;
                 webClient.addHTTPHeader(HTTPHeader);
-                // The indexer throws KeyNotFoundException if the header dictionary has no
-                // "User-Agent" entry, and it throws if HTTPHeader is null.
-                webClient.CustomUserAgent = HTTPHeader["User-Agent"];
+                // Without headers or a "User-Agent" entry the client keeps its own user agent.
+                string userAgent;
+                if (HTTPHeader != null && HTTPHeader.TryGetValue("User-Agent", out userAgent))
+                    webClient.CustomUserAgent = userAgent;
                 try
                 {
                     AESKey = webClient.DownloadData(url);
@@ -859,10 +859,9 @@ namespace TeltaVo.Plugins.StreamProvider
             aes.Padding = PaddingMode.PKCS7;
 
             ICryptoTransform cTransform = aes.CreateDecryptor();
-            // TransformBlock writes the plaintext over segment.Data. It does not call
-            // TransformFinalBlock, so the padding set above is never removed and any trailing
-            // padding bytes stay in the data.
-            cTransform.TransformBlock(segment.Data, 0, segment.Data.Length, segment.Data, 0);
+            // TransformFinalBlock decrypts the whole segment, the last block included, and
+            // removes the PKCS7 padding.
+            segment.Data = cTransform.TransformFinalBlock(segment.Data, 0, segment.Data.Length);
         }
 
         /// <summary>
