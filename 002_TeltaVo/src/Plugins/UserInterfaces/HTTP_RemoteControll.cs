@@ -199,7 +199,6 @@ namespace TeltaVo.Plugins.UserInterfaces
                 {
                     MainController.writeDebug(this, "HTTP Remote control closed");
                     NamedpipeToHTTP.Exited -= NamedpipeToHTTP_Exited;
-                    NamedpipeToHTTP = null;
                     end();
                 }
                 catch (NullReferenceException)
