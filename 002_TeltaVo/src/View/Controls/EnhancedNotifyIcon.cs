@@ -160,6 +160,8 @@ namespace TeltaVo.View.Controls
                 // Extends the area 30 pixels upward, keeping the bottom edge, so moving from the
                 // icon toward a banner above it doesn't count as leaving.
                 var expandedIconRec = new Rectangle(new Point(iconRect.Location.X, iconRect.Location.Y - 30), new Size(iconRect.Size.Width, iconRect.Size.Height + 30));
+                // Set before the task starts, so the task's reset at its end is the last write.
+                IsMouseInside = true;
                 System.Threading.Tasks.Task.Run(() =>
                 {
                     int ms_mouseIsInside = 0;
@@ -188,9 +190,6 @@ namespace TeltaVo.View.Controls
                         MouseLeave(this, null);
                     IsMouseInside = false;
                 });
-                // Set after the task is started; if the task ends before this line runs, the flag
-                // stays true and no new hover is detected.
-                IsMouseInside = true;
             }
         }
 
