@@ -238,6 +238,7 @@ namespace TeltaVo.Tests {
             var events = new List<string>();
             using (var handler = new JSON_Handler()) {
                 handler.jsonOutput += (s, e) => { lock (events) events.Add(e); };
+                Assert.NotNull(run(new AddFeed(serve("missing.rss"), "none"))); // no feed there: the add fails
                 Assert.Null(run(new AddFeed(url, "rss")));
                 until(() => main.feedManager.Feeds.Count == 1 && main.feedManager.Feeds[0].CachedLinks != null, "feed added and checked");
                 var feed = main.feedManager.Feeds[0];

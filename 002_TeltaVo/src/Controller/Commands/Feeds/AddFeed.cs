@@ -43,7 +43,7 @@ namespace TeltaVo.Controller.Commands.Feeds
                     MainController.getInstance().feedManager.AddFeed(NewFeed);
                     if (Refresh)
                         NewFeed.checkFeed(true, false);
-                });
+                }).GetAwaiter().GetResult();
             }
             else
             {
