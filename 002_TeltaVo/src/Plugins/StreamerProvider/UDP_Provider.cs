@@ -127,7 +127,9 @@ namespace TeltaVo.Plugins.StreamerProvider
                 while (!disposing)
                 {
                     waitEndOfPause.WaitOne();
-                    recBuffer = listener.Receive(ref endpoint);
+                    // A sender that stays silent for the receive timeout has ended the stream.
+                    try { recBuffer = listener.Receive(ref endpoint); }
+                    catch (SocketException e) when (e.SocketErrorCode == SocketError.TimedOut && allBytes > 0) { break; }
                     ms.Write(recBuffer, 0, recBuffer.Length);
                     allBytes += recBuffer.Length;
                     if (ms.Position > SEGMENT_SIZE)
