@@ -134,8 +134,14 @@ namespace TeltaVo.Plugins.StreamProvider
                             useParentSegments = firstSegment.URL == null;
                     }
 
-                    if (node["SegmentTimeline"] != null)
+                    // A timeline gives the durations; its SegmentURL children give the URLs.
+                    if (node["SegmentTimeline"] != null && node["SegmentURL"] == null)
                         return readSegmentTimeLine(node["SegmentTimeline"]);
+                    if (node["SegmentTimeline"] != null)
+                    {
+                        parentSegments = readSegmentTimeLine(node["SegmentTimeline"]);
+                        useParentSegments = true;
+                    }
 
                     float segmentDuration = (float)((double)duration / (double)timescale);
                     string baseUrl = getCompleteBaseUrl(node);
