@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
 using TeltaVo.Controller;
@@ -33,6 +34,38 @@ namespace TeltaVo.Tests {
             return "http://127.0.0.1:" + port + "/";
         }
 
+        /// <summary>Serves the folder's files at prefix till disposed; the name of each requested file is queued.</summary>
+        static HttpListener serveFolder(string folder, string prefix, ConcurrentQueue<string> requests) {
+            var listener = new HttpListener();
+            listener.Prefixes.Add(prefix);
+            listener.Start();
+            Task.Run(() => {
+                while (listener.IsListening) {
+                    HttpListenerContext ctx;
+                    try { ctx = listener.GetContext(); } catch { return; }
+                    string file = Path.Combine(folder, ctx.Request.Url.AbsolutePath.TrimStart('/'));
+                    requests.Enqueue(Path.GetFileName(file));
+                    if (File.Exists(file)) {
+                        var data = File.ReadAllBytes(file);
+                        ctx.Response.OutputStream.Write(data, 0, data.Length);
+                    } else
+                        ctx.Response.StatusCode = 404;
+                    ctx.Response.Close();
+                }
+            });
+            return listener;
+        }
+
+        /// <summary>Downloads the entry to file through the queue, as the playlist's download item does.</summary>
+        static void download(PlaylistEntry entry, string file) {
+            var com = new DownloadSingleEntry(entry, file, false);
+            var done = new TaskCompletionSource<object>();
+            com.Finished += (s, e) => done.TrySetResult(e);
+            MainController.getInstance().commandQueue.enqueueCommand(com);
+            Assert.True(done.Task.Wait(30000), "download not finished");
+            entry.streamJob.stopDownloading();
+        }
+
         static byte[] cat(string folder, params string[] files) {
             return files.SelectMany(f => File.ReadAllBytes(Path.Combine(folder, f))).ToArray();
         }
@@ -44,34 +77,13 @@ namespace TeltaVo.Tests {
             Process.Start(new ProcessStartInfo("ffmpeg", "-v error -f lavfi -i testsrc=duration=10:size=320x240:rate=25 -f lavfi -i sine=duration=10 -map 0 -map 1 -c:v libx264 -c:a aac -f dash -seg_duration 2 out.mpd") { WorkingDirectory = media, UseShellExecute = false }).WaitForExit();
             string prefix = freeAddress();
             var requests = new ConcurrentQueue<string>();
-            using (var listener = new HttpListener()) {
-                listener.Prefixes.Add(prefix);
-                listener.Start();
-                Task.Run(() => {
-                    while (listener.IsListening) {
-                        HttpListenerContext ctx;
-                        try { ctx = listener.GetContext(); } catch { return; }
-                        string file = Path.Combine(media, ctx.Request.Url.AbsolutePath.TrimStart('/'));
-                        requests.Enqueue(Path.GetFileName(file));
-                        if (File.Exists(file)) {
-                            var data = File.ReadAllBytes(file);
-                            ctx.Response.OutputStream.Write(data, 0, data.Length);
-                        } else
-                            ctx.Response.StatusCode = 404;
-                        ctx.Response.Close();
-                    }
-                });
+            using (serveFolder(media, prefix, requests)) {
                 var entry = MPD_Resolver.resolveURL(prefix + "out.mpd", false).Entries.Single();
                 var si = entry.StreamInformation;
                 si.setSelectedQuality(si.BestQuality); // video with the separate audio
                 Assert.True(si.SelectedQuality.SeperatedVideoAndAudio);
                 string video = Path.Combine(dir, "v.mp4");
-                var com = new DownloadSingleEntry(entry, video, false);
-                var done = new TaskCompletionSource<object>();
-                com.Finished += (s, e) => done.TrySetResult(e);
-                MainController.getInstance().commandQueue.enqueueCommand(com);
-                Assert.True(done.Task.Wait(30000), "download not finished");
-                entry.streamJob.stopDownloading();
+                download(entry, video);
 
                 var listed = Directory.GetFiles(media, "*.m4s").Select(Path.GetFileName).OrderBy(f => f);
                 Assert.Equal(listed, requests.Where(r => r.EndsWith(".m4s")).OrderBy(f => f));
@@ -79,6 +91,76 @@ namespace TeltaVo.Tests {
                 Assert.Equal(cat(media, "init-stream1.m4s", "chunk-stream1-00001.m4s", "chunk-stream1-00002.m4s", "chunk-stream1-00003.m4s",
                     "chunk-stream1-00004.m4s", "chunk-stream1-00005.m4s"), File.ReadAllBytes(Path.Combine(dir, "v_audio.mp4")));
             }
+        }
+
+        [Fact]
+        public void MpdSegmentListWithTimeline_FetchesItsSegmentUrls() {
+            string media = Path.Combine(dir, "list");
+            Directory.CreateDirectory(media);
+            foreach (var f in new[] { "init.m4s", "a.m4s", "b.m4s" })
+                File.WriteAllText(Path.Combine(media, f), f);
+            File.WriteAllText(Path.Combine(media, "list.mpd"), "<?xml version=\"1.0\"?><MPD xmlns=\"urn:mpeg:dash:schema:mpd:2011\" type=\"static\" mediaPresentationDuration=\"PT4.0S\"><Period id=\"0\" start=\"PT0.0S\">"
+                + "<AdaptationSet contentType=\"video\"><Representation id=\"0\" mimeType=\"video/mp4\" codecs=\"avc1.f4000d\" bandwidth=\"36299\" width=\"320\" height=\"240\">"
+                + "<SegmentList timescale=\"10\"><Initialization sourceURL=\"init.m4s\"/><SegmentTimeline><S t=\"0\" d=\"20\" r=\"1\"/></SegmentTimeline>"
+                + "<SegmentURL media=\"a.m4s\"/><SegmentURL media=\"b.m4s\"/></SegmentList></Representation></AdaptationSet></Period></MPD>");
+            string prefix = freeAddress();
+            using (serveFolder(media, prefix, new ConcurrentQueue<string>())) {
+                string file = Path.Combine(dir, "list.mp4");
+                download(MPD_Resolver.resolveURL(prefix + "list.mpd", false).Entries.Single(), file);
+                Assert.Equal("init.m4sa.m4sb.m4s", File.ReadAllText(file));
+            }
+        }
+
+        [Fact]
+        public void HlsProvider_DecryptsAes128Segments_WithoutHttpHeaders() {
+            string media = Path.Combine(dir, "hls");
+            Directory.CreateDirectory(media);
+            var key = new byte[16];
+            new Random(3).NextBytes(key);
+            File.WriteAllBytes(Path.Combine(media, "key.bin"), key);
+            var plain = new List<byte>();
+            string m3u8 = "#EXTM3U\n#EXT-X-TARGETDURATION:2\n#EXT-X-MEDIA-SEQUENCE:0\n#EXT-X-KEY:METHOD=AES-128,URI=\"key.bin\"\n";
+            for (int i = 0; i < 3; i++) {
+                var data = new byte[1000 + i];
+                new Random(i).NextBytes(data);
+                plain.AddRange(data);
+                using (var aes = Aes.Create()) {
+                    aes.Key = key;
+                    aes.IV = new byte[15].Concat(new[] { (byte)i }).ToArray(); // the media sequence number
+                    File.WriteAllBytes(Path.Combine(media, "s" + i + ".ts"), aes.CreateEncryptor().TransformFinalBlock(data, 0, data.Length));
+                }
+                m3u8 += "#EXTINF:2.0,\ns" + i + ".ts\n";
+            }
+            File.WriteAllText(Path.Combine(media, "index.m3u8"), m3u8 + "#EXT-X-ENDLIST\n");
+            string url = freeAddress() + "index.m3u8";
+            using (serveFolder(media, url.Replace("index.m3u8", ""), new ConcurrentQueue<string>())) {
+                string file = Path.Combine(dir, "hls.ts");
+                download(new PlaylistEntry("hls", url, new StreamInformation(url, "hls", "test", new List<QualityEntry> { new QualityEntry(url, protocol: "m3u8_native", extension: "ts") })), file);
+                Assert.Equal(plain, File.ReadAllBytes(file));
+            }
+        }
+
+        [Fact]
+        public void UdpProvider_EndsWhenTheSenderFallsSilent() {
+            int port;
+            using (var probe = new UdpClient(0)) port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            string url = "udp://127.0.0.1:" + port, file = Path.Combine(dir, "udp.ts");
+            var entry = new PlaylistEntry("udp", url, new StreamInformation(url, "udp", "test", new List<QualityEntry> { new QualityEntry(url, protocol: "udp", extension: "ts") }));
+            var sent = new List<byte>();
+            var sender = Task.Run(() => {
+                Assert.True(SpinWait.SpinUntil(() => System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners().Any(e => e.Port == port), 10000));
+                using (var client = new UdpClient())
+                    for (int i = 0; i < 5; i++) {
+                        var data = new byte[5000];
+                        new Random(i).NextBytes(data);
+                        sent.AddRange(data);
+                        client.Send(data, data.Length, "127.0.0.1", port);
+                        Thread.Sleep(50);
+                    }
+            });
+            download(entry, file);
+            sender.Wait();
+            Assert.Equal(sent, File.ReadAllBytes(file));
         }
 
         [Fact]
