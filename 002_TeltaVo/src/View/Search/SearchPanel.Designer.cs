@@ -75,6 +75,7 @@ namespace TeltaVo.View.Search {
             this.Name = "SearchPanel";
             this.Size = new System.Drawing.Size(278, 24);
             this.DragDrop += new System.Windows.Forms.DragEventHandler(this.SearchPanel_DragDrop);
+            this.DragEnter += new System.Windows.Forms.DragEventHandler(this.SearchPanel_DragEnter);
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.SearchPanel_KeyDown);
             this.tableLayoutPanel1.ResumeLayout(false);
             this.tableLayoutPanel1.PerformLayout();

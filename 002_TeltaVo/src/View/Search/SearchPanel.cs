@@ -93,6 +93,11 @@ namespace TeltaVo.View.Search {
             handleKey(e);
         }
 
+        private void SearchPanel_DragEnter(object sender, DragEventArgs e) {
+            if(e.Data.GetDataPresent(DataFormats.Text))
+                e.Effect = DragDropEffects.Copy;
+        }
+
         private void SearchPanel_DragDrop(object sender, DragEventArgs e) {
             // Only text drops are taken. The dropped text replaces the query and is selected.
             if(e.Data.GetFormats().Contains(DataFormats.Text)) {
