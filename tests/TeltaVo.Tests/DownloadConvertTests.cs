@@ -133,6 +133,7 @@ namespace TeltaVo.Tests {
         public void FreeVersion_RefusesListsAndChatFormats() {
             var entries = new List<PlaylistEntry> { entry("http://127.0.0.1:1/a.mp4") };
             Assert.Throws<MissingFullLicenseException>(() => new DownloadList(entries, dir).execute());
+            new DownloadList(entries, dir).Cancel(); // before execute: nothing to cancel
             // ConvertList as JSON_Handler creates it
             var convertList = new ConvertList();
             convertList.JSON_Init(JObject.Parse("{\"indices\":[],\"converterSettingName\":\"" + Mp3 + "\"}"));

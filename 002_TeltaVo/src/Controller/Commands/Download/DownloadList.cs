@@ -272,7 +272,7 @@ namespace TeltaVo.Controller.Commands.Download {
         /// it releases the loop, cancels running parts and raises Finished with this instance.
         /// </summary>
         public void Cancel() {
-            MainController.writeDebug(this, "Canceled, Remaining: " + _remainingEntries.Count);
+            MainController.writeDebug(this, "Canceled, Remaining: " + _remainingEntries?.Count);
             if (RunningDownloads == null || RunningDownloads.Count <= 0)
                 return;
 
