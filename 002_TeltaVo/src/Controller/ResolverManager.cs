@@ -402,6 +402,7 @@ namespace TeltaVo.Controller {
         }
 
         public void ResolveIFavourite(IFavourite favourite, ResolverToken token = null) {
+            if (token == null) token = new ResolverToken(favourite.Name, favourite.Name);
             if (favourite is Favourite) {
                 var fav = (Favourite)favourite;
                 this.resolveURL(fav.Address, fav.ResolverName, fav, token);
