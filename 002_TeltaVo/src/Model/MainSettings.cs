@@ -576,9 +576,9 @@ namespace TeltaVo.Model
             // the factory as well.
             validPlugins.RemoveAll(p => invalidPlugins.Contains(p));
 
-            // The default player is replaced only when it names an invalid plugin; First throws if
-            // no valid player remains.
-            if (invalidPlugins.Select(ip => ip.Name).Contains(this.windowSettings.DefaultPlayer))
+            // The default player is replaced only when it names an invalid plugin and a valid
+            // player remains.
+            if (invalidPlugins.Select(ip => ip.Name).Contains(this.windowSettings.DefaultPlayer) && validPlugins.Count > 0)
             {
                 this.windowSettings.DefaultPlayer = validPlugins.First().Name;
             }
