@@ -35,7 +35,7 @@ namespace TeltaVo.Tests {
             var main = MainController.getInstance();
             for (int i = 0; i < 2; i++) {
                 System.Threading.SpinWait.SpinUntil(() => main.resolverManager.RunningResolvingTasks.Count == 0, 30000);
-                main.commandQueue.executeBlocking(new Idle());
+                main.commandQueue.executeBlocking(new Idle(), 30000);
             }
         }
         class Idle : ICommand {
