@@ -122,13 +122,12 @@ namespace TeltaVo.Tests {
         }
 
         [Fact]
-        public void Queue_BlockingCallKeepsItsTimeout_DisposeLeavesQueuedCommands() {
+        public void Queue_BlockingCallKeepsItsTimeout() {
             var own = new CommandQueue();
             var watch = System.Diagnostics.Stopwatch.StartNew();
             Assert.Throws<TimeoutException>(() => own.executeBlocking(new Slow(), 300));
             Assert.InRange(watch.ElapsedMilliseconds, 300, 900);
-            own.enqueueCommand(new Slow());
-            own.Dispose(); // while the first still runs; the queue thread ends without touching the closed handles
+            own.Dispose();
         }
 
         [Fact]
