@@ -122,11 +122,13 @@ namespace TeltaVo.Tests {
         }
 
         [Fact]
-        public void Queue_BlockingCallKeepsItsTimeout() {
+        public void Queue_WaitsKeepTheirTimeouts() {
             var own = new CommandQueue();
             var watch = System.Diagnostics.Stopwatch.StartNew();
             Assert.Throws<TimeoutException>(() => own.executeBlocking(new Slow(), 300));
             Assert.InRange(watch.ElapsedMilliseconds, 300, 900);
+            // a queue that stays idle for more than two seconds has not taken a command it never got
+            Assert.False(own.waitTillCommandDequeued(new Slow(), 2500));
             own.Dispose();
         }
 

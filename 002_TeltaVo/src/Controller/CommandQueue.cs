@@ -58,14 +58,14 @@ namespace TeltaVo.Controller
                     ICommand currentCommand = null;
                     if (jobQueue.TryDequeue(out currentCommand))
                     {
-                        // If we did successfully dequeue, inform blocked processes
-                        // that we can enqueue another command.
-                        waitForDequeuingCommand.Set();
-
                         lock (locker)
                         {
                             CurrentlyExecutedCommand = currentCommand;
                         }
+
+                        // If we did successfully dequeue, inform blocked processes
+                        // that we can enqueue another command.
+                        waitForDequeuingCommand.Set();
 
                         // A command dequeued after disposal starts is dropped without raising the
                         // started or finished events.
@@ -158,18 +158,21 @@ namespace TeltaVo.Controller
         /// <param name="timeout">Timeout for giving up waiting for command being dequeued. Returns false if timeout was reached.</param>
         public bool waitTillCommandDequeued(ICommand command, int timeout = 20000)
         {
+            bool waiting = true;
             var taskWait = new Task(() => 
             {
                 // Wakes on each dequeue and checks whether the command just taken is the awaited
-                // one.
-                while (waitForDequeuingCommand.WaitOne(COMMAND_EXECUTION_TIMEOUT))
+                // one, until the caller's timeout has passed.
+                while (waiting)
                 {
-                    if (CurrentlyExecutedCommand == command)
+                    if (waitForDequeuingCommand.WaitOne(COMMAND_EXECUTION_TIMEOUT) && CurrentlyExecutedCommand == command)
                         break;
                 }
             });
             taskWait.Start();
-            return taskWait.Wait(timeout);
+            bool dequeued = taskWait.Wait(timeout);
+            waiting = false;
+            return dequeued;
         }
 
         /// <summary>
