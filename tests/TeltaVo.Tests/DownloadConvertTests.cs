@@ -96,6 +96,15 @@ namespace TeltaVo.Tests {
             Assert.IsAssignableFrom<ConverterPlugin>(result);
             Assert.Equal(Path.Combine(dir, "merged.mkv"), cs.OutputFile);
             Assert.Equal("video\naudio", run("ffprobe", "-v error -show_entries stream=codec_type -of csv=p=0 \"" + cs.OutputFile + "\"").Trim());
+
+            // as JSON_Handler creates it: without a filepath the file goes to the desktop
+            var queue = MainController.getInstance().commandQueue;
+            var e = entry(video, "local");
+            Assert.Null(queue.executeBlocking(new TeltaVo.Controller.Commands.Playlist.AddPlaylistEntries(e), 30000));
+            var json = new ConvertFile();
+            json.JSON_Init(JObject.Parse("{\"index\":" + MainController.getInstance().playlistController.CurrentPlaylist.IndexOf(e) + ",\"converterSettingsName\":\"" + Mp3 + "\"}"));
+            Assert.Null(queue.executeBlocking(new TeltaVo.Controller.Commands.Playlist.RemovePlaylistEntries(e), 30000));
+            Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "test entry.mp3"), json.ConvSettings.OutputFile);
         }
 
         [Theory]

@@ -175,7 +175,7 @@ namespace TeltaVo.Controller.Commands.Convert
             String converterSettingsName = CommandFactory_JSON.getPropertyValue<String>(jp, "converterSettingsName", null, true);
             ConvSettings = MainController.getInstance().converterManager.getConverterSetting(converterSettingsName).getCopy();
             ConversionId = CommandFactory_JSON.getPropertyValue<String>(jp, "id", null, false);
-            String filepath = CommandFactory_JSON.getPropertyValue<String>(jp, "filepath", null, true);
+            String filepath = CommandFactory_JSON.getPropertyValue<String>(jp, "filepath", null, false);
             ConvSettings.OutputFile = getFilepath(filepath);
             InformUser = CommandFactory_JSON.getPropertyValue<bool>(jp, "informUser", true, false);
         }
