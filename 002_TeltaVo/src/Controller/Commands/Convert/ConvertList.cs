@@ -257,7 +257,8 @@ namespace TeltaVo.Controller.Commands.Convert
             }
             _waitForConversions.Set(); //tell main thread to continue
 
-            if (RunningConversions.Count == 0)
+            // The list is done only when no entry is left to start, or it was canceled.
+            if (RunningConversions.Count == 0 && (Canceled || _remainingEntries.Count == 0))
             {
                 if (Finished != null) {
                     Finished(this,this);
