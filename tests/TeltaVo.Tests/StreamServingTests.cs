@@ -111,8 +111,10 @@ namespace TeltaVo.Tests {
             }
         }
 
-        [Fact]
-        public void HlsProvider_DecryptsAes128Segments_WithoutHttpHeaders() {
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)] // a live stream's leading ad is dropped and the rest renumbered; the IVs stay the sequence numbers
+        public void HlsProvider_DecryptsAes128Segments_WithoutHttpHeaders(bool startsWithAd) {
             string media = Path.Combine(dir, "hls");
             Directory.CreateDirectory(media);
             var key = new byte[16];
@@ -123,21 +125,34 @@ namespace TeltaVo.Tests {
             for (int i = 0; i < 3; i++) {
                 var data = new byte[1000 + i];
                 new Random(i).NextBytes(data);
-                plain.AddRange(data);
+                if (!startsWithAd || i > 0) plain.AddRange(data);
                 using (var aes = Aes.Create()) {
                     aes.Key = key;
                     aes.IV = new byte[15].Concat(new[] { (byte)i }).ToArray(); // the media sequence number
                     File.WriteAllBytes(Path.Combine(media, "s" + i + ".ts"), aes.CreateEncryptor().TransformFinalBlock(data, 0, data.Length));
                 }
-                m3u8 += "#EXTINF:2.0,\ns" + i + ".ts\n";
+                m3u8 += "#EXTINF:2.0,\n" + (startsWithAd && i < 2 ? (i == 0 ? "#EXT-X-SCTE35-OUT:2\n" : "#EXT-X-SCTE35-IN\n") : "") + "s" + i + ".ts\n";
             }
-            File.WriteAllText(Path.Combine(media, "index.m3u8"), m3u8 + "#EXT-X-ENDLIST\n");
+            File.WriteAllText(Path.Combine(media, "index.m3u8"), m3u8 + (startsWithAd ? "" : "#EXT-X-ENDLIST\n"));
             string url = freeAddress() + "index.m3u8";
             using (serveFolder(media, url.Replace("index.m3u8", ""), new ConcurrentQueue<string>())) {
                 string file = Path.Combine(dir, "hls.ts");
-                download(new PlaylistEntry("hls", url, new StreamInformation(url, "hls", "test", new List<QualityEntry> { new QualityEntry(url, protocol: "m3u8_native", extension: "ts") })), file);
+                var entry = new PlaylistEntry("hls", url, new StreamInformation(url, "hls", "test", new List<QualityEntry> { new QualityEntry(url, protocol: "m3u8_native", extension: "ts") }));
+                if (startsWithAd) { // live: stopped once the segments are written
+                    MainController.getInstance().commandQueue.enqueueCommand(new DownloadSingleEntry(entry, file, false));
+                    SpinWait.SpinUntil(() => File.Exists(file) && new FileInfo(file).Length >= plain.Count, 30000);
+                    entry.streamJob.stopDownloading();
+                } else
+                    download(entry, file);
                 Assert.Equal(plain, File.ReadAllBytes(file));
             }
+        }
+
+        [Fact]
+        public void HlsMasterPlaylist_WithHeaderTagsAndRelativeStreams_IsReadAsVariant() {
+            var master = HLS_StreamProvider.M3U8File.ParseString("#EXTM3U\n#EXT-X-VERSION:3\n#EXT-X-STREAM-INF:BANDWIDTH=800000,RESOLUTION=640x360\nlow/index.m3u8\n", "http://127.0.0.1:8765/hls/master.m3u8");
+            Assert.Equal(HLS_StreamProvider.M3U8File.PlaylistType.Variant, master.PlayListType);
+            Assert.Equal("http://127.0.0.1:8765/hls/low/index.m3u8", master.AvailableQualities.Single().url);
         }
 
         [Fact]

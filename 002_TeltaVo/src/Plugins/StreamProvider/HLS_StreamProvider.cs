@@ -835,12 +835,12 @@ namespace TeltaVo.Plugins.StreamProvider
             }
             byte[] intVec = new byte[16];
             // Without an explicit IV, the HLS default is used: the segment's media sequence number
-            // as a 128-bit big-endian value. For example, index 5 gives fifteen zero bytes
+            // as a 128-bit big-endian value. For example, number 5 gives fifteen zero bytes
             // followed by 0x05. The 8 long bytes are reversed into big-endian order and placed in
             // the last 8 bytes.
             if (aesKey.IV == null)
             {
-                byte[] index = BitConverter.GetBytes(segment.index);
+                byte[] index = BitConverter.GetBytes(segment.MediaSequenceNumber);
                 Array.Reverse(index);
                 Array.Copy(index, 0, intVec, intVec.Length - index.Length, index.Length);
             }
@@ -993,6 +993,8 @@ namespace TeltaVo.Plugins.StreamProvider
 
             public string KeyURI { get; set; }
             public long index { get; set; }
+            // The index the playlist gave; index itself is renumbered after leading ads.
+            public long MediaSequenceNumber { get; set; }
 
             public DateTime? RecordingTime { get; set; }
 
@@ -1095,6 +1097,7 @@ namespace TeltaVo.Plugins.StreamProvider
             {
                 HLSSegment ret = new HLSSegment();
                 ret.index = index;
+                ret.MediaSequenceNumber = index;
              
                 ret.URL = url;
                 for (int i = 0; i < lines.Length; i++)
@@ -1636,6 +1639,9 @@ namespace TeltaVo.Plugins.StreamProvider
                     }
                 }
                 applyHeaderEntries(headerValues, ref ret);
+                // Stream entries make a variant list, whatever header tags come before them.
+                if (entries.Count > 0 && entries[0].Any(l => l.StartsWith("#EXT-X-STREAM-INF:")))
+                    ret.PlayListType = PlaylistType.Variant;
                 // Header entries must be applied first: they set PlayListType and
                 // firstSegmentIndex, which decide whether entries become qualities or segments and
                 // which index the first segment gets.
@@ -1746,7 +1752,7 @@ namespace TeltaVo.Plugins.StreamProvider
                 public string bandwith, url, programID, resolution;
                 public int height;
                 /// <summary>
-                /// Only stores the URL. Lines not starting with '#' are split but their values are
+                /// Only stores the URL. The stream's attribute line is split but its values are
                 /// discarded, and the public fields other than url remain unset.
                 /// </summary>
                 public QualityEntry(string[] lines, string url)
@@ -1754,7 +1760,7 @@ namespace TeltaVo.Plugins.StreamProvider
                     this.url = url;
                     foreach (string line in lines)
                     {
-                        if (!line.StartsWith("#"))
+                        if (line.StartsWith("#EXT-X-STREAM-INF:"))
                         {
                             string[] split = line.Split(new char[] { ':' });
                             string[] valuesSplit = split[1].Split(new char[] { ',' });
