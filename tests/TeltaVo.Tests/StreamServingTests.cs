@@ -176,6 +176,15 @@ namespace TeltaVo.Tests {
             download(entry, file);
             sender.Wait();
             Assert.Equal(sent, File.ReadAllBytes(file));
+
+            // stopped before it streams, as a download cancelled at once is: it ends without an error
+            var early = new PlaylistEntry("udp", url, entry.StreamInformation);
+            early.createStreamJob();
+            var failed = new ManualResetEventSlim();
+            early.streamJob.MainStreamBuffer.DownloadFailed += ex => failed.Set();
+            early.streamJob.MainStreamBuffer.stopDownload();
+            early.streamJob.MainStreamBuffer.startDownload();
+            Assert.False(failed.Wait(2000));
         }
 
         [Fact]

@@ -111,7 +111,8 @@ namespace TeltaVo.Plugins.StreamerProvider
         public void startStreaming()
         {
             this.Finished = false;
-            listener = new UdpClient(Port);
+            // The loop keeps its own reference, as stopStreaming clears the field from another thread.
+            var listener = this.listener = new UdpClient(Port);
             listener.Client.ReceiveTimeout = RECEIVE_TIMEOUT;
             var endpoint = new IPEndPoint(IPAddress.Any, 0);
             sw = new Stopwatch();
@@ -179,9 +180,9 @@ namespace TeltaVo.Plugins.StreamerProvider
                     StreamByteCountReceived(allBytes);
                 }
 
-                //signal end of stream
-                cur = cur.getCopy(isLast: true);
-                if (this.SegmentReceived != null)
+                //signal end of stream, unless nothing was received
+                cur = cur?.getCopy(isLast: true);
+                if (this.SegmentReceived != null && cur != null)
                 {
                     this.SegmentReceived(cur);
                 }
@@ -191,6 +192,10 @@ namespace TeltaVo.Plugins.StreamerProvider
 
             }
             catch (SocketException)
+            {
+
+            }
+            catch (ObjectDisposedException)
             {
 
             }
