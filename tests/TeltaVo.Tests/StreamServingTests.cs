@@ -187,6 +187,40 @@ namespace TeltaVo.Tests {
             Assert.False(failed.Wait(2000));
         }
 
+        /// <summary>A source of unknown size, as a live stream is: two segments, the last flagged.</summary>
+        class UnsizedSource : TeltaVo.Controller.StreamingPipeline.StreamSource {
+            public event Action<TeltaVo.Controller.StreamingPipeline.MediaSegment> SegmentReceived;
+            public event Action<long> StreamByteCountReceived, CompleteSegmentCount_Received;
+            public event Action<Exception> ErrorOccured;
+            public event Action<int> RetrievedCompleteStreamTime;
+            public string URL => "unsized";
+            public long DownloadedBytes => 2;
+            public List<float> SegmentDurations => null;
+            public bool SupportRandomAccess => false;
+            public byte[] HeadInfo => null;
+            public long SegmentSize => 1;
+            public bool Finished => true;
+            public bool Paused => false;
+            public void startStreaming() {
+                for (int i = 0; i < 2; i++) SegmentReceived(new TeltaVo.Controller.StreamingPipeline.MediaSegment(i, new byte[1], 0, i == 1));
+            }
+            public void ChangeIndex(int index) { }
+            public void pauseStreaming() { }
+            public void resumeStreaming() { }
+            public void stopStreaming() { }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void StreamOfUnknownSize_EndingAtItsLastSegment_IsNotCanceled() {
+            var buffer = new StreamBuffer(new UnsizedSource());
+            var complete = new ManualResetEventSlim();
+            buffer.BufferingComplete += complete.Set;
+            buffer.startDownload();
+            Assert.True(complete.Wait(5000));
+            Assert.False(buffer.Canceled);
+        }
+
         [Fact]
         public void ProvidedStreamAndServedFile_FetchedFromLocalHttp() {
             var data = new byte[300000];

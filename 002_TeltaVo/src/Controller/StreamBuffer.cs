@@ -133,6 +133,7 @@ namespace TeltaVo.Controller
         private object locker = new object();
         private AutoResetEvent waitForNewSegments = new AutoResetEvent(false);       //wait for new segments from download thread
         bool stopProviding = false;
+        bool receivedLastSegment = false;
         int lastFinishedPercentage = 0;
         OrderedDictionary<long, MediaSegment> bufferedSegments = new OrderedDictionary<long, MediaSegment>();
         HashSet<StreamDestination> sdsToRemove = new HashSet<StreamDestination>();
@@ -381,6 +382,7 @@ namespace TeltaVo.Controller
                 // below.
                 if ((segment.IsLast) || (curPercentage == 100))
                 {
+                    receivedLastSegment = segment.IsLast;
                     stopDownload();
                     if (BufferingComplete != null) { BufferingComplete(); }
                 }
@@ -608,8 +610,8 @@ namespace TeltaVo.Controller
             waitForNewSegments.Close();
 
             // A download that stops before 100 percent is marked as canceled, including one
-            // stopped by a missing segment.
-            if (FinishedPercentage < 100) { Canceled = true; }
+            // stopped by a missing segment. One of unknown size is complete at its last segment.
+            if (FinishedPercentage < 100 && (KnownSize || !receivedLastSegment)) { Canceled = true; }
             IsDownloading = false;
         }
 
