@@ -208,5 +208,19 @@ namespace TeltaVo.Tests {
             Assert.Equal(("Requires full license", false), (only.Text, only.Enabled));
             Assert.True(new ToxConnectionSettings().checkSettings()); // Linux uses the system's libtoxcore
         }
+
+        [Fact]
+        public void Tox_ConnectingAgainBeforeItConnected_ReleasesTheFirstInstance() {
+            int toxPorts() => System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveUdpListeners().Count(e => e.Port >= 33445 && e.Port <= 33545);
+            int before = toxPorts();
+            new ToxConnection().Dispose(); // a profile that never connected closes cleanly
+            var tox = new ToxConnection();
+            tox.initialize(new ToxConnectionSettings { ConnectionName = "tox", BootstrapNode = "127.0.0.1 9 " + new string('A', 64) }); // a node that never answers
+            try {
+                tox.connect();
+                tox.connect(); // as the reconnect loop does every 30 seconds
+                Assert.Equal(before + 1, toxPorts());
+            } finally { tox.Dispose(); }
+        }
     }
 }

@@ -1048,6 +1048,16 @@ namespace TeltaVo.Plugins.Connection
             // test if already connected
             if (Connected) return;
 
+            // an earlier instance that never connected is released before a new one is made
+            lock (locker)
+            {
+                if (tox != null)
+                {
+                    unregisterTox(tox);
+                    tox.Dispose();
+                }
+            }
+
             setConnectionInfo("connecting...");
 
             var bn = ToxConnectionSettings.BootstrapNode?.Split(' ');
@@ -1389,7 +1399,7 @@ namespace TeltaVo.Plugins.Connection
 
         public void Dispose()
         {
-            transferManager.Dispose();
+            transferManager?.Dispose();
             disconnect();
             waitingForConnection = null;
         }
