@@ -11,6 +11,7 @@ using Newtonsoft.Json.Linq;
 using TeltaVo.Controller;
 using TeltaVo.Controller.Commands.Convert;
 using TeltaVo.Controller.Commands.Download;
+using TeltaVo.Controller.Commands.Playlist;
 using TeltaVo.Exceptions;
 using TeltaVo.Model;
 using TeltaVo.Plugins.Converter;
@@ -100,10 +101,10 @@ namespace TeltaVo.Tests {
             // as JSON_Handler creates it: without a filepath the file goes to the desktop
             var queue = MainController.getInstance().commandQueue;
             var e = entry(video, "local");
-            Assert.Null(queue.executeBlocking(new TeltaVo.Controller.Commands.Playlist.AddPlaylistEntries(e), 30000));
+            Assert.Null(queue.executeBlocking(new AddPlaylistEntries(e), 30000));
             var json = new ConvertFile();
             json.JSON_Init(JObject.Parse("{\"index\":" + MainController.getInstance().playlistController.CurrentPlaylist.IndexOf(e) + ",\"converterSettingsName\":\"" + Mp3 + "\"}"));
-            Assert.Null(queue.executeBlocking(new TeltaVo.Controller.Commands.Playlist.RemovePlaylistEntries(e), 30000));
+            Assert.Null(queue.executeBlocking(new RemovePlaylistEntries(e), 30000));
             Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "test entry.mp3"), json.ConvSettings.OutputFile);
         }
 

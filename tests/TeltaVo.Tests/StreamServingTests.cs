@@ -13,6 +13,7 @@ using TeltaVo.Controller;
 using TeltaVo.Controller.Commands.Download;
 using TeltaVo.Controller.Commands.IO;
 using TeltaVo.Controller.Commands.Provider;
+using TeltaVo.Controller.StreamingPipeline;
 using TeltaVo.Model;
 using TeltaVo.Plugins.StreamProvider;
 using TeltaVo.Plugins.URLResolver;
@@ -188,8 +189,8 @@ namespace TeltaVo.Tests {
         }
 
         /// <summary>A source of unknown size, as a live stream is: two segments, the last flagged.</summary>
-        class UnsizedSource : TeltaVo.Controller.StreamingPipeline.StreamSource {
-            public event Action<TeltaVo.Controller.StreamingPipeline.MediaSegment> SegmentReceived;
+        class UnsizedSource : StreamSource {
+            public event Action<MediaSegment> SegmentReceived;
             public event Action<long> StreamByteCountReceived, CompleteSegmentCount_Received;
             public event Action<Exception> ErrorOccured;
             public event Action<int> RetrievedCompleteStreamTime;
@@ -202,7 +203,7 @@ namespace TeltaVo.Tests {
             public bool Finished => true;
             public bool Paused => false;
             public void startStreaming() {
-                for (int i = 0; i < 2; i++) SegmentReceived(new TeltaVo.Controller.StreamingPipeline.MediaSegment(i, new byte[1], 0, i == 1));
+                for (int i = 0; i < 2; i++) SegmentReceived(new MediaSegment(i, new byte[1], 0, i == 1));
             }
             public void ChangeIndex(int index) { }
             public void pauseStreaming() { }
